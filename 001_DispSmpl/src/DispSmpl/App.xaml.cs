@@ -1,0 +1,13 @@
+using System.Windows;
+using DispSmpl;
+using egapiWrap;
+
+namespace DispSmpl
+{
+    /// <summary>
+    /// App.xaml の相互作用ロジック
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Windows.Data;
+using System.Globalization;
+
+namespace DorreNix
+{
+    /// <summary>
+    /// Turns a stored enable flag into a list index. Null, non-numeric or unknown values all fall
+    /// back to ENABLE.
+    /// </summary>
+    public class EnableIndexConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            int returnValue = 1;
+            string inputValue = ((int)EnableFlag.ENABLE).ToString();
+
+            if (value != null)
+            {
+                inputValue = value.ToString();
+            }
+
+            if (int.TryParse(inputValue, out returnValue))
+            {
+                if ((returnValue != (int)EnableFlag.ENABLE) && (returnValue != (int)EnableFlag.DISABLE))
+                {
+                    returnValue = ((int)EnableFlag.ENABLE);
+                }
+            }
+            else
+            {
+                returnValue = ((int)EnableFlag.ENABLE);
+            }
+
+            return returnValue;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Throws if the bound value is not a boxed int.
+            return ((int)value).ToString();
+        }
+    }
+}
