@@ -256,7 +256,7 @@ namespace RTedge
 		}
 
 		// 初期化処理(ユーザーファンクションのエントリーポイントを登録)
-		public int Initialize(edge_API._EDGECONFIG _config)
+		public int Initialize(edge_API.EDGECONFIG _config)
 		{
 			// Stays -1 if anything throws, and callers get -1 as the failure value.
 			int nRet = -1;
@@ -422,7 +422,7 @@ namespace RTedge
 		{
 			try
 			{
-				System.Text.StringBuilder ServName = new System.Text.StringBuilder(5);
+				System.Text.StringBuilder ServName = new System.Text.StringBuilder(25);
 				// A nonzero native result gives an empty string, the same as an exception does.
 				if (_C__EgFW_GetServiceName(ServName) != 0) return "";
 				return ServName.ToString();
@@ -458,7 +458,7 @@ namespace RTedge
 		{
 			try
 			{
-				System.Text.StringBuilder MailboxName = new System.Text.StringBuilder(5);
+				System.Text.StringBuilder MailboxName = new System.Text.StringBuilder(25);
 				if (_C__EgFW_GetServiceMboxName(MailboxName) != 0) return "";
 				return MailboxName.ToString();
 			}
