@@ -423,7 +423,7 @@ namespace EgBoot
             // The log mailbox is deleted before EgFinalize, while the engine is still up.
             try
             {
-                EGAPI.EgMailboxDelete(m_LogMBoxInfo);
+                EGAPI.EgMailboxDelete(CNV.m_LogMBoxInfo);
                 // 終了
                 EGAPI.EgFinalize();
             }

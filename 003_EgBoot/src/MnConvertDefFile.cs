@@ -29,7 +29,7 @@ namespace EgBoot
 
         public static readonly Byte SERVICE_STATE_2_DEPEND_INITEND = 0x10;
 
-        edge_API.RTCDMEMINFO m_LogMBoxInfo;
+        public edge_API.RTCDMEMINFO m_LogMBoxInfo;
         //サービス状態保存用
         public ObjList<TagVal> TagVals;             //全てのタグ情報
         /// <summary>
@@ -1315,7 +1315,7 @@ namespace EgBoot
                 foreach (Service serv in Services)
                 {
                     // EgLog is skipped here because StartEgLog starts it.
-                    if (serv.Name.Equals("EgLog"))
+                    if (serv.Name == "EgLog")
                     {
                         continue;
                     }
@@ -1399,6 +1399,12 @@ namespace EgBoot
                     Service serv = GetTargetContainer(Services, ref index, initWaits);
                     if (serv == null) break;
 
+                    // EgLog is skipped here because StartEgLog starts it.
+                    if (serv.Name == "EgLog")
+                    {
+                        continue;
+                    }
+
                     // A filtered service has already been consumed from the file index or the wait
                     // list, so it is not offered again.
                     if (!IsContinueService(serv, senderName))
@@ -1461,7 +1467,7 @@ namespace EgBoot
                 }
 
                 //    1)	ヘッダ部引数部から定義ファイルパスを取る
-                Service egServiceBoot = edgeXmlData.Services.FirstOrDefault(s => s.Name.Equals(MnConvertDefFile.CORE_SERVICE_NAME));
+                Service egServiceBoot = edgeXmlData.Services.FirstOrDefault(s => s.Name == MnConvertDefFile.CORE_SERVICE_NAME);
                 // With no EgBoot entry, nothing is initialised and 0 is returned, the same as for
                 // null input.
                 if (egServiceBoot == null)
@@ -1471,7 +1477,7 @@ namespace EgBoot
 
                 #region 引数取り出し
                 string rtcdName = string.Empty;
-                string stPathOfSysDef = System.Windows.Forms.Application.StartupPath + "\\" + EGSYSDEF_FILE_NAME;
+                string stPathOfSysDef = System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, EGSYSDEF_FILE_NAME);
                 UInt32 tagMaxNum = 0;
 
                 // The argument has the form "key=value;key=value", for example
@@ -1716,7 +1722,7 @@ namespace EgBoot
                     return ret;
                 }
 
-                Service service = edgeXmlData.Services.FirstOrDefault(s => s.Name.Equals("EgLog"));
+                Service service = edgeXmlData.Services.FirstOrDefault(s => s.Name == "EgLog");
                 if (service == null)
                 {
                     return ret;
