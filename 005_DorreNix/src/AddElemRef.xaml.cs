@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using XmlTree;
 
 using RTedgeXmlObj;
-using Define;
 
 namespace DorreNix
 {
@@ -37,7 +35,7 @@ namespace DorreNix
         /// <param name="type"></param>
         /// <param name="mainWindow"></param>
         /// <param name="dataset"></param>
-        public AddElemRef(Edit.AddElemType type, MainWindow mainWindow, Dataset dataset)
+        public AddElemRef(Define.Edit.AddElemType type, MainWindow mainWindow, Dataset dataset)
         {
             InitializeComponent();
             this.type = type;
@@ -55,7 +53,7 @@ namespace DorreNix
             ElemRefLBX.ItemsSource = MainWindow.tagRefNames;
         }
 
-        public AddElemRef(Edit.AddElemType type, MainWindow mainWindow)
+        public AddElemRef(Define.Edit.AddElemType type, MainWindow mainWindow)
         {
             InitializeComponent();
             this.type = type;
@@ -65,7 +63,7 @@ namespace DorreNix
 
             // Only CollectorRef shows collectors; every other type shows tag references, and the
             // Add methods cast the selected items to match.
-            if (this.type == Edit.AddElemType.CollectorRef)
+            if (this.type == Define.Edit.AddElemType.CollectorRef)
             {
                 ElemRefLBX.ItemsSource = MainWindow.collectorNames;
             }
@@ -83,22 +81,22 @@ namespace DorreNix
         {
             switch (type)
             {
-                case Edit.AddElemType.Dataset:
+                case Define.Edit.AddElemType.Dataset:
                     AddDataset_TagRef();
                     break;
-                case Edit.AddElemType.DatasetTagRef:
+                case Define.Edit.AddElemType.DatasetTagRef:
                     AddDatasetTagRef();
                     break;
-                case Edit.AddElemType.TagRef:
+                case Define.Edit.AddElemType.TagRef:
                     AddTagRef();
                     break;
-                case Edit.AddElemType.TagRefIN:
+                case Define.Edit.AddElemType.TagRefIN:
                     AddTagRefIN();
                     break;
-                case Edit.AddElemType.TagRefOUT:
+                case Define.Edit.AddElemType.TagRefOUT:
                     AddTagRefOUT();
                     break;
-                case Edit.AddElemType.CollectorRef:
+                case Define.Edit.AddElemType.CollectorRef:
                     AddCollectorRef();
                     break;                    
             }
@@ -110,7 +108,7 @@ namespace DorreNix
             {                
                 // Cancelling a new dataset still adds it and reports DialogResult true, so the
                 // caller treats it the same as OK.
-                case Edit.AddElemType.Dataset:
+                case Define.Edit.AddElemType.Dataset:
                     AddDataset();
                     DialogResult = true;
                     break;
@@ -392,10 +390,10 @@ namespace DorreNix
 
                 Service service = new Service();
                 // Collectors are stored by name only, so each selected Collector becomes a new
-                // CollectorRef that carries its NAME.
+                // CollectorRef that carries its Name.
                 foreach (Collector item in this.ElemRefLBX.SelectedItems)
                 {
-                    newCollectorRefList.Add(new CollectorRef(item.NAME));
+                    newCollectorRefList.Add(new CollectorRef(item.Name));
                 }
 
                 service = MainWindow.projMgmt.GetService(selectedItem);

@@ -13,7 +13,7 @@ namespace DorreNix
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             int returnValue = 0;
-            string inputValue = ((int)BooleanFlag.FALSE).ToString();
+            string inputValue = ((int)Define.PropertyWindow.Boolean.False).ToString();
 
             if (value != null)
             {
@@ -22,14 +22,14 @@ namespace DorreNix
 
             if (int.TryParse(inputValue, out returnValue))
             {
-                if ((returnValue != (int)BooleanFlag.TRUE) && (returnValue != (int)BooleanFlag.FALSE))
+                if ((returnValue != (int)Define.PropertyWindow.Boolean.True) && (returnValue != (int)Define.PropertyWindow.Boolean.False))
                 {
-                    returnValue = (int)BooleanFlag.FALSE;
+                    returnValue = (int)Define.PropertyWindow.Boolean.False;
                 }
             }
             else
             {
-                returnValue = (int)BooleanFlag.FALSE;
+                returnValue = (int)Define.PropertyWindow.Boolean.False;
             }
 
             return returnValue;

@@ -152,7 +152,7 @@ namespace DorreNix
                         if (srv != null)
                         {
                             elemName = "Service";
-                            // An empty DEPENDENT makes this check pass, so only a service that
+                            // An empty Dependent makes this check pass, so only a service that
                             // names a dependency can fail here.
                             errCode = CheckSrvdepInServices(srv, eciProjMgmt.eciList);
                             if (errCode != Define.ErrorCode.NONE)
@@ -160,7 +160,7 @@ namespace DorreNix
                                 if (Define.ErrorMsg.ContainsKey(errCode))
                                 {
                                     msg = Define.ErrorMsg[errCode];
-                                    msg = string.Format(msg, srv.DEPENDENT);
+                                    msg = string.Format(msg, srv.Dependent);
                                 }
                                 if (eciProjMgmt.eciProjName == null)    // 単一ファイルだけを編集しているとき
                                 {
@@ -290,13 +290,13 @@ namespace DorreNix
                             }
 
                             //eci属性の正当性チェック
-                            errCode = ServicePath(srv.ECI);
+                            errCode = ServicePath(srv.ECIPath);
                             if (errCode != Define.ErrorCode.NONE)
                             {
                                 if (Define.ErrorMsg.ContainsKey(errCode))
                                 {
                                     msg = Define.ErrorMsg[errCode];
-                                    msg = string.Format(msg, "Service", "ECI");
+                                    msg = string.Format(msg, "Service", "ECIPath");
                                 }
                                 errmsg = new ElemCheckMsg(ErrorKind.Error.ToString(), errCode, filename, servicename, elemName, msg, childItem);
                                 errList.Add(errmsg);
@@ -763,7 +763,7 @@ namespace DorreNix
             }
 
             //タグタイプに対応した範囲内にあるかチェック
-            if (type == ((int)TagTypeID.tagTypeBool).ToString())
+            if (type == ((int)Define.PropertyWindow.TagType.Boolean).ToString())
             {
                 min = "0";
                 max = "1";
@@ -776,7 +776,7 @@ namespace DorreNix
                 }
             }
 
-            else if (type == ((int)TagTypeID.tagTypeInt8).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.SByte).ToString())
             {
                 min = sbyte.MinValue.ToString();
                 max = sbyte.MaxValue.ToString();
@@ -789,7 +789,7 @@ namespace DorreNix
                     errCode = Define.ErrorCode.NUM_OUT_OF_RANGE;
                 }
             }
-            else if (type == ((int)TagTypeID.tagTypeUInt8).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.Byte).ToString())
             {
                 min = byte.MinValue.ToString();
                 max = byte.MaxValue.ToString();
@@ -801,7 +801,7 @@ namespace DorreNix
                 }
             }
 
-            else if (type == ((int)TagTypeID.tagTypeInt16).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.Int16).ToString())
             {
                 min = short.MinValue.ToString();
                 max = short.MaxValue.ToString();
@@ -812,7 +812,7 @@ namespace DorreNix
                     errCode = Define.ErrorCode.NUM_OUT_OF_RANGE;
                 }
             }
-            else if (type == ((int)TagTypeID.tagTypeUInt16).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.UInt16).ToString())
             {
                 min = ushort.MinValue.ToString();
                 max = ushort.MaxValue.ToString();
@@ -824,7 +824,7 @@ namespace DorreNix
                 }
             }
 
-            else if (type == ((int)TagTypeID.tagTypeInt32).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.Int32).ToString())
             {
                 min = int.MinValue.ToString();
                 max = int.MaxValue.ToString();
@@ -835,7 +835,7 @@ namespace DorreNix
                     errCode = Define.ErrorCode.NUM_OUT_OF_RANGE;
                 }
             }
-            else if (type == ((int)TagTypeID.tagTypeUInt32).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.UInt32).ToString())
             {
                 min = uint.MinValue.ToString();
                 max = uint.MaxValue.ToString();
@@ -847,7 +847,7 @@ namespace DorreNix
                 }
             }
 
-            else if (type == ((int)TagTypeID.tagTypeInt64).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.Int64).ToString())
             {
                 min = long.MinValue.ToString();
                 max = long.MaxValue.ToString();
@@ -858,7 +858,7 @@ namespace DorreNix
                     errCode = Define.ErrorCode.NUM_OUT_OF_RANGE;
                 }
             }
-            else if (type == ((int)TagTypeID.tagTypeUInt64).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.UInt64).ToString())
             {
                 min = ulong.MinValue.ToString();
                 max = ulong.MaxValue.ToString();
@@ -870,7 +870,7 @@ namespace DorreNix
                 }
             }
 
-            else if (type == ((int)TagTypeID.tagTypeFloat).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.Float).ToString())
             {
                 min = float.MinValue.ToString();
                 max = float.MaxValue.ToString();
@@ -883,7 +883,7 @@ namespace DorreNix
                     errCode = Define.ErrorCode.NUM_OUT_OF_RANGE;
                 }
             }
-            else if (type == ((int)TagTypeID.tagTypeDouble).ToString())
+            else if (type == ((int)Define.PropertyWindow.TagType.Double).ToString())
             {
                 min = double.MinValue.ToString();
                 max = double.MaxValue.ToString();
@@ -1794,7 +1794,7 @@ namespace DorreNix
             bool check = false;
 
             //Shift_JISのバイト数を取得する
-            s_byte = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(str);
+            s_byte = System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(str ?? "");
             if (byteNum < s_byte)
             {
                 check = true;
@@ -1812,7 +1812,7 @@ namespace DorreNix
             bool check = false;
 
             //Shift_JISのバイト数と文字数が一致するか判定
-            if (System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(str) == str.Length)
+            if (System.Text.Encoding.GetEncoding("Shift_JIS").GetByteCount(str ?? "") == (str ?? "").Length)
             {
                 check = true;
             }

@@ -18,8 +18,9 @@ namespace DorreNix
             bool firstIndex = true;
 
             int inputValue;
-            // Throws on null value because ToString is called without a check.
-            if (int.TryParse(value.ToString(), out inputValue))
+            // A null value, such as a new tag without a Type, clears the selection like other text
+            // that is not a number.
+            if (value != null && int.TryParse(value.ToString(), out inputValue))
             {
                 // The range is taken from the enum itself, so new TagType members widen the
                 // accepted range without editing this code.

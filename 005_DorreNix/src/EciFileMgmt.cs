@@ -165,6 +165,26 @@ namespace DorreNix
         }
 
         /// <summary>
+        /// 特定のServiceへのCollectorの追加
+        /// </summary>
+        /// <param name="serviceIndex"></param>
+        /// <param name="collector"></param>
+        public void AddCollector(int serviceIndex, RTedgeXmlObj.Collector collector)
+        {
+            if (serviceIndex >= eciData.Services.Count)
+            {
+                // 無効なサービスなので追加不可
+                return;
+            }
+            // The list is created on first use, as with Tags.
+            if (eciData.Services[serviceIndex].Collectors == null)
+            {
+                eciData.Services[serviceIndex].Collectors = new List<RTedgeXmlObj.Collector>();
+            }
+            eciData.Services[serviceIndex].Collectors.Add(collector);
+        }
+
+        /// <summary>
         /// Tagsの全消去
         /// </summary>
         public void RemoveTags()

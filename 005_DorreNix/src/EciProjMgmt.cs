@@ -456,7 +456,6 @@ namespace DorreNix
             if (idx >= 0)
             {
                 ret = eciList[idx].Save();
-                ret = true;
             }
 
             return ret;
@@ -481,7 +480,7 @@ namespace DorreNix
             // ECIファイルの保存
             foreach (var eciFile in eciList)
             {
-                ret = eciFile.Save();
+                ret = eciFile.Save() && ret;
             }
 
             return ret;
@@ -535,67 +534,67 @@ namespace DorreNix
             // TreeItemタイプによって読み分け
             switch (treeItem.ItemType)
             {
-                case TreeItem.eTreeItem.Eci:
+                case (int)ItemType.ECI:
                     ret = (object)(GetEciData(listNo));
                     break;
-                case TreeItem.eTreeItem.Tags:
+                case (int)ItemType.Tags:
                     ret = (object)(GetTagsData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.Tag:
+                case (int)ItemType.Tag:
                     ret = (object)(GetTagData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.Datasets:
+                case (int)ItemType.Datasets:
                     ret = (object)(GetDatasetsData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.Dataset:
+                case (int)ItemType.Dataset:
                     ret = (object)(GetDatasetData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.DatasetTagRefs:
+                case (int)ItemType.DatasetTagRefs:
                     ret = (object)(GetDatasetTagRefsData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.DatasetTagRef:
+                case (int)ItemType.DatasetTagRef:
                     ret = (object)(GetDatasetTagRefData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.TagRefs:
+                case (int)ItemType.TagRefs:
                     ret = (object)(GetTagRefsData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.TagRef:
+                case (int)ItemType.TagRef:
                     ret = (object)(GetTagRefData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.TagRefs_IN:
+                case (int)ItemType.TagRefsIN:
                     ret = (object)(GetTagRefsINData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.TagRef_IN:
+                case (int)ItemType.TagRefIN:
                     ret = (object)(GetTagRefINData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.TagRefs_OUT:
+                case (int)ItemType.TagRefsOUT:
                     ret = (object)(GetTagRefsOUTData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.TagRef_OUT:
+                case (int)ItemType.TagRefOUT:
                     ret = (object)(GetTagRefOUTData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.Services:
+                case (int)ItemType.Services:
                     ret = (object)(GetServicesData(listNo));
                     break;
-                case TreeItem.eTreeItem.Service:
+                case (int)ItemType.Service:
                     ret = (object)(GetServiceData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.Collectors:
+                case (int)ItemType.Collectors:
                     ret = (object)(GetCollectorsData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.Collector:
+                case (int)ItemType.Collector:
                     ret = (object)(GetCollectorData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.CollectorRefs:
+                case (int)ItemType.CollectorRefs:
                     ret = (object)(GetCollectorRefsData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.CollectorRef:
+                case (int)ItemType.CollectorRef:
                     ret = (object)(GetCollectorRefData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.MailBoxes:
+                case (int)ItemType.MailBoxes:
                     ret = (object)(GetMailboxesData(listNo, treeItem));
                     break;
-                case TreeItem.eTreeItem.MailBox:
+                case (int)ItemType.MailBox:
                     ret = (object)(GetMailboxData(listNo, treeItem));
                     break;
             }
@@ -784,7 +783,7 @@ namespace DorreNix
                 nListNo = treeItem.Parent.Index;    // Datasets要素リストアドレス
                 if (nTreeItem == null)
                 {
-                    if (treeItem.Index < this.eciList[listNo].eciData.Datasets.Count)
+                    if (nListNo < this.eciList[listNo].eciData.Datasets.Count)
                     {
                         ret = (object)(this.eciList[listNo].eciData.Datasets[nListNo].TagRefs);
                     }
@@ -793,7 +792,7 @@ namespace DorreNix
                 {
                     // nTreeItem is the Service ancestor, so its Index selects the service whose
                     // datasets are searched.
-                    if (treeItem.Index < this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets.Count)
+                    if (nListNo < this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets.Count)
                     {
                         ret = (object)(this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets[nListNo].TagRefs);
                     }
@@ -1228,6 +1227,25 @@ namespace DorreNix
         }
 
         /// <summary>
+        /// Collector要素の追加
+        /// </summary>
+        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="collector">追加する要素</param>
+        public void AddCollector(TreeItem treeItem, RTedgeXmlObj.Collector collector)
+        {
+            TreeItem nTreeItem;
+            nTreeItem = treeItem.SearchService();
+            int listNo;
+
+            listNo = SearchEciIndex(treeItem.Filename);
+            if (0 <= listNo)
+            {
+                // Collectors exist only inside a service, as mailboxes do.
+                this.eciList[listNo].AddCollector(nTreeItem.Index, collector);
+            }
+        }
+
+        /// <summary>
         /// Dataset要素の追加
         /// </summary>
         /// <param name="treeItem">This EGTreeViewItem</param>
@@ -1336,13 +1354,13 @@ namespace DorreNix
 
             switch (treeItem.ItemType)
             {
-                case TreeItem.eTreeItem.Dataset:
+                case (int)ItemType.Dataset:
                     nListNo = treeItem.Index;
                     break;
-                case TreeItem.eTreeItem.DatasetTagRefs:
+                case (int)ItemType.DatasetTagRefs:
                     nListNo = treeItem.Parent.Index;
                     break;
-                case TreeItem.eTreeItem.DatasetTagRef:
+                case (int)ItemType.DatasetTagRef:
                     nListNo = treeItem.Parent.Parent.Index;
                     break;
             }
@@ -1396,24 +1414,24 @@ namespace DorreNix
 
             switch (treeItem.ItemType)
             {
-                case TreeItem.eTreeItem.TagRefs:
-                case TreeItem.eTreeItem.Collectors:
-                case TreeItem.eTreeItem.CollectorRefs:
-                case TreeItem.eTreeItem.MailBoxes:
+                case (int)ItemType.TagRefs:
+                case (int)ItemType.Collectors:
+                case (int)ItemType.CollectorRefs:
+                case (int)ItemType.MailBoxes:
                     nListNo = treeItem.Parent.Index;
                     break;
-                case TreeItem.eTreeItem.TagRef:
-                case TreeItem.eTreeItem.Collector:
-                case TreeItem.eTreeItem.CollectorRef:
-                case TreeItem.eTreeItem.MailBox:
+                case (int)ItemType.TagRef:
+                case (int)ItemType.Collector:
+                case (int)ItemType.CollectorRef:
+                case (int)ItemType.MailBox:
                     nListNo = treeItem.Parent.Parent.Index;
                     break;
-                case TreeItem.eTreeItem.TagRefs_IN:
-                case TreeItem.eTreeItem.TagRefs_OUT:
+                case (int)ItemType.TagRefsIN:
+                case (int)ItemType.TagRefsOUT:
                     nListNo = treeItem.Parent.Index;
                     break;
-                case TreeItem.eTreeItem.TagRef_IN:
-                case TreeItem.eTreeItem.TagRef_OUT:
+                case (int)ItemType.TagRefIN:
+                case (int)ItemType.TagRefOUT:
                     nListNo = treeItem.Parent.Parent.Index;
                     break;
             }
@@ -1535,7 +1553,7 @@ namespace DorreNix
                     }
                     else
                     {
-                        this.eciList[listNo].RemoveDataset(nTreeItem.Index, treeItem);
+                        this.eciList[listNo].RemoveDatasetTagRefs(nTreeItem.Index, parentTreeItem);
                     }
                 }
             }

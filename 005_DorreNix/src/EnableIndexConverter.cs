@@ -13,7 +13,7 @@ namespace DorreNix
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             int returnValue = 1;
-            string inputValue = ((int)EnableFlag.ENABLE).ToString();
+            string inputValue = ((int)Define.PropertyWindow.Enable.True).ToString();
 
             if (value != null)
             {
@@ -22,14 +22,14 @@ namespace DorreNix
 
             if (int.TryParse(inputValue, out returnValue))
             {
-                if ((returnValue != (int)EnableFlag.ENABLE) && (returnValue != (int)EnableFlag.DISABLE))
+                if ((returnValue != (int)Define.PropertyWindow.Enable.True) && (returnValue != (int)Define.PropertyWindow.Enable.False))
                 {
-                    returnValue = ((int)EnableFlag.ENABLE);
+                    returnValue = ((int)Define.PropertyWindow.Enable.True);
                 }
             }
             else
             {
-                returnValue = ((int)EnableFlag.ENABLE);
+                returnValue = ((int)Define.PropertyWindow.Enable.True);
             }
 
             return returnValue;

@@ -394,7 +394,7 @@ namespace DorreNix
                 subdataset.Filename = eciFile.eciFileName;
                 // The TagRefs group keeps Index 0 as the only child of its dataset, and
                 // SearchDatasetTagRef reads it at position 0.
-                subdataset.ItemType = (int)DorreNix.ItemType.Dataset_TagRefs;
+                subdataset.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
 
                 foreach (RTedgeXmlObj.TagRef val in obj.TagRefs)
                 {
@@ -403,7 +403,7 @@ namespace DorreNix
                         Name = val.Name,
                         Parent = subdataset,
                         Filename = eciFile.eciFileName,
-                        ItemType = (int)DorreNix.ItemType.Dataset_TagRef, // Dataset_TagRefの場合は7
+                        ItemType = (int)DorreNix.ItemType.DatasetTagRef, // Dataset_TagRefの場合は7
                         Index = tagRef_index++
                     };
                     subdataset.Children.Add(subdatas);
@@ -512,14 +512,14 @@ namespace DorreNix
                     datum.Parent = dataset;
                     datum.Name = "TagRefs";
                     datum.Filename = eciFile.eciFileName;
-                    datum.ItemType = (int)DorreNix.ItemType.Dataset_TagRefs;
+                    datum.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
                     foreach (RTedgeXmlObj.TagRef tagRefData in val.TagRefs)
                     {
                         TreeItem tag = new TreeItem();
                         tag.Name = tagRefData.Name;
                         tag.Parent = datum;
                         tag.Filename = eciFile.eciFileName;
-                        tag.ItemType = (int)DorreNix.ItemType.Dataset_TagRef;
+                        tag.ItemType = (int)DorreNix.ItemType.DatasetTagRef;
                         tag.Index = datasetTagRefs_index++;
                         datum.Children.Add(tag);
                     }
@@ -548,7 +548,7 @@ namespace DorreNix
                 tagRefsOUT.Name = "TagRefs_OUT";
                 tagRefsOUT.Parent = service;
                 tagRefsOUT.Filename = eciFile.eciFileName;
-                tagRefsOUT.ItemType = (int)DorreNix.ItemType.TagRefs_OUT;
+                tagRefsOUT.ItemType = (int)DorreNix.ItemType.TagRefsOUT;
                 tagRefsOUT.Index = 3;
                 foreach (RTedgeXmlObj.TagRef val in obj.TagRefs_OUT)
                 {
@@ -556,7 +556,7 @@ namespace DorreNix
                     tagroup.Filename = eciFile.eciFileName;
                     tagroup.Parent = tagRefsOUT;
                     tagroup.Name = val.Name;
-                    tagroup.ItemType = (int)DorreNix.ItemType.TagRef_OUT;
+                    tagroup.ItemType = (int)DorreNix.ItemType.TagRefOUT;
                     tagroup.Index = tagRefsOUT_index++;
                     tagRefsOUT.Children.Add(tagroup);
                 }
@@ -565,7 +565,7 @@ namespace DorreNix
                 tagRefsIN.Name = "TagRefs_IN";
                 tagRefsIN.Parent = service;
                 tagRefsIN.Filename = eciFile.eciFileName;
-                tagRefsIN.ItemType = (int)DorreNix.ItemType.TagRefs_IN;
+                tagRefsIN.ItemType = (int)DorreNix.ItemType.TagRefsIN;
                 tagRefsIN.Index = 4;
                 foreach (RTedgeXmlObj.TagRef val in obj.TagRefs_IN)
                 {
@@ -573,7 +573,7 @@ namespace DorreNix
                     tagRefIN.Name = val.Name;
                     tagRefIN.Parent = tagRefsIN;
                     tagRefIN.Filename = eciFile.eciFileName;
-                    tagRefIN.ItemType = (int)DorreNix.ItemType.TagRef_IN;
+                    tagRefIN.ItemType = (int)DorreNix.ItemType.TagRefIN;
                     tagRefIN.Index = tagRefsIN_index++;
                     tagRefsIN.Children.Add(tagRefIN);
                 }
@@ -687,13 +687,13 @@ namespace DorreNix
             }
             datum.Parent = item;
             datum.Name = "TagRefs";
-            datum.ItemType = (int)DorreNix.ItemType.Dataset_TagRefs;
+            datum.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
             foreach (RTedgeXmlObj.TagRef tag in dataset.TagRefs)
             {
                 TreeItem tagItem = new TreeItem();
                 tagItem.Name = tag.Name;
                 tagItem.Parent = datum;
-                tagItem.ItemType = (int)DorreNix.ItemType.Dataset_TagRef;
+                tagItem.ItemType = (int)DorreNix.ItemType.DatasetTagRef;
                 // Refs are numbered from 0 in the order of dataset.TagRefs.
                 tagItem.Index = datasetTagRefs_index++;
                 datum.Children.Add(tagItem);
@@ -780,7 +780,7 @@ namespace DorreNix
             return new TreeItem
             {
                 Name = tagRef.Name,
-                ItemType = (int)DorreNix.ItemType.Dataset_TagRef
+                ItemType = (int)DorreNix.ItemType.DatasetTagRef
             };
         }
 
@@ -852,7 +852,7 @@ namespace DorreNix
             return new TreeItem
             {
                 Name = tagRef.Name,
-                ItemType = (int)DorreNix.ItemType.TagRef_IN
+                ItemType = (int)DorreNix.ItemType.TagRefIN
             };
         }
 
@@ -888,7 +888,7 @@ namespace DorreNix
             TreeItem tmpItem = new TreeItem
             {
                 Name = tagRef.Name,
-                ItemType = (int)DorreNix.ItemType.TagRef_OUT
+                ItemType = (int)DorreNix.ItemType.TagRefOUT
             };
             return tmpItem;
         }
@@ -1013,11 +1013,11 @@ namespace DorreNix
         {
             TreeItem SelectedItem = new TreeItem();
             // This path is purely positional: first child, then its third child, then the child at
-            // index, then that child's sixth child. It depends on the exact child order built by
-            // EciFileMgmt2TreeItem and GetListServices. This node must be a file-level node and
-            // index a position in the services list. A level with too few children throws
+            // index, then that child's eighth child, MailBoxes. It depends on the exact child order
+            // built by EciFileMgmt2TreeItem and GetListServices. This node must be a file-level
+            // node and index a position in the services list. A level with too few children throws
             // ArgumentOutOfRangeException.
-            SelectedItem = _children[0]._children[2]._children[index]._children[5];
+            SelectedItem = _children[0]._children[2]._children[index]._children[7];
             return SelectedItem;
         }
 
@@ -1079,7 +1079,7 @@ namespace DorreNix
             // type returns null.
             switch (this.ItemType)
             {
-                case (int)DorreNix.ItemType.File:
+                case (int)DorreNix.ItemType.ECI:
                     {
                         for (index = 0; index < this.Children.Count; index++)
                         {
@@ -1163,7 +1163,7 @@ namespace DorreNix
 
             switch (this.ItemType)
             {
-                case (int)DorreNix.ItemType.File:
+                case (int)DorreNix.ItemType.ECI:
                     {
                         for (index = 0; index < this.Children.Count; index++)
                         {
@@ -1219,11 +1219,11 @@ namespace DorreNix
                         break;
                     }
                 case (int)DorreNix.ItemType.Dataset:
-                case (int)DorreNix.ItemType.Dataset_TagRefs:
-                case (int)DorreNix.ItemType.Dataset_TagRef:
+                case (int)DorreNix.ItemType.DatasetTagRefs:
+                case (int)DorreNix.ItemType.DatasetTagRef:
                     if (this.Parent != null)
                     {
-                        datasets = this.Parent.SearchDataset();
+                        datasets = this.Parent.SearchDatasets();
                     }
                     break;
                 case (int)DorreNix.ItemType.Datasets:
@@ -1256,8 +1256,8 @@ namespace DorreNix
                         dataset = this;
                         break;
                     }
-                case (int)DorreNix.ItemType.Dataset_TagRefs:
-                case (int)DorreNix.ItemType.Dataset_TagRef:
+                case (int)DorreNix.ItemType.DatasetTagRefs:
+                case (int)DorreNix.ItemType.DatasetTagRef:
                     {
                         dataset = this.Parent.SearchDataset();
                         break;
@@ -1282,7 +1282,7 @@ namespace DorreNix
                         for (index = 0; index < this.Children.Count; index++)
                         {
                             //TagRefsを探す
-                            if (this.Children[index].ItemType == (int)DorreNix.ItemType.Dataset_TagRefs)
+                            if (this.Children[index].ItemType == (int)DorreNix.ItemType.DatasetTagRefs)
                             {
                                 tagrefs = this.Children[index];
                                 break;
@@ -1293,17 +1293,17 @@ namespace DorreNix
                         if (tagrefs == null)
                         {
                             //Datasetに新規作成
-                            tagrefs = new TreeItem(Define.TreeView.ITEM_NAME_006, this, new ObservableCollection<TreeItem>(), this.Filename, (int)DorreNix.ItemType.Dataset_TagRefs, index);
+                            tagrefs = new TreeItem(Define.TreeView.ITEM_NAME_006, this, new ObservableCollection<TreeItem>(), this.Filename, (int)DorreNix.ItemType.DatasetTagRefs, index);
                             this.AddDatasetTagRefs(tagrefs);
                         }
                         break;
                     }
-                case (int)DorreNix.ItemType.Dataset_TagRefs:
+                case (int)DorreNix.ItemType.DatasetTagRefs:
                     {
                         tagrefs = this;
                         break;
                     }
-                case (int)DorreNix.ItemType.Dataset_TagRef:
+                case (int)DorreNix.ItemType.DatasetTagRef:
                     {
                         if (this.Parent != null)
                         {
@@ -1343,7 +1343,7 @@ namespace DorreNix
 
             switch (this.ItemType)
             {
-                case (int)DorreNix.ItemType.File:
+                case (int)DorreNix.ItemType.ECI:
                     {
                         for (index = 0; index < this.Children.Count; index++)
                         {
@@ -1466,14 +1466,14 @@ namespace DorreNix
                 case (int)DorreNix.ItemType.Tag:
                 case (int)DorreNix.ItemType.Datasets:
                 case (int)DorreNix.ItemType.Dataset:
-                case (int)DorreNix.ItemType.Dataset_TagRefs:
-                case (int)DorreNix.ItemType.Dataset_TagRef:
+                case (int)DorreNix.ItemType.DatasetTagRefs:
+                case (int)DorreNix.ItemType.DatasetTagRef:
                 case (int)DorreNix.ItemType.TagRefs:
                 case (int)DorreNix.ItemType.TagRef:
-                case (int)DorreNix.ItemType.TagRefs_OUT:
-                case (int)DorreNix.ItemType.TagRef_OUT:
-                case (int)DorreNix.ItemType.TagRefs_IN:
-                case (int)DorreNix.ItemType.TagRef_IN:
+                case (int)DorreNix.ItemType.TagRefsOUT:
+                case (int)DorreNix.ItemType.TagRefOUT:
+                case (int)DorreNix.ItemType.TagRefsIN:
+                case (int)DorreNix.ItemType.TagRefIN:
                 case (int)DorreNix.ItemType.Collectors:
                 case (int)DorreNix.ItemType.Collector:
                 case (int)DorreNix.ItemType.CollectorRefs:
@@ -1553,12 +1553,12 @@ namespace DorreNix
 
             switch (this.ItemType)
             {
-                case (int)DorreNix.ItemType.TagRefs_IN:
+                case (int)DorreNix.ItemType.TagRefsIN:
                     {
                         tagrefs = this;
                         break;
                     }
-                case (int)DorreNix.ItemType.TagRef_IN:
+                case (int)DorreNix.ItemType.TagRefIN:
                     {
                         if(this.Parent != null)
                         {
@@ -1571,7 +1571,7 @@ namespace DorreNix
                         for (index = 0; index < this.Children.Count; index++)
                         {
                             //TagRef_INを探す
-                            if (this.Children[index].ItemType == (int)DorreNix.ItemType.TagRefs_IN)
+                            if (this.Children[index].ItemType == (int)DorreNix.ItemType.TagRefsIN)
                             {
                                 tagrefs = this.Children[index];
                                 break;
@@ -1582,7 +1582,7 @@ namespace DorreNix
                         if (tagrefs == null)
                         {
                             //ServiceにtagRefIN新規作成
-                            tagrefs = new TreeItem(Define.TreeView.ITEM_NAME_010, this, new ObservableCollection<TreeItem>(), this.Filename, (int)DorreNix.ItemType.TagRefs_IN, index);
+                            tagrefs = new TreeItem(Define.TreeView.ITEM_NAME_010, this, new ObservableCollection<TreeItem>(), this.Filename, (int)DorreNix.ItemType.TagRefsIN, index);
                             AddTagRefsIN(tagrefs);
                         }
                         break;
@@ -1601,12 +1601,12 @@ namespace DorreNix
 
             switch (this.ItemType)
             {
-                case (int)DorreNix.ItemType.TagRefs_OUT:
+                case (int)DorreNix.ItemType.TagRefsOUT:
                     {
                         tagrefs = this;
                         break;
                     }
-                case (int)DorreNix.ItemType.TagRef_OUT:
+                case (int)DorreNix.ItemType.TagRefOUT:
                     {
                         if (this.Parent != null)
                         {
@@ -1619,7 +1619,7 @@ namespace DorreNix
                         for (index = 0; index < this.Children.Count; index++)
                         {
                             //TagRef_OUTを探す
-                            if (this.Children[index].ItemType == (int)DorreNix.ItemType.TagRefs_OUT)
+                            if (this.Children[index].ItemType == (int)DorreNix.ItemType.TagRefsOUT)
                             {
                                 tagrefs = this.Children[index];
                                 break;
@@ -1630,7 +1630,7 @@ namespace DorreNix
                         if (tagrefs == null)
                         {
                             //ServiceにtagRefOUT新規作成
-                            tagrefs = new TreeItem(Define.TreeView.ITEM_NAME_012, this, new ObservableCollection<TreeItem>(), this.Filename, (int)DorreNix.ItemType.TagRefs_OUT, index);
+                            tagrefs = new TreeItem(Define.TreeView.ITEM_NAME_012, this, new ObservableCollection<TreeItem>(), this.Filename, (int)DorreNix.ItemType.TagRefsOUT, index);
                             AddTagRefsOUT(tagrefs);
                         }
                         break;
@@ -1876,7 +1876,7 @@ namespace DorreNix
             int count = 0;
             foreach (TreeItem item in TagRefs.Parent.Children)
             {
-                if (item.ItemType == (int)DorreNix.ItemType.TagRefs_IN)
+                if (item.ItemType == (int)DorreNix.ItemType.TagRefsIN)
                 {
                     index = count;
                     break;
@@ -1914,7 +1914,7 @@ namespace DorreNix
             int count = 0;
             foreach (TreeItem item in TagRefsIN.Parent.Children)
             {
-                if (item.ItemType == (int)DorreNix.ItemType.TagRefs_OUT || item.ItemType == (int)DorreNix.ItemType.Collectors || item.ItemType == (int)DorreNix.ItemType.CollectorRefs || item.ItemType == (int)DorreNix.ItemType.MailBoxes)
+                if (item.ItemType == (int)DorreNix.ItemType.TagRefsOUT || item.ItemType == (int)DorreNix.ItemType.Collectors || item.ItemType == (int)DorreNix.ItemType.CollectorRefs || item.ItemType == (int)DorreNix.ItemType.MailBoxes)
                 {
                     index = count;
                     break;
@@ -2155,6 +2155,7 @@ namespace DorreNix
             // Closes the gap. Removing Index 1 of four children turns the old 2 and 3 into 1 and
             // 2.
             parent.UpdateIndexOfChildren();
+            result = true;
 
             return result;
         }
@@ -2385,6 +2386,37 @@ namespace DorreNix
             else
             {
                 result = false;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Sorts this node and its siblings by Name, in the parent's data list and in the tree
+        /// alike. As in UpRow, the list must hold the elements in the order of parent.Children.
+        /// </summary>
+        public bool SortRow(bool ascending)
+        {
+            bool result = false;
+            TreeItem parent = this.Parent;
+
+            if (parent != null)
+            {
+                System.Collections.IList list = MainWindow.projMgmt.GetItemData(parent) as System.Collections.IList;
+                if (list != null && list.Count == parent.Children.Count)
+                {
+                    List<TreeItem> sorted = ascending ? parent.Children.OrderBy(item => item.Name, StringComparer.Ordinal).ToList()
+                                                      : parent.Children.OrderByDescending(item => item.Name, StringComparer.Ordinal).ToList();
+                    // The elements are taken in the new order before either list is changed.
+                    List<object> data = sorted.Select(item => list[parent.Children.IndexOf(item)]).ToList();
+                    for (int index = 0; index < sorted.Count; index++)
+                    {
+                        list[index] = data[index];
+                        parent.Children.Move(parent.Children.IndexOf(sorted[index]), index);
+                    }
+                    parent.UpdateIndexOfChildren();
+                    result = true;
+                }
             }
 
             return result;

@@ -33,7 +33,7 @@ namespace DorreNix
             TreeItem ti = mainWindow.XmlTreeView.SelectedItem as TreeItem;
             if(ti != null)
             {
-                if(ti.ItemType == TreeItemType.Root)
+                if(ti.ItemType == (int)ItemType.ECI)
                 {
                     // Project files are shown with their ".xml" extension, so it is stripped here
                     // and added back when the file is renamed. Replace removes every occurrence,
@@ -111,9 +111,9 @@ namespace DorreNix
                 else if (result == Define.ErrorCode.OVER_BYTE)
                 {
                     // The length limit in the message is given per type: 48 for tags, 32 for
-                    // datasets and 8 for mailboxes, services and collectors. Each check result is
-                    // only mapped to that text here, so a limit changed in the check must also be
-                    // changed in its message.
+                    // datasets, 24 for services and 8 for mailboxes and collectors. Each check
+                    // result is only mapped to that text here, so a limit changed in the check must
+                    // also be changed in its message.
                     System.Windows.Forms.MessageBox.Show(string.Format(DorreNix.Properties.Resources.MSGBOX_ERROR_002_MSGTEXT, "48"),
                                                          DorreNix.Properties.Resources.MSGBOX_ERROR_002_CAPTION,
                                                          System.Windows.Forms.MessageBoxButtons.OK,
@@ -123,7 +123,7 @@ namespace DorreNix
 
                 // The model and the tree label are both set, so the tree shows the name that will
                 // be saved.
-                tag.NAME = this.RenameTBX.Text;
+                tag.Name = this.RenameTBX.Text;
                 ti.Name = this.RenameTBX.Text;
             }
             else if (objElement is RTedgeXmlObj.Dataset)
@@ -156,7 +156,7 @@ namespace DorreNix
                     return;
                 }
 
-                dataset.NAME = this.RenameTBX.Text;
+                dataset.Name = this.RenameTBX.Text;
                 ti.Name = this.RenameTBX.Text;
             }
             else if (objElement is RTedgeXmlObj.TagRef)
@@ -165,13 +165,12 @@ namespace DorreNix
                 RTedgeXmlObj.TagRef tagRef = (RTedgeXmlObj.TagRef)objElement;
                 ComboBox tagRefComboBox = mainWindow.TagRefComboBox;
                 // Tag references are renamed without any name check, unlike tags.
-                tagRef.NAME = this.RenameTBX.Text;
+                tagRef.Name = this.RenameTBX.Text;
                 ti.Name = this.RenameTBX.Text;
                 
 
-                // The search compares Name, not the NAME just assigned, against the combo box
-                // source. With no match the selection is cleared to -1 instead of going out of
-                // range.
+                // The new Name is looked up in the combo box source. With no match the selection is
+                // cleared to -1 instead of going out of range.
                 for(i = 0; i < MainWindow.tagRefNames.Count; i++)
                 {
                     if(MainWindow.tagRefNames[i].Name == tagRef.Name)
@@ -219,7 +218,7 @@ namespace DorreNix
                     return;
                 }
 
-                mailbox.NAME = this.RenameTBX.Text;
+                mailbox.Name = this.RenameTBX.Text;
                 ti.Name = this.RenameTBX.Text;
             }
             else if (objElement is RTedgeXmlObj.Service)
@@ -245,14 +244,14 @@ namespace DorreNix
                 }
                 else if (result == Define.ErrorCode.OVER_BYTE)
                 {
-                    System.Windows.Forms.MessageBox.Show(string.Format(DorreNix.Properties.Resources.MSGBOX_ERROR_002_MSGTEXT, "8"),
+                    System.Windows.Forms.MessageBox.Show(string.Format(DorreNix.Properties.Resources.MSGBOX_ERROR_002_MSGTEXT, "24"),
                                                          DorreNix.Properties.Resources.MSGBOX_ERROR_002_CAPTION,
                                                          System.Windows.Forms.MessageBoxButtons.OK,
                                                          System.Windows.Forms.MessageBoxIcon.Error);
                     return;
                 }
 
-                service.NAME = this.RenameTBX.Text;
+                service.Name = this.RenameTBX.Text;
                 ti.Name = this.RenameTBX.Text;
             }                 
             else if (objElement is RTedgeXmlObj.Collector)
@@ -285,7 +284,7 @@ namespace DorreNix
                     return;
                 }
 
-                collector.NAME = this.RenameTBX.Text;
+                collector.Name = this.RenameTBX.Text;
                 ti.Name = this.RenameTBX.Text;
             }
             else if (objElement is RTedgeXmlObj.CollectorRef)
@@ -295,7 +294,7 @@ namespace DorreNix
                 RTedgeXmlObj.CollectorRef collectorRef = (RTedgeXmlObj.CollectorRef)objElement;
                 // Collector references also skip the name check. The combo box is reselected by
                 // the same search-or-clear pattern used for tag references.
-                collectorRef.NAME = this.RenameTBX.Text;
+                collectorRef.Name = this.RenameTBX.Text;
                 ti.Name = this.RenameTBX.Text;
 
                 for (i = 0; i < MainWindow.collectorNames.Count; i++)
