@@ -820,7 +820,7 @@ static char own[SNAME_LEN];
 static msgcb_t on_message;
 static voidcb_t on_initend, on_debug;
 static pthread_t deliverer;
-static volatile int delivering;
+static volatile int delivering, generation;
 static pthread_mutex_t fw_lock = PTHREAD_MUTEX_INITIALIZER;
 
 typedef struct { void *p; int n, size; } list_t;
@@ -964,14 +964,15 @@ static void fw_signal(const char *sender, int no, const uint8_t *data, uint32_t 
 	}
 }
 
+/* takes the service mailbox's messages until EgFinalize or the next EgInit's thread replaces it */
 static void *deliver(void *arg)
 {
-	(void)arg;
-	static uint8_t buf[1 << 16];
+	int gen = (int)(intptr_t)arg;
+	uint8_t buf[1 << 16];
 	char sender[SNAME_LEN];
 	int no;
 	uint32_t len;
-	while (delivering) {
+	while (delivering && gen == generation) {
 		int r = mbox_receive(own, sender, &no, buf, sizeof(buf), &len, 50);
 		if (r != 0) {
 			if (r != EG_ERR_TIMEOUT) sleep_ms(50);
@@ -998,17 +999,17 @@ int EgInit(const char *name, msgcb_t cb)
 	on_message = cb;
 	if (!delivering) {
 		delivering = 1;
-		if (pthread_create(&deliverer, NULL, deliver, NULL) != 0) delivering = 0;
+		if (pthread_create(&deliverer, NULL, deliver, (void *)(intptr_t)++generation) != 0) delivering = 0;
+		else pthread_detach(deliverer);
 	}
 	return 0;
 }
 
+/* does not wait for the delivery thread: a handler may be finalizing through another thread */
 int EgFinalize(void)
 {
 	if (!delivering) return 0;
 	delivering = 0;
-	if (!pthread_equal(pthread_self(), deliverer)) pthread_join(deliverer, NULL);
-	else pthread_detach(deliverer);
 	on_message = NULL;
 	lock();
 	service_state(own, "Status", 0);
