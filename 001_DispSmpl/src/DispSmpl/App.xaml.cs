@@ -1,6 +1,5 @@
 using System.Windows;
 using DispSmpl;
-using egapiWrap;
 
 namespace DispSmpl
 {
