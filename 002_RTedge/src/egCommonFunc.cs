@@ -60,9 +60,10 @@ namespace RTedge
 			}
 		}
 
-		/// <summary>The bytes of value converted to the type; throws when it does not convert.</summary>
+		/// <summary>The bytes of value converted to the type; throws when it does not convert or is null.</summary>
 		internal static byte[] ToBytes(object value, EGDEFINE.egTagDataType type)
 		{
+			if (value == null) throw new ArgumentNullException("value");
 			Type clr = ClrType(type);
 			if (clr == typeof(byte[]))
 			{
