@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 
 using RTedge;
-using AsyncExec;
 
 namespace EgBrow
 {

@@ -7,9 +7,7 @@ using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Data;
 
-using AsyncExec;
 using RTedge;
-using RTedge.EGDEFINE;
 
 namespace EgBrow
 {

@@ -8,9 +8,7 @@ using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Data;
 
-using AsyncExec;
 using RTedge;
-using RTedge.EGDEFINE;
 
 namespace EgBrow
 {

@@ -8,9 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 
-using AsyncExec;
 using RTedge;
-using RTedge.EGDEFINE;
 
 namespace EgBrow
 {

@@ -17,6 +17,7 @@ namespace EgBrow
             Closing += Window_Closing;
             
             _item = item;
+            DataContext = _item;
         }
         
         /// <summary>

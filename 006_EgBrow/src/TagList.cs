@@ -6,8 +6,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Data;
 
-using AsyncExec;
-
 namespace EgBrow
 {
     /// <summary>

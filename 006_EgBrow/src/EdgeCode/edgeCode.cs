@@ -407,6 +407,8 @@ namespace EdgeCode
                 // handler below differs from the defaults.
                 _edgeConf = EGAPI.EDGE_CONFIG_DEFAULT;
                 _edgeConf.mInstMessFunc = new edge_API.InstanceMessageHandler(MsgHandler);
+                result = EGAPI.EgInit(_edgeConf);
+                if (result != 0) { WARN(result); }
                 
                 // get service property
                 result = GetProperty();
