@@ -415,16 +415,18 @@ namespace RTedge
 
 		public int EgTagGetRemainFIFO(string name, ref UInt16 remain)
 		{
-			TAGINFO info;
-			int ret = _C__EgTagGetInfo(name, 0, out info);
-			if (ret == 0) remain = info.Remain;
-			return ret;
+			return TagRemain(name, 0, ref remain);
 		}
 
 		public int EgTagGetRemainFIFOByIndex(EGOBJINDEX index, ref UInt16 remain)
 		{
+			return TagRemain(null, index.dwIndex, ref remain);
+		}
+
+		private int TagRemain(string name, UInt32 index, ref UInt16 remain)
+		{
 			TAGINFO info;
-			int ret = _C__EgTagGetInfo(null, index.dwIndex, out info);
+			int ret = _C__EgTagGetInfo(name, index, out info);
 			if (ret == 0) remain = info.Remain;
 			return ret;
 		}

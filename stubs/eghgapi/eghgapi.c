@@ -422,14 +422,17 @@ static int mbox_receive(const char *name, char *sender, int *no, uint8_t *buf, u
 	}
 }
 
+static void mbox_info(int i, RTCDMEMINFO *info)
+{
+	info->dwMboxNo = (uint32_t)i + 1;
+	info->dwSize = (uint32_t)(sizeof(rec_t) + E->mbox[i].col) * E->mbox[i].row;
+}
+
 int _EgMailboxCreate(const char *name, uint32_t col, uint32_t row, RTCDMEMINFO *info)
 {
 	ENTER();
 	int i, r = mbox_create(name, col, row, &i);
-	if (r == 0 && info) {
-		info->dwMboxNo = (uint32_t)i + 1;
-		info->dwSize = (uint32_t)(sizeof(rec_t) + E->mbox[i].col) * E->mbox[i].row;
-	}
+	if (r == 0 && info) mbox_info(i, info);
 	unlock();
 	return r;
 }
@@ -865,13 +868,19 @@ static void log_line(const char *service, const char *mode, const char *text)
 	fflush(stderr);
 }
 
+/* a signal's payload that names an object: its bytes, not NUL-terminated */
+static void payload_name(const uint8_t *data, uint32_t len, char *name, uint32_t size)
+{
+	uint32_t n = len < size - 1 ? len : size - 1;
+	memcpy(name, data, n);
+	name[n] = 0;
+}
+
 /* a tag named by a signal's payload, as a reference or a trigger of this service */
 static int signal_tag(const uint8_t *data, uint32_t len, EGTAGREF *ref)
 {
 	char name[NAME_LEN];
-	uint32_t n = len < NAME_LEN - 1 ? len : NAME_LEN - 1;
-	memcpy(name, data, n);
-	name[n] = 0;
+	payload_name(data, len, name, NAME_LEN);
 	memset(ref, 0, sizeof(*ref));
 	lock();
 	int i = tag_find(name);
@@ -907,10 +916,9 @@ static void fw_signal(const char *sender, int no, const uint8_t *data, uint32_t 
 		break;
 	case SIG_EGFW_ADD_REFCOLLECTOR: {
 		char name[SNAME_LEN];
-		uint32_t n = len < SNAME_LEN - 1 ? len : SNAME_LEN - 1, found = 0;
+		int found = 0;
 		EGCOLLECTORREF c;
-		memcpy(name, data, n);
-		name[n] = 0;
+		payload_name(data, len, name, SNAME_LEN);
 		memset(&c, 0, sizeof(c));
 		lock();
 		for (uint32_t i = 0; i < E->nclct; i++)
@@ -928,16 +936,15 @@ static void fw_signal(const char *sender, int no, const uint8_t *data, uint32_t 
 	case SIG_EGFW_ADD_MAILBOX: {
 		EGWMAILBOXINFO w;
 		EGMAILBOX m;
+		int i = -1;
 		if (len < sizeof(w)) break;
 		memcpy(&w, data, sizeof(w));
 		w.MailBoxName[SNAME_LEN - 1] = 0;
 		memset(&m, 0, sizeof(m));
-		if (_EgMailboxCreate(w.MailBoxName, w.dwColSize, w.dwRowSize, &m.MemInfo) == EG_ERR_EXIST) {
-			lock();
-			int i = mbox_find(w.MailBoxName);
-			if (i >= 0) m.MemInfo.dwMboxNo = (uint32_t)i + 1;
-			unlock();
-		}
+		lock();
+		mbox_create(w.MailBoxName, w.dwColSize, w.dwRowSize, &i);
+		if (i >= 0) mbox_info(i, &m.MemInfo);
+		unlock();
 		copy(m.MailBoxName, w.MailBoxName, SNAME_LEN);
 		m.dwColSize = w.dwColSize; m.dwRowSize = w.dwRowSize;
 		list_add(&l_mbox, &m);
