@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -1407,14 +1408,8 @@ namespace DorreNix
             {
                 return ret;
             }
-            foreach (RTedgeXmlObj.Service _service in services)
-            {
-                if (service.Dependent == _service.Name)
-                {
-                    check = true;
-                    break;
-                }
-            }
+            // Dependent は ';' 区切り（EgBoot と同じ）。全ての名前がサービスにあること
+            check = service.Dependent.Split(';').All(name => services.Exists(_service => name == _service.Name));
             if (!check)
             {
                 ret = Define.ErrorCode.NOT_EXIST_DEP_IN_SRVS;
@@ -1466,14 +1461,7 @@ namespace DorreNix
                 return ret;
             }
             // Only services listed at the top level of this one file are searched.
-            foreach (RTedgeXmlObj.Service _service in eciFile.eciData.Services)
-            {
-                if (service.Dependent == _service.Name)
-                {
-                    check = true;
-                    break;
-                }
-            }
+            check = service.Dependent.Split(';').All(name => eciFile.eciData.Services.Exists(_service => name == _service.Name));
             if (!check)
             {
                 ret = Define.ErrorCode.NOT_SATISFIED_SRVDEP;

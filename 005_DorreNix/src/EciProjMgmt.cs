@@ -31,6 +31,11 @@ namespace DorreNix
         /// ECIファイルリスト
         /// </summary>
         public List<EciFileMgmt> eciList;
+
+        /// <summary>
+        /// ECIファイルを除外し、プロジェクトファイルが未保存
+        /// </summary>
+        public bool isEciListChanged;
         #endregion
 
         #region コンストラクタ
@@ -211,6 +216,7 @@ namespace DorreNix
                 // Any exception from writing or serializing is turned into a false result.
                 MnXmlUtility.SaveToFile(eciProjName, prj, typeof(EciProject));
 
+                isEciListChanged = false;
                 ret = true;
             }
             catch (Exception)
@@ -366,7 +372,7 @@ namespace DorreNix
         /// <returns>true : 変更したファイルあり false : 変更したファイルなし</returns>
         public bool GetChangedFilename(out List<string> paths)
         {
-            bool ret = false;
+            bool ret = isEciListChanged;
 
             paths = new List<string>();
 
@@ -418,7 +424,8 @@ namespace DorreNix
             eciFile.eciFileName = path;
             eciList.Add(eciFile);
 
-            // 保存は他で                        
+            // 保存は他で（変更済みにしておき、全て保存でプロジェクトフォルダに書く）
+            eciFile.isChanged = true;
         }
 
         /// <summary>
@@ -435,8 +442,9 @@ namespace DorreNix
                 return idx;
             }
 
-            // プロジェクトから除外
+            // プロジェクトから除外（プロジェクトを開いているときはプロジェクトファイルが未保存になる）
             eciList.RemoveAt(idx);
+            isEciListChanged = !string.IsNullOrEmpty(eciProjName);
             return idx;
         }
 

@@ -138,21 +138,22 @@ namespace DorreNix
                 return;
             }
 
-            // File watching is paused while Import writes into the project, and re-enabled below
-            // even when Import returns false; an exception from Import would skip the re-enable
-            // and leave events off.
+            // File watching is paused while Import writes into the project; an exception from
+            // Import would skip the re-enable and leave events off.
+            bool watching = MainWindow.fsw.EnableRaisingEvents;
             MainWindow.fsw.EnableRaisingEvents = false;
             if (MainWindow.projMgmt.Import(FileNameTextBox.Text, FolderNameTextBox.Text))
             {
                 // Setting DialogResult closes the window; when Import returns false the dialog
-                // stays open.
+                // stays open and the watcher is left as it was.
                 this.DialogResult = true;
-            }
 
-            // The watcher is re-pointed at the project file's directory before events resume, so
-            // it follows eciProjName rather than the folder imported into.
-            MainWindow.fsw.Path = Path.GetDirectoryName(MainWindow.projMgmt.eciProjName);
-            MainWindow.fsw.EnableRaisingEvents = true;
+                // The watcher is re-pointed at the project file's directory before events resume,
+                // so it follows eciProjName rather than the folder imported into.
+                MainWindow.fsw.Path = Path.GetDirectoryName(MainWindow.projMgmt.eciProjName);
+                watching = true;
+            }
+            MainWindow.fsw.EnableRaisingEvents = watching;
         }
 
         /// <summary>

@@ -417,6 +417,7 @@ namespace DorreNix
             projMgmt.AddEciFile(dialog.Path);
             treeItems.Add(TreeItem.EciFileMgmt2TreeItem(projMgmt.eciList[projMgmt.eciList.Count - 1]));
             isFileChanged.Add(false);
+            MarkChanged(projMgmt.eciList[projMgmt.eciList.Count - 1].eciFileName);
             new AddService(AddService.Mode.AddedXML, dialog.Path, this) { Owner = this }.ShowDialog();
             UpdateState();
         }
@@ -442,6 +443,7 @@ namespace DorreNix
                 return;
             }
 
+            int count = projMgmt.eciList.Count;
             if (File.Exists(dialog.FileName))
             {
                 if (EciFileMgmt.ReadEciFile(dialog.FileName) == null)
@@ -454,6 +456,11 @@ namespace DorreNix
             else
             {
                 new AddService(AddService.Mode.CreateXML, dialog.FileName, this) { Owner = this }.ShowDialog();
+            }
+            // 追加したファイルは未保存（全て保存でプロジェクトフォルダとプロジェクトファイルに書く）
+            if (projMgmt.eciList.Count > count)
+            {
+                MarkChanged(projMgmt.eciList[count].eciFileName);
             }
             UpdateState();
         }

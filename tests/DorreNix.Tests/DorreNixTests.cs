@@ -97,6 +97,37 @@ namespace Tests
         }
 
         [Fact]
+        public void AddedAndRemovedFilesAreKeptOnSave()
+        {
+            string proj = CreateProject("Line1");
+            string folder = Path.GetDirectoryName(proj);
+            List<string> failures, changed;
+            EciProjMgmt p = EciProjMgmt.ReadProjectFile(proj, out failures);
+
+            // A new file in the project folder and one from another folder, as the Add menus add them:
+            // the exit prompt asks, and Save All writes both into the project.
+            WriteFile(Path.Combine(folder, "New.xml"), new XmlRoot { Services = { new Service { Name = "New" } } });
+            p.AddEciFile(Path.Combine(folder, "New.xml"));
+            string pump = Path.Combine(dir, "Pump.xml");
+            WriteFile(pump, new XmlRoot { Services = { new Service { Name = "Pump" } } });
+            p.AddEciFile(pump);
+            Assert.True(p.GetChangedFilename(out changed));
+            Assert.True(p.SaveAll());
+            Assert.Equal("Pump", EciFileMgmt.ReadEciFile(Path.Combine(folder, "Pump.xml")).eciData.Services[0].Name);
+
+            // Removing a file: the prompt asks again, and the saved project no longer lists it.
+            p = EciProjMgmt.ReadProjectFile(proj, out failures);
+            Assert.Equal(new[] { "EgBoot.xml", "New.xml", "Pump.xml" }, p.eciList.Select(f => Path.GetFileName(f.eciFileName)));
+            Assert.False(p.GetChangedFilename(out changed));
+            Assert.Equal(1, p.RemoveEciFile(Path.Combine(folder, "New.xml")));
+            Assert.True(p.GetChangedFilename(out changed));
+            Assert.True(p.SaveAll());
+            Assert.False(p.GetChangedFilename(out changed));
+            p = EciProjMgmt.ReadProjectFile(proj, out failures);
+            Assert.Equal(new[] { "EgBoot.xml", "Pump.xml" }, p.eciList.Select(f => Path.GetFileName(f.eciFileName)));
+        }
+
+        [Fact]
         public void ReadAndSaveReportFailures()
         {
             string proj = CreateProject("Line1");
@@ -151,6 +182,19 @@ namespace Tests
             // The files are already there: nothing is overwritten and the project stays as it was.
             Assert.False(imported.Import(pack, target));
             Assert.Equal(Path.Combine(target, "Line1.eciproj"), imported.eciProjName);
+
+            // A broken pack (two entries of one name) with no project open: Import fails and the
+            // editor's project is left as it was.
+            string broken = Path.Combine(dir, "broken.ecipack");
+            using (ZipArchive archive = ZipFile.Open(broken, ZipArchiveMode.Create))
+            {
+                archive.CreateEntry("a/Pump.xml");
+                archive.CreateEntry("b/Pump.xml");
+            }
+            EciProjMgmt none = new EciProjMgmt();
+            Assert.False(none.Import(broken, Directory.CreateDirectory(Path.Combine(dir, "empty")).FullName));
+            Assert.Equal("", none.eciProjName);
+            Assert.Empty(none.eciList);
         }
 
         [Fact]
@@ -202,6 +246,25 @@ namespace Tests
             ElemCheckMsg info = CheckConsistencyOfElem.CheckProjConsistency(Tree(single), single)
                                     .Single(msg => msg.ErrCode == Define.ErrorCode.NOT_EXIST_TAGREF_IN_TAGS);
             Assert.Equal("Info", info.Kind);
+        }
+
+        [Fact]
+        public void ConsistencyCheckLooksUpEachDependent()
+        {
+            string proj = CreateProject("Line1");
+            Service svc = new Service { Name = "Svc", Dependent = "SvcA;SvcB" };
+            WriteFile(Path.Combine(Path.GetDirectoryName(proj), "EgBoot.xml"), new XmlRoot
+            {
+                Services = { new Service { Name = "EgBoot" }, new Service { Name = "SvcA" }, new Service { Name = "SvcB" }, svc }
+            });
+            List<string> failures;
+            EciProjMgmt p = EciProjMgmt.ReadProjectFile(proj, out failures);
+            Assert.Equal("Info", CheckConsistencyOfElem.CheckProjConsistency(Tree(p), p).Single().Kind);
+
+            p.eciList[0].eciData.Services[3].Dependent = "SvcA;Nope";
+            List<ElemCheckMsg> msgs = CheckConsistencyOfElem.CheckProjConsistency(Tree(p), p).ToList();
+            Assert.Equal(new[] { Define.ErrorCode.NOT_EXIST_DEP_IN_SRVS, Define.ErrorCode.NOT_SATISFIED_SRVDEP }, msgs.Select(msg => msg.ErrCode));
+            Assert.Contains("SvcA;Nope", msgs[0].Message);
         }
 
         [Fact]
