@@ -45,7 +45,11 @@ namespace RTedgeXmlObj
     public class Tag
     {
         public string Name { get; set; }
-        /// <summary>The type code: 1 BOOL .. 11 DOUBLE, 12 STRING, 13 SEGMENT, 14 FIFO.</summary>
+        /// <summary>
+        /// The type code: 1 BOOL .. 11 DOUBLE; eg_TYPE_STRING, eg_TYPE_WSTRING with Size;
+        /// eg_TYPE_FIFO8 .. eg_TYPE_FIFOD with Size and RecordCount. 12..14 are created without
+        /// Size: 12 is a 256-byte string, 13 and 14 are refused.
+        /// </summary>
         public string Type { get; set; }
         public string Size { get; set; }
         public string Address { get; set; } = "";

@@ -72,8 +72,9 @@ namespace EgBrow
         }
 
         /// <summary>
-        /// Called on 101. BeginInvoke: the message comes on the engine's message thread, and
-        /// closing finalises the API, which waits for that thread to return.
+        /// Called on 101, on the engine's message thread. BeginInvoke: the window closes on its
+        /// own thread, where closing finalises the API (EgFinalize does not wait for the message
+        /// thread).
         /// </summary>
         public void Stop()
         {

@@ -60,6 +60,7 @@ static const uint16_t type_size[] = { 0, 1, 1, 1, 2, 2, 4, 4, 8, 8, 4, 8, 256, 0
 
 #define NAME_LEN   64   /* tag names, addresses */
 #define SNAME_LEN  32   /* service, mailbox, dataset and collector names */
+#define SERV_NAME_MAX 24 /* a service's name as edge_FW's buffers hand it back */
 #define TAG_MAX    8192
 #define SERV_MAX   128
 #define MBOX_MAX   256
@@ -510,7 +511,7 @@ static int serv_find(const char *name)
 /* registers a service: its entry, its mailbox under its name and its SERVICE.<name>.* tags */
 static int serv_register(const char *name, const char *path, const char *arg, const char *node)
 {
-	if (!name || !*name || strlen(name) >= SNAME_LEN) return EG_ERR_PARAM;
+	if (!name || !*name || strlen(name) > SERV_NAME_MAX) return EG_ERR_PARAM;
 	int i = serv_find(name), mb;
 	if (i < 0) {
 		if (E->nserv >= limit_of(E->serv_lim, SERV_MAX)) return EG_ERR_FULL;
@@ -535,6 +536,16 @@ static void reap(void)
 		if (spawned[k] > 0 && waitpid(spawned[k], NULL, WNOHANG) != 0) spawned[k] = 0;
 }
 
+/* whether the program path names exists, with backslashes as slashes as spawn reads it */
+static int program_exists(const char *path)
+{
+	char *p = strdup(path), *c;
+	for (c = p; *c; c++) if (*c == '\\') *c = '/';
+	int r = access(p, F_OK) == 0;
+	free(p);
+	return r;
+}
+
 /* starts path with arg through /bin/sh; a .exe runs under mono; backslashes become slashes */
 static pid_t spawn(const char *path, const char *arg)
 {
@@ -554,6 +565,7 @@ static pid_t spawn(const char *path, const char *arg)
 
 int _EgServiceCreate(const char *name, const char *path, const char *arg, const char *node, int64_t *pid)
 {
+	if (path && *path && !program_exists(path)) return EG_ERR_NOT_EXIST;
 	ENTER();
 	int i = serv_register(name, path, arg, node);
 	if (i >= 0) {
@@ -1034,7 +1046,7 @@ int EgFW_SendMessageAsync(const char *service, int no, const uint8_t *data, uint
 	return EgMailboxSendSC(service, own, no, data, len);
 }
 
-static int name_out(char *out) { if (!out) return EG_ERR_PARAM; copy(out, own, 25); return 0; }
+static int name_out(char *out) { if (!out) return EG_ERR_PARAM; copy(out, own, SERV_NAME_MAX + 1); return 0; }
 int _EgFW_GetServiceName(char *out) { return name_out(out); }
 int _EgFW_GetServiceRealName(char *out) { return name_out(out); }
 int _EgFW_GetServiceMboxName(char *out) { return name_out(out); }
@@ -1057,3 +1069,9 @@ int _EgFW_GetMessageObj(void *p, int i) { return list_get(&l_msg, p, i); }
 int _EgFW_GetEgTagRef_PortInfo_Count(void) { return 0; }
 int _EgFW_GetEgTagRef_IN_PortInfo_Count(void) { return 0; }
 int _EgFW_GetEgTagRef_OUT_PortInfo_Count(void) { return 0; }
+int _EgFW_GetTagRef_PortInfo(void *p, int i) { return EG_ERR_NOT_EXIST; }
+int _EgFW_GetTagRef_IN_PortInfo(void *p, int i) { return EG_ERR_NOT_EXIST; }
+int _EgFW_GetTagRef_OUT_PortInfo(void *p, int i) { return EG_ERR_NOT_EXIST; }
+/* imported by edge_FW but called nowhere: the stand-in keeps no collector list and no state names */
+int _EgFW_GetCollector(void *p, int i) { return EG_ERR_NOT_EXIST; }
+int _EgFW_GetServiceStateName(char *out) { return EG_ERR_NOT_EXIST; }

@@ -174,6 +174,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Boot_LogsAServiceWhoseProgramIsMissingAndGoesOn()
+        {
+            // Without the create error, EgBoot would wait out SvcGone's 600 s before its heartbeat.
+            Boot(@"<Tags/><Datasets/>
+              <Services>
+                <Service><Name>EgBoot</Name><Argument>TagMaxNum=1000;WaitF=1</Argument><Timeout>0</Timeout></Service>
+                <Service><Name>SvcGone</Name><Path>gone.exe</Path><Timeout>600</Timeout>
+                  <Tags><Tag><Name>SvcGone.T</Name><Type>6</Type></Tag></Tags></Service>
+                <Service><Name>SvcA</Name><Path>{service}</Path><Argument>-reply R</Argument>" + R + @"</Service>
+              </Services>");
+
+            Assert.Equal("-name SvcA -reply R", ReceiveText("R", 1));
+            Assert.Contains("EgServiceCreate ERROR. Path : " + folder + "\\gone.exe, State : 0x80000006", Log);
+            Assert.Null(Read("SvcGone.T"));
+        }
+
+        [Fact]
         public void Messages_ConvertAServiceXmlReloadDefaultValuesAndStop()
         {
             Boot(@"<Tags>
