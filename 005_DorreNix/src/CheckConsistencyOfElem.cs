@@ -1461,7 +1461,7 @@ namespace DorreNix
                 return ret;
             }
             // Only services listed at the top level of this one file are searched.
-            check = service.Dependent.Split(';').All(name => eciFile.eciData.Services.Exists(_service => name == _service.Name));
+            check = CheckSrvdepInServices(service, eciFile.eciData.Services) == Define.ErrorCode.NONE;
             if (!check)
             {
                 ret = Define.ErrorCode.NOT_SATISFIED_SRVDEP;
