@@ -1033,6 +1033,9 @@ int EgFinalize(void)
 	lock();
 	service_state(own, "Status", 0);
 	unlock();
+	pthread_mutex_lock(&fw_lock);	/* its configuration goes with it: a next EgInit gets its own */
+	l_ref.n = l_ref_in.n = l_ref_out.n = l_clct.n = l_mbox.n = l_trig.n = l_msg.n = 0;
+	pthread_mutex_unlock(&fw_lock);
 	return 0;
 }
 

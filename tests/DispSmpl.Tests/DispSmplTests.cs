@@ -19,9 +19,9 @@ namespace Tests
         /// The collector reference CLCT1 on dataset DS1 (a DOUBLE, an INT16 and a UINT32 tag) and the
         /// collector CLCTMBOX on DS2 of the same layout, other values; then the window's start:
         /// InitService with the configuration (the reference, then its end) already in this
-        /// process's mailbox.
+        /// process's mailbox; without reference, the configuration names no collector reference.
         /// </summary>
-        edgeCode Open()
+        edgeCode Open(bool reference = true)
         {
             foreach (string ds in new[] { "DS1", "DS2" })
             {
@@ -39,7 +39,7 @@ namespace Tests
 
             edge_API.RTCDMEMINFO info = new edge_API.RTCDMEMINFO();
             api.EgMailboxCreate(Own, ref info);
-            Send(Own, EGDEFINE.EGFW_SIGNAL.SIG_EGFW_ADD_REFCOLLECTOR, Encoding.ASCII.GetBytes("CLCT1"));
+            if (reference) Send(Own, EGDEFINE.EGFW_SIGNAL.SIG_EGFW_ADD_REFCOLLECTOR, Encoding.ASCII.GetBytes("CLCT1"));
             Send(Own, EGDEFINE.EGFW_SIGNAL.SIG_EGFW_INITEND_REQ, null);
             // edgeCode's loops are async void and never end: started under xunit's context the test
             // would wait for them; the window's dispatcher does not
@@ -94,6 +94,65 @@ namespace Tests
             {
                 GraphData g = Take(p.MyClctCollection);
                 Assert.Equal(new[] { 2.5, -8, 50000 }, new[] { g.data1, g.data2, g.data3 });
+            }
+            finally
+            {
+                Close(p);
+            }
+        }
+
+        void Empty(string box)
+        {
+            string sender = ""; int no = 0; byte[] data = null;
+            while (api.EgMailboxReceive(box, ref sender, ref no, ref data, 0u) == 0) { }
+        }
+
+        /// <summary>Whether box holds a record not yet received.</summary>
+        bool Pending(string box)
+        {
+            edge_API.RTCDHEADER header = new edge_API.RTCDHEADER();
+            return api._EgMailboxGetInfo(box, ref header) == 0 && header.write_pos != header.read_pos;
+        }
+
+        [Fact]
+        public void Feed_OneKickDrainsBothMailboxes()
+        {
+            Empty("CLCT1");
+            Empty("CLCTMBOX");
+            edgeCode p = Open();
+            try
+            {
+                // records wait in both mailboxes once the output threads' start passes are over
+                Assert.True(WaitFor(() => p.STATE.hOutTrigSem.CurrentCount == 0 && p.STATE.hOutTrigSem2.CurrentCount == 0));
+                Assert.True(WaitFor(() => Pending("CLCT1") && Pending("CLCTMBOX")));
+                GraphData g;
+                while (p.EgClctCollection.TryTake(out g) || p.MyClctCollection.TryTake(out g)) { }
+                Message(104);
+                Assert.True(p.EgClctCollection.TryTake(out g, 60000));
+                Assert.True(p.MyClctCollection.TryTake(out g, 60000));
+            }
+            finally
+            {
+                Close(p);
+            }
+        }
+
+        [Fact]
+        public void Feed_WithoutCollectorReferenceClctmboxRecordsStayInTheMailbox()
+        {
+            edgeCode p = Open(false);
+            try
+            {
+                string sender = "", found = ""; int no = 0; byte[] data = null;
+                Empty("CLCTMBOX");
+                Assert.Equal(0, api.EgMailboxSendSC("CLCTMBOX", "Tester", 7, new byte[16]));
+                // 104 kicks the output; 102 after it shows when the kick has been handled
+                Message(104);
+                Message(102);
+                Assert.True(WaitFor(() => true.Equals(Read("SERVICE." + Own + ".Run")) && p.STATE.hOutTrigSem2.CurrentCount == 0));
+                Thread.Sleep(500);
+                while (found != "Tester" && api.EgMailboxReceive("CLCTMBOX", ref sender, ref no, ref data, 0u) == 0) found = sender;
+                Assert.Equal("Tester", found);
             }
             finally
             {

@@ -120,6 +120,7 @@ namespace EdgeCode
                 //service private service handle create var
                 hInTrigSem = null;
                 hOutTrigSem = null;
+                hOutTrigSem2 = null;
             }
 
             public bool State;              // Service State
@@ -138,6 +139,7 @@ namespace EdgeCode
             public byte OutPriority;
             public SemaphoreSlim hInTrigSem;
             public SemaphoreSlim hOutTrigSem;
+            public SemaphoreSlim hOutTrigSem2;
         }
 
         /// <summary>
@@ -155,8 +157,8 @@ namespace EdgeCode
         /// </summary>
         public void Release()
         {
-            // The tokens are cancelled before the semaphores are disposed. Threads still waiting
-            // on a semaphore do not wake from cancellation alone.
+            // The tokens are cancelled, then the threads waiting on a semaphore are kicked so they
+            // see the cancellation, before the semaphores are disposed.
             try
             {
                 if (mThreadInServiceTS != null)
@@ -179,6 +181,8 @@ namespace EdgeCode
                     mThreadAutoTS.Cancel();
                     mThreadAutoTS = null;
                 }
+                KickInput();
+                KickOutput();
                 //service private service handle delete code
                 if (STATE.hInTrigSem != null)
                 {
@@ -187,6 +191,10 @@ namespace EdgeCode
                 if (STATE.hOutTrigSem != null)
                 {
                     STATE.hOutTrigSem.Dispose();
+                }
+                if (STATE.hOutTrigSem2 != null)
+                {
+                    STATE.hOutTrigSem2.Dispose();
                 }
             }
             catch (Exception e)
@@ -362,12 +370,12 @@ namespace EdgeCode
                 {
                     while (true)
                     {
-                        // Both output threads wait on this one semaphore. Each Release lets only
-                        // one of them through, so a single kick serves only one mailbox.
+                        // Each output thread waits on its own semaphore, and a kick releases
+                        // both, so a single kick serves both mailboxes.
                         STATE.hOutTrigSem.Wait();
 
-                        // As with the input thread, a cancelled waiter stays blocked until the
-                        // semaphore is released once more.
+                        // As with the input thread, a cancelled waiter ends at its next kick;
+                        // Release gives that kick.
                         if (cancelToken.IsCancellationRequested == true) break;
 
                         //queueに空く余裕あれば
@@ -416,9 +424,13 @@ namespace EdgeCode
                 {
                     while (true)
                     {
-                        STATE.hOutTrigSem.Wait();
+                        STATE.hOutTrigSem2.Wait();
 
                         if (cancelToken.IsCancellationRequested == true) break;
+
+                        // With no collect reference there is no dataset to decode by, so the
+                        // records stay in the mailbox.
+                        if (EGAPI.EGFW.clctRefList.Count == 0) continue;
 
                         //queueに空く余裕あれば
                         bool recRet;
@@ -475,11 +487,15 @@ namespace EdgeCode
         {
             try
             {
-                // Releasing only at count 0 keeps the semaphore at most 1, so a burst of kicks
+                // Releasing only at count 0 keeps each semaphore at most 1, so a burst of kicks
                 // folds into one wake-up and Release never goes past the maximum of 1.
                 if (STATE.hOutTrigSem.CurrentCount == 0)
                 {
                     STATE.hOutTrigSem.Release();
+                }
+                if (STATE.hOutTrigSem2.CurrentCount == 0)
+                {
+                    STATE.hOutTrigSem2.Release();
                 }
             }
             catch (Exception e)
@@ -662,6 +678,7 @@ namespace EdgeCode
                 //service private service handle code
                 STATE.hInTrigSem = new SemaphoreSlim(1, 1);
                 STATE.hOutTrigSem = new SemaphoreSlim(1, 1);
+                STATE.hOutTrigSem2 = new SemaphoreSlim(1, 1);
 
                 //task start
                 mThreadInServiceTS = new CancellationTokenSource();
