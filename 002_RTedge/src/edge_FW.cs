@@ -91,7 +91,7 @@ namespace RTedge
 		/// <summary>
 		/// Picks the folder that eghgapiWin.dll is loaded from. It must run before the first call
 		/// into that library, because the library is resolved on that first call. Returns false
-		/// when no candidate folder exists.
+		/// when no candidate folder holds the library.
 		/// </summary>
 		static private bool setDllLocation()
 		{
@@ -110,7 +110,7 @@ namespace RTedge
 			// RTedgeの格納場所を読込みの第二優先とする
 			dllDir = Environment.GetEnvironmentVariable("RTEDGE");
 			dllAbsolutePath = dllDir + "eghgapiWin.dll";
-			if (Directory.Exists(dllDir) == true)
+			if (Directory.Exists(dllDir) == true && File.Exists(dllAbsolutePath) == true)
 			{
 				SetDllDirectory(dllDir);
 				return true;
@@ -119,9 +119,9 @@ namespace RTedge
 			// RTedgeのbinフォルダの格納場所を読込みの第三優先とする
 			dllDir = Environment.GetEnvironmentVariable("RTEDGE");
 			dllAbsolutePath = dllDir + "bin\\eghgapiWin.dll";
-			if (Directory.Exists(dllDir) == true)
+			if (Directory.Exists(dllDir) == true && File.Exists(dllAbsolutePath) == true)
 			{
-				SetDllDirectory(dllDir);
+				SetDllDirectory(dllDir + "bin");
 				return true;
 			}
 
@@ -1268,7 +1268,10 @@ namespace RTedge
 		{
 			try
 			{
-				_C_EgFW_PrintLog(ServiceName, Mode, format, param);
+				lock (logLock)
+				{
+					_C_EgFW_PrintLog(ServiceName, Mode, format, param);
+				}
 			}
 			catch (Exception ex)
 			{

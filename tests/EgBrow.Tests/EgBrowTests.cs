@@ -52,6 +52,7 @@ namespace Tests
             try
             {
                 Assert.Equal((byte)1, Read("SERVICE." + me + ".Status"));
+                Assert.Equal(new[] { me, me }, new[] { egProc.EGAPI.EGFW.ServiceName, egProc.EGAPI.EGFW.ServiceMboxName });
                 api.EgMailboxSendSC(me, "", 102, null);
                 Assert.True(WaitFor(() => egProc.STATE.Run));
                 api.EgMailboxSendSC(me, "", 101, null);

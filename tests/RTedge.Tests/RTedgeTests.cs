@@ -264,6 +264,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Framework_LoadsTheLibraryBesideItWhenRtedgeNamesAFolderWithoutIt()
+        {
+            edge_API.RTCDMEMINFO info = new edge_API.RTCDMEMINFO();
+            api.EgMailboxCreate("T9Box", ref info);
+            Environment.SetEnvironmentVariable("RTEDGE", Dir + "/");
+            try
+            {
+                Assert.Equal(0, new edge_FW().EgFW_SendMessageAsync("T9Box", 1, null));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RTEDGE", null);
+            }
+        }
+
+        [Fact]
         public void Logging_ReachesTheEngineLogAndAsyncMessagesAreSent()
         {
             edge_API.RTCDMEMINFO info = new edge_API.RTCDMEMINFO();
