@@ -113,7 +113,11 @@ namespace DorreNix
                 }
             }
 
-            services.UpdateIndexOfChildren();   // 念のためchildrenのindexを更新しておく
+            // Without a Services node there is nothing to reorder, and OK only closes.
+            if (services != null)
+            {
+                services.UpdateIndexOfChildren();   // 念のためchildrenのindexを更新しておく
+            }
 
             this.Close();
         }

@@ -120,11 +120,13 @@ namespace DorreNix
 
             try     // フォルダを作成
             {
-                // On failure the dialog stays open with no message and nothing has been created.
+                // On failure the dialog shows an error and stays open; nothing has been created.
                 IODir.CreateDirectory(folder);
             }
             catch (Exception)
             {
+                MsgBox.Show(Properties.Resources.MSGBOX_ERROR_016_MSGTEXT, Properties.Resources.MSGBOX_ERROR_016_CAPTION,
+                            System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                 return;
             }
 

@@ -136,7 +136,7 @@ namespace DorreNix
             {
                 // ExtractToFile without the overwrite flag throws if the target file already
                 // exists. That exception is caught below, and the method returns false.
-                using (ZipArchive archive = ZipFile.Open(filepath, ZipArchiveMode.Update))
+                using (ZipArchive archive = ZipFile.OpenRead(filepath))
                 {
                     foreach (ZipArchiveEntry entry in archive.Entries)
                     {
@@ -155,6 +155,11 @@ namespace DorreNix
             catch (Exception)
             {
                 return ret;
+            }
+            // プロジェクトファイルが無い・読めないパックは取り込まない
+            if (MnXmlUtility.LoadFromFile<EciProject>(projpath) == null)
+            {
+                return false;
             }
             //読込失敗に備えてTempで引越し
             _eci = EciProjMgmt.ReadProjectFile(projpath, out readFailures);

@@ -75,13 +75,15 @@ namespace DorreNix
             edi.Editor.Args = StartupArgsTBX.Text;
             try
             {
-                // A failed save is ignored and the window closes anyway; the previous settings
+                // A failed save is reported and the window stays open; the previous settings
                 // remain on disk.
                 EgBoot.MnXmlUtility.SaveToFile(path, edi, typeof(DorreNixXML));
             }
             catch (Exception)
             {
-                // do nothing
+                System.Windows.Forms.MessageBox.Show(Properties.Resources.MSGBOX_ERROR_012_MSGTEXT, Properties.Resources.MSGBOX_ERROR_012_CAPTION,
+                                                     System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                return;
             }
             Close();
         }

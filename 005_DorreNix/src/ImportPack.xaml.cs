@@ -59,6 +59,7 @@ namespace DorreNix
         private void OkBtn_Click(object sender, RoutedEventArgs e)
         {
             string duplicateList = "";
+            Dictionary<string, byte[]> deleted = new Dictionary<string, byte[]>();
 
             // The archive path is checked before the folder, so only the first missing input is
             // reported.
@@ -117,10 +118,11 @@ namespace DorreNix
                                     MessageBoxButtons.OKCancel,
                                     MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.OK)
                     {
-                        // Duplicates are deleted before importing, so a failure during Import
-                        // leaves those files already removed.
+                        // Duplicates are deleted before importing; their contents are kept so that
+                        // a failed Import can write them back.
                         foreach (string filename in dupList)
                         {
+                            deleted[filename] = File.ReadAllBytes(filename);
                             File.Delete(filename);
                         }
                     }
@@ -153,6 +155,14 @@ namespace DorreNix
                 MainWindow.fsw.Path = Path.GetDirectoryName(MainWindow.projMgmt.eciProjName);
                 watching = true;
             }
+            else
+            {
+                // 削除した重複ファイルを元に戻す
+                foreach (KeyValuePair<string, byte[]> file in deleted)
+                {
+                    File.WriteAllBytes(file.Key, file.Value);
+                }
+            }
             MainWindow.fsw.EnableRaisingEvents = watching;
         }
 
@@ -178,10 +188,9 @@ namespace DorreNix
 
             try
             {
-                // The archive is opened in Update mode only to read entry names; an archive that
-                // cannot be opened this way makes Check return false, and OkBtn_Click then returns
-                // without any message.
-                using (ZipArchive existPack = ZipFile.Open(filepath, ZipArchiveMode.Update))
+                // The archive is opened only to read entry names; an archive that cannot be opened
+                // makes Check return false, and OkBtn_Click then returns without any message.
+                using (ZipArchive existPack = ZipFile.OpenRead(filepath))
                 {
                     foreach (string dir in files)
                     {

@@ -35,9 +35,6 @@ namespace DorreNix
             InitializeComponent();
             this.type = type;
             this.mainWindow = mainWindow;
-            // The window binds its title and text to its own ElemType and Explanation, so these
-            // must be set before the window is shown for the bindings to read them.
-            this.DataContext = this;
 
             TreeItem ti = this.mainWindow.XmlTreeView.SelectedItem as TreeItem;
             // With no selection, ElemType and Explanation stay null, leaving the title and text
@@ -90,6 +87,9 @@ namespace DorreNix
                     Explanation = $"{name}に定義されているすべての項目を削除します。\nよろしいですか?";
                     break;
             }
+            // The window binds its title and text to its own ElemType and Explanation; set after
+            // they are filled, since they raise no change notification.
+            this.DataContext = this;
         }
 
         private void OkBtn_Click(object sender, RoutedEventArgs e)

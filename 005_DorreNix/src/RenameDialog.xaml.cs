@@ -66,15 +66,44 @@ namespace DorreNix
             if (objElement is RTedgeECI)
             {
                 RTedgeECI eci = (RTedgeECI)objElement;
-                // The new file keeps the old directory and always gets ".xml". This branch runs no
-                // name check, so an empty or invalid name reaches File.Move.
+                // An empty name, or one CheckEciFile refuses (over 8 characters or a character
+                // that is not one byte), shows a message and leaves the dialog open.
+                if (string.IsNullOrWhiteSpace(this.RenameTBX.Text))
+                {
+                    System.Windows.Forms.MessageBox.Show(DorreNix.Properties.Resources.MSGBOX_ERROR_000_MSGTEXT,
+                                                         DorreNix.Properties.Resources.MSGBOX_ERROR_000_CAPTION,
+                                                         System.Windows.Forms.MessageBoxButtons.OK,
+                                                         System.Windows.Forms.MessageBoxIcon.Error);
+                    return;
+                }
+                else if (!this.CheckEciFile())
+                {
+                    System.Windows.Forms.MessageBox.Show(string.Format(DorreNix.Properties.Resources.MSGBOX_ERROR_002_MSGTEXT, "8"),
+                                                         DorreNix.Properties.Resources.MSGBOX_ERROR_002_CAPTION,
+                                                         System.Windows.Forms.MessageBoxButtons.OK,
+                                                         System.Windows.Forms.MessageBoxIcon.Error);
+                    return;
+                }
+                // The new file keeps the old directory and always gets ".xml".
                 string file = System.IO.Path.Combine(
                                 System.IO.Path.GetDirectoryName(MainWindow.projMgmt.eciList[eci.index].eciFileName),
                                 this.RenameTBX.Text + ".xml");
 
                 // The move runs before any in-memory state is updated. If File.Move throws, for
-                // example because the target exists, eciList and the tree keep the old name.
-                File.Move(MainWindow.projMgmt.eciList[eci.index].eciFileName, file);
+                // example because the target exists, an error is shown, the dialog stays open and
+                // eciList and the tree keep the old name.
+                try
+                {
+                    File.Move(MainWindow.projMgmt.eciList[eci.index].eciFileName, file);
+                }
+                catch (Exception)
+                {
+                    System.Windows.Forms.MessageBox.Show(DorreNix.Properties.Resources.MSGBOX_ERROR_016_MSGTEXT,
+                                                         DorreNix.Properties.Resources.MSGBOX_ERROR_016_CAPTION,
+                                                         System.Windows.Forms.MessageBoxButtons.OK,
+                                                         System.Windows.Forms.MessageBoxIcon.Error);
+                    return;
+                }
 
                 MainWindow.projMgmt.eciList[eci.index].eciFileName = file;
                 ti.Name = System.IO.Path.GetFileName(file);

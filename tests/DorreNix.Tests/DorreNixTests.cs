@@ -195,6 +195,15 @@ namespace Tests
             Assert.False(none.Import(broken, Directory.CreateDirectory(Path.Combine(dir, "empty")).FullName));
             Assert.Equal("", none.eciProjName);
             Assert.Empty(none.eciList);
+
+            // A pack with no project file in it: Import fails the same way.
+            string noProject = Path.Combine(dir, "noproject.ecipack");
+            using (ZipArchive archive = ZipFile.Open(noProject, ZipArchiveMode.Create))
+            {
+                archive.CreateEntry("Pump.xml");
+            }
+            Assert.False(none.Import(noProject, Directory.CreateDirectory(Path.Combine(dir, "empty2")).FullName));
+            Assert.Equal("", none.eciProjName);
         }
 
         [Fact]
