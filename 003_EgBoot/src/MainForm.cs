@@ -168,7 +168,8 @@ namespace EgBoot
                 //--------------------------------
                 edge_FW._PrintSysLog("EgBoot", "DBG", "Initialize Finished.");
             }
-            catch (Exception) {
+            catch (Exception ex) {
+                MessageBox.Show("Failed to initialize." + Environment.NewLine + ex.Message, "EgBoot error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -232,7 +233,7 @@ namespace EgBoot
 
         /// <summary>
         /// Writes configured default values back to their tags and replies with the last nonzero
-        /// write result, or 0.
+        /// write result, or 0; with -1 when an exception stops it.
         /// </summary>
         private void ReloadTagDefaultValues(String senderName, Byte[] paramArray)
         {
@@ -339,8 +340,10 @@ namespace EgBoot
 
                 EGAPI.EgMailboxSendSC(senderName, EGAPI.EGFW.ServiceName, (int)EGDEFINE.emMessageDefine.MESS_EGBOOT_RELOAD_DVAL_END, _retbyteArray);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                edge_FW._PrintSysLog(MnConvertDefFile.CORE_SERVICE_NAME, "FER", "ReloadAllTagDefaultValues : {0}", ex.Message);
+                EGAPI.EgMailboxSendSC(senderName, EGAPI.EGFW.ServiceName, (int)EGDEFINE.emMessageDefine.MESS_EGBOOT_RELOAD_DVAL_END, BitConverter.GetBytes(-1));
             }
         }
 

@@ -137,9 +137,11 @@ namespace EgBoot
                     List<LinkTagDetail> linkTags;
                     if (dic.TryGetValue(hex, out linkTags))
                     {
-                        // The search runs over a reversed copy, so the most recently added entries
-                        // are checked first while the stored list keeps insertion order.
-                        List<LinkTagDetail> tmpL = linkTags.ToList();
+                        // The search runs over a reversed copy, taken under AddLinkTag's lock, so the
+                        // most recently added entries are checked first while the stored list keeps
+                        // insertion order.
+                        List<LinkTagDetail> tmpL;
+                        lock (_lock) { tmpL = linkTags.ToList(); }
                         tmpL.Reverse();
 
                         foreach (LinkTagDetail detail in tmpL)
@@ -177,12 +179,16 @@ namespace EgBoot
             /// <param name="detail">追加するリンクタグ情報</param>
             public void AddLinkTag(UInt64 hex, LinkTagDetail detail)
             {
-                // The list for a hash is created on its first entry.
-                if (!dic.ContainsKey(hex))
+                // The list for a hash is created on its first entry. Services may create tags on
+                // several threads at once (WaitF=0), so lists change only under the lock.
+                lock (_lock)
                 {
-                    dic[hex] = new List<LinkTagDetail>();
+                    if (!dic.ContainsKey(hex))
+                    {
+                        dic[hex] = new List<LinkTagDetail>();
+                    }
+                    dic[hex].Add(detail);
                 }
-                dic[hex].Add(detail);
             }
 
             /// <summary>リンクタグ情報削除を行う</summary>
@@ -539,8 +545,9 @@ namespace EgBoot
                     }
 
                     byte _priority = 150;
-                    // A priority of 256 or more falls back to 150.
-                    if (Priority < 256)
+                    // A priority outside 0 to 255, or text chgStrPriority does not know (-1),
+                    // falls back to 150.
+                    if (Priority >= 0 && Priority < 256)
                         _priority = (byte)Priority;
 
                     UInt32 _colsize = 2048;
@@ -1333,17 +1340,18 @@ namespace EgBoot
                     }
 
                     // An entry with no name, or with "*", and no Path stands for the calling
-                    // process itself. Its tags and datasets are created now and the rest after the
-                    // loop. When there are several such entries, only the last one reaches
-                    // AttachServiceCommonAfter.
+                    // process itself. It takes the caller's name first, so its tags and their link
+                    // entries are registered under it; its tags and datasets are created now and
+                    // the rest after the loop. When there are several such entries, only the last
+                    // one reaches AttachServiceCommonAfter.
                     if ((serv.Name == null) ||
                         (serv.Name.Length == 0) || (serv.Name == "*"))
                     {
                         if ((serv.Path == null) || (serv.Path.Length == 0))
                         {
-                            AttachServiceCommonBefore(senderName, serv);
                             owner = serv;
                             owner.Name = senderName;
+                            AttachServiceCommonBefore(senderName, owner);
                             continue;
                         }
                     }
