@@ -30,10 +30,10 @@ namespace EgBrow
                     {
                         foreach (var item in line)
                         {
-                            // Each field is wrapped in double quotes and followed by a comma, so
-                            // every line ends with a trailing comma. A null field writes as an
-                            // empty quoted field.
-                            sw.Write("\"" + item + "\",");
+                            // Each field is wrapped in double quotes, with its own quotes doubled,
+                            // and followed by a comma, so every line ends with a trailing comma. A
+                            // null field writes as an empty quoted field.
+                            sw.Write("\"" + item?.Replace("\"", "\"\"") + "\",");
                         }
                         sw.Write(sw.NewLine);
                     }

@@ -96,9 +96,8 @@ namespace EdgeCode
         }
 
         /// <summary>
-        /// Cancels the three loops and disposes the semaphores. The in/out loops only see
-        /// cancellation after their next wait returns, so a loop parked in WaitAsync can fault on a
-        /// disposed semaphore; that exception is caught and logged inside the loop.
+        /// Cancels the three loops, kicks the in/out loops so their waits return and they see the
+        /// cancellation, and disposes the semaphores.
         /// </summary>
         public void Release()
         {
@@ -122,6 +121,8 @@ namespace EdgeCode
                     mThreadAutoTS = null;
                 }
 
+                KickInput();
+                KickOutput();
                 if (STATE.hInTrigSem != null)
                 {
                     STATE.hInTrigSem.Dispose();
@@ -174,7 +175,9 @@ namespace EdgeCode
                             break;
                         case MSG_NOTIFICATION:
                             // A notification kicks only the output loop in mode 2 and both loops
-                            // in mode 3. Mode 1 relies only on the timed cycle.
+                            // in mode 3, and none while paused. Mode 1 relies only on the timed
+                            // cycle.
+                            if (!STATE.Run) break;
                             switch (STATE.Mode)
                             {
                                 case 2:
@@ -665,8 +668,7 @@ namespace EdgeCode
         }
 
         /// <summary>
-        /// One boxed buffer is reused. If a read fails, the tag keeps the previous tag's value,
-        /// because return codes are ignored here.
+        /// One boxed buffer is reused. If a read fails, the tag keeps its own last value.
         /// </summary>
         public void UpdateTagsVal(ref TagList _taglist)
         {
@@ -676,8 +678,7 @@ namespace EdgeCode
 
                 foreach (TagItem tag in _taglist)
                 {
-                    EGAPI.EgTagReadByIndex(tag.index, ref _val, false);
-                    tag.rec.Var = _val;
+                    if (EGAPI.EgTagReadByIndex(tag.index, ref _val, false) == 0) tag.rec.Var = _val;
 
                     if (tag.rec.Type == TYPE_FIFO16)
                     {
@@ -701,8 +702,7 @@ namespace EdgeCode
                 {
                     foreach (TagItem tag in _dset.TagItems)
                     {
-                        EGAPI.EgTagRead(tag.Name, ref _val, false);
-                        tag.rec.Var = _val;
+                        if (EGAPI.EgTagRead(tag.Name, ref _val, false) == 0) tag.rec.Var = _val;
                         tag.Refresh();
                     }
                 }
@@ -945,7 +945,7 @@ namespace EdgeCode
         }
         
         /// <summary>
-        /// Reuses one value buffer across four reads, so a failed read copies the previous field's
+        /// Reuses one value buffer across four reads; a field whose read fails keeps its own last
         /// value.
         /// </summary>
         public void UpdateContainersVal(ref ServList _list)
@@ -956,14 +956,10 @@ namespace EdgeCode
 
                 foreach (ServItem item in _list)
                 {
-                    EGAPI.EgTagRead(string.Format("SERVICE.{0}.Status", item.Name), ref _val, false);
-                    item.rec.Var_Status = _val;
-                    EGAPI.EgTagRead(string.Format("SERVICE.{0}.Error", item.Name), ref _val, false);
-                    item.rec.Var_Error = _val;
-                    EGAPI.EgTagRead(string.Format("SERVICE.{0}.Run", item.Name), ref _val, false);
-                    item.rec.Var_Run = _val;
-                    EGAPI.EgTagRead(string.Format("SERVICE.{0}.Live", item.Name), ref _val, false);
-                    item.rec.Var_Live = _val;
+                    if (EGAPI.EgTagRead(string.Format("SERVICE.{0}.Status", item.Name), ref _val, false) == 0) item.rec.Var_Status = _val;
+                    if (EGAPI.EgTagRead(string.Format("SERVICE.{0}.Error", item.Name), ref _val, false) == 0) item.rec.Var_Error = _val;
+                    if (EGAPI.EgTagRead(string.Format("SERVICE.{0}.Run", item.Name), ref _val, false) == 0) item.rec.Var_Run = _val;
+                    if (EGAPI.EgTagRead(string.Format("SERVICE.{0}.Live", item.Name), ref _val, false) == 0) item.rec.Var_Live = _val;
 
                     item.Refresh();
                 }
