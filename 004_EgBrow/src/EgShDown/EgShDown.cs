@@ -182,8 +182,8 @@ namespace EgShDown {
 		}
 
 		/// <summary>
-		/// Unlike GetServProperty, a failed read here doesn't drop the item, because the return
-		/// codes are not checked.
+		/// Unlike GetServProperty, a failed read here doesn't drop the item: the field keeps its
+		/// own last value.
 		/// </summary>
 		public void UpdateContainersVal(ref EgBrow.ServList _list) {
 			try {
@@ -193,14 +193,10 @@ namespace EgShDown {
 				object varLive = new object();
 
 				foreach (EgBrow.ServItem item in _list) {
-					this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Status", item.Name), ref varStatus, false);
-					item.rec.Var_Status = varStatus;
-					this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Error", item.Name), ref varError, false);
-					item.rec.Var_Error = varError;
-					this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Run", item.Name), ref varRun, false);
-					item.rec.Var_Run = varRun;
-					this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Live", item.Name), ref varLive, false);
-					item.rec.Var_Live = varLive;
+					if (this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Status", item.Name), ref varStatus, false) == 0) item.rec.Var_Status = varStatus;
+					if (this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Error", item.Name), ref varError, false) == 0) item.rec.Var_Error = varError;
+					if (this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Run", item.Name), ref varRun, false) == 0) item.rec.Var_Run = varRun;
+					if (this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Live", item.Name), ref varLive, false) == 0) item.rec.Var_Live = varLive;
 
 					item.Refresh();
 				}

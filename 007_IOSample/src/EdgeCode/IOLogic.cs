@@ -474,8 +474,9 @@ namespace EdgeCode
                     mThreadAutoTS.Cancel();
                     mThreadAutoTS = null;
                 }
-                // The semaphore is disposed without being set to null, so any later KickOutput or
-                // wait throws.
+                // A waiting output loop is kicked so that it sees the cancellation. The semaphore is
+                // disposed without being set to null, so any later KickOutput or wait throws.
+                KickOutput();
                 if (STATE.hOutTrigSem != null) STATE.hOutTrigSem.Dispose();
 
             }
