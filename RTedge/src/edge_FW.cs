@@ -85,7 +85,7 @@ namespace RTedge
 		/// </summary>
 		private bool bIsEndCoreReadXmlF;	// コアのXMLリード終了フラグ
 
-		[DllImport("Kernel32.dll", EntryPoint = "SetDllDirectory", CallingConvention = System.Runtime.InteropServices.CallingConvention.Winapi)]
+		[DllImport("Kernel32.dll", EntryPoint = "SetDllDirectory", CallingConvention = CallingConvention.Winapi)]
 		static extern private bool SetDllDirectory(string lpPathName);
 
 		/// <summary>
@@ -129,95 +129,95 @@ namespace RTedge
 		}
 
 		// ユーザー定義メソッドをDLLの引数に設定する。
-		[DllImport("eghgapiWin.dll", EntryPoint = "EgFW_AddInitEndFunc", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "EgFW_AddInitEndFunc", CallingConvention = CallingConvention.Cdecl)]
 		public static extern int _C_EgFW_AddInitEndFunc([MarshalAs(UnmanagedType.FunctionPtr)] CallbackInitEndFuncDelegate callback);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "EgFW_AddDebugFunc", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "EgFW_AddDebugFunc", CallingConvention = CallingConvention.Cdecl)]
 		public static extern int _C_EgFW_AddDebugFunc([MarshalAs(UnmanagedType.FunctionPtr)] CallbackDebugFuncDelegate callback);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "EgFW_PrintLog", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "EgFW_PrintLog", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int __C_EgFW_PrintLog(String ServiceName, String Mode, String format);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_PrintSysLog", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_PrintSysLog", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int __C__EgFW_PrintSysLog(String ServiceName, String Mode, String format);
 
 		// プロパティ設定
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetServiceName", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetServiceName", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetServiceName(System.Text.StringBuilder ServiceName);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetServiceRealName", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetServiceRealName", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetServiceRealName(System.Text.StringBuilder ServiceName);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetServiceMboxName", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetServiceMboxName", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetServiceMboxName(System.Text.StringBuilder ServiceMailboxName);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetServiceStateName", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetServiceStateName", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetServiceStateName(System.Text.StringBuilder StateName);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_OUT_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_OUT_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetEgTagRef_OUT_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_IN_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_IN_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetEgTagRef_IN_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetEgTagRef_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetCollectorRef_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetCollectorRef_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetCollectorRef_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetMailbox_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetMailbox_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetMailbox_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_OUT", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_OUT", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetTagRef_OUT(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_IN", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_IN", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetTagRef_IN(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetTagRef(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_OUT_PortInfo_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_OUT_PortInfo_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetEgTagRef_OUT_PortInfo_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_IN_PortInfo_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_IN_PortInfo_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetEgTagRef_IN_PortInfo_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_PortInfo_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetEgTagRef_PortInfo_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetEgTagRef_PortInfo_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_OUT_PortInfo", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_OUT_PortInfo", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetTagRef_OUT_PortInfo(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_IN_PortInfo", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_IN_PortInfo", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetTagRef_IN_PortInfo(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_PortInfo", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagRef_PortInfo", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetTagRef_PortInfo(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetCollector", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetCollector", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetCollector(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetCollectorRef", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetCollectorRef", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetCollectorRef(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetMailBox", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetMailBox", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetMailBox(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagTrigger_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagTrigger_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetTagTrigger_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagTrigger", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetTagTrigger", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetTagTrigger(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetMessageObj_Count", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetMessageObj_Count", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetMessageObj_Count();
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetMessageObj", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "_EgFW_GetMessageObj", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int _C__EgFW_GetMessageObj(IntPtr pPtr, int index);
 
-		[DllImport("eghgapiWin.dll", EntryPoint = "EgFW_SendMessageAsync", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		[DllImport("eghgapiWin.dll", EntryPoint = "EgFW_SendMessageAsync", CallingConvention = CallingConvention.Cdecl)]
 		static extern private int __C_EgFW_SendMessageAsync(String ServiceName, int messageNo, IntPtr pData, uint uiSize);
 
 		// コンストラクタ
