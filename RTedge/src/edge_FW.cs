@@ -951,11 +951,11 @@ namespace RTedge
 		{
 			try
 			{
-				int TagRefCnt = _C__EgFW_GetCollectorRef_Count();
-				if (TagRefCnt < 1) return;
+				int ClctRefCnt = _C__EgFW_GetCollectorRef_Count();
+				if (ClctRefCnt < 1) return;
 				this.clctRefList.Clear();
 				// 収集情報設定
-				for (int index = 0; index < TagRefCnt; index++)
+				for (int index = 0; index < ClctRefCnt; index++)
 				{
 					this._GetClctRefs(index);
 				}
@@ -1359,18 +1359,18 @@ namespace RTedge
 				else
 				{
 					PrintSysLog(EG_LOG_DBG, "# egCollectorRefs Data"); 
-					foreach (EgHgCollectorRef collertorRef in this.clctRefList)
+					foreach (EgHgCollectorRef collectorRef in this.clctRefList)
 					{
-						PrintSysLog(EG_LOG_DBG, "#    Name[{0}], ColSize[{1}], RowSize[{2}]",collertorRef.Name, collertorRef.ColSize.ToString(), collertorRef.RowSize.ToString()); 
+						PrintSysLog(EG_LOG_DBG, "#    Name[{0}], ColSize[{1}], RowSize[{2}]",collectorRef.Name, collectorRef.ColSize.ToString(), collectorRef.RowSize.ToString()); 
 						
 						// An empty DatasetName is reported as having no item.
-						if (collertorRef.DatasetName.Length == 0)
+						if (collectorRef.DatasetName.Length == 0)
 						{
 							PrintSysLog(EG_LOG_DBG, "#    -- egCollectorRef No Item -- ");
 						}
 						else
 						{
-							PrintSysLog(EG_LOG_DBG, "#    -- egCollectorRef Item Name [{0}] -- ", collertorRef.DatasetName);
+							PrintSysLog(EG_LOG_DBG, "#    -- egCollectorRef Item Name [{0}] -- ", collectorRef.DatasetName);
 						}
 					}
 				}
