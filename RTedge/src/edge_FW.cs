@@ -787,8 +787,7 @@ namespace RTedge
 				else
 				{
 					this.PrintSysLog(edge_FW.EG_LOG_ERR, "Could not be added TagRef because the number of TagRef exceeded.", new string[0]);
-					EgHgEdgeIOPort portinfo = new EgHgEdgeIOPort();
-					this.tagRef_OUT_IOPortList.Add(portinfo);
+					this.tagRef_OUT_IOPortList.Add(new EgHgEdgeIOPort());
 					nRet = -1;
 				}
 				return nRet;
@@ -856,8 +855,7 @@ namespace RTedge
 				else
 				{
 					this.PrintSysLog(edge_FW.EG_LOG_ERR, "Could not be added TagRef because the number of TagRef exceeded.", new string[0]);
-					EgHgEdgeIOPort portinfo = new EgHgEdgeIOPort();
-					this.tagRef_IN_IOPortList.Add(portinfo);
+					this.tagRef_IN_IOPortList.Add(new EgHgEdgeIOPort());
 					nRet = -1;
 				}
 				return nRet;
@@ -927,8 +925,7 @@ namespace RTedge
 				else
 				{
 					this.PrintSysLog(edge_FW.EG_LOG_ERR, "Could not be added TagRef because the number of TagRef exceeded.", new string[0]);
-					EgHgEdgeIOPort portinfo = new EgHgEdgeIOPort();
-					this.tagRef_IOPortList.Add(portinfo);
+					this.tagRef_IOPortList.Add(new EgHgEdgeIOPort());
 					nRet = -1;
 				}
 				return nRet;
@@ -1058,8 +1055,7 @@ namespace RTedge
 					EGMAILBOX eg = (EGMAILBOX)Marshal.PtrToStructure(pPtr, typeof(EGMAILBOX));
 					if (eg.MailBoxName.Length > 0)
 					{
-						edge_API.RTCDMEMINFO meminfo = eg.MemInfo;
-						this.mailBoxList.Add(new EgHgMailBox(eg.MailBoxName, eg.dwColSize, eg.dwRowSize, meminfo));
+						this.mailBoxList.Add(new EgHgMailBox(eg.MailBoxName, eg.dwColSize, eg.dwRowSize, eg.MemInfo));
 					}
 				}
 				else
