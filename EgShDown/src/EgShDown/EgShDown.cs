@@ -21,7 +21,7 @@ namespace EgShDown {
 				egapi.EgMailboxSendSC(
 					targetservicename,
 					"",
-					101,
+					(int)EGDEFINE.emMessageDefine.MESS_SERVICE_STOP,
 					null);
 				return true;
 			} catch (Exception) {
