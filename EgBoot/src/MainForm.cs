@@ -46,8 +46,8 @@ namespace EgBoot
         /// EDGE_VER_* are packed into the EdgeVersion tag, so each minor and revision part must
         /// stay below 10.
         /// </summary>
-        public const ushort EDGE_VER_MAJER = 3;
-        public const ushort EDGE_VER_MINER = 8;
+        public const ushort EDGE_VER_MAJOR = 3;
+        public const ushort EDGE_VER_MINOR = 8;
         public const ushort EDGE_VER_REVISION = 3;
         public ushort limitEntryDist = 0;
 
@@ -184,7 +184,7 @@ namespace EgBoot
             {
                 EGAPI.EgTagCreate("EDGESYSTEM.EdgeVersion", (ushort)edge_API.EgTagDataType.TYPE_UINT16, 1, "", "RT-edge version");
                 // Example: 3 * 100 + 8 * 10 + 3 = 383.
-                EGAPI.EgTagWrite("EDGESYSTEM.EdgeVersion", (ushort)(EDGE_VER_MAJER * 100 + EDGE_VER_MINER * 10 + EDGE_VER_REVISION));
+                EGAPI.EgTagWrite("EDGESYSTEM.EdgeVersion", (ushort)(EDGE_VER_MAJOR * 100 + EDGE_VER_MINOR * 10 + EDGE_VER_REVISION));
                 EGAPI.EgTagCreate("EDGESYSTEM.LogLostCnt", (ushort)edge_API.EgTagDataType.TYPE_UINT32, 4, "", "LogMsg Lost Count");
             }
             catch (Exception) {
