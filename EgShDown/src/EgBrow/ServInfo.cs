@@ -1,5 +1,4 @@
 using System;
-using INI_STRING = System.String;
 using System.ComponentModel;
 using RTedge;
 using edge_API = RTedge.edge_API;
@@ -9,15 +8,15 @@ namespace EgBrow {
 	// Information on each EG component
 	// Not to be implemented with INotifyPropertyChanged to improve performance
 	public class ServInfo {
-		public INI_STRING Name;
-		public INI_STRING Path;
-		public INI_STRING Arg;
-		public INI_STRING NodeName;
+		public String Name;
+		public String Path;
+		public String Arg;
+		public String NodeName;
 		public object Var_Status;
 		public object Var_Error;
 		public object Var_Run;
 		public object Var_Live;
-		public INI_STRING MboxName;
+		public String MboxName;
 	};
 	//----------------------------------------------------------------------
 	public class ServItem : INotifyPropertyChanged {
@@ -25,18 +24,18 @@ namespace EgBrow {
 		public int No;
 		public RTedge.edge_API.EGOBJINDEX index;
 
-		public INI_STRING Name { get { return rec.Name; } }
-		public INI_STRING Path { get { return rec.Path; } }
-		public INI_STRING Arg { get { return rec.Arg; } }
-		public INI_STRING NodeName { get { return rec.NodeName; } }
-		public INI_STRING MboxName { get { return rec.MboxName; } }
+		public String Name { get { return rec.Name; } }
+		public String Path { get { return rec.Path; } }
+		public String Arg { get { return rec.Arg; } }
+		public String NodeName { get { return rec.NodeName; } }
+		public String MboxName { get { return rec.MboxName; } }
 
 		/// <summary>
 		/// Gives "Working" only when the status is a boxed Byte equal to 1. A value boxed as any
 		/// other numeric type, or null, fails the cast and gives "NaN". HasActiveContainer treats
 		/// everything except "-" as running.
 		/// </summary>
-		public INI_STRING Status {
+		public String Status {
 			get {
 				try {
 					return ((Byte)(this.rec.Var_Status) == 1) ? "Working" : "-";
@@ -45,7 +44,7 @@ namespace EgBrow {
 				}
 			}
 		}
-		public INI_STRING Error {
+		public String Error {
 			get {
 				try {
 					// ToString works on any boxed type. Only null gives "NaN".
@@ -55,7 +54,7 @@ namespace EgBrow {
 				}
 			}
 		}
-		public INI_STRING Run {
+		public String Run {
 			get {
 				try {
 					return this.rec.Var_Run.ToString();
@@ -64,7 +63,7 @@ namespace EgBrow {
 				}
 			}
 		}
-		public INI_STRING Live {
+		public String Live {
 			get {
 				try {
 					// As with Status, the cast needs a boxed UInt32 exactly. Any other type gives

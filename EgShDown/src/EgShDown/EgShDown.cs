@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-using INI_STRING = System.String;
-
 using RTedge;
 
 namespace EgShDown {
@@ -14,7 +12,7 @@ namespace EgShDown {
 		/// Sends code 101 with an empty text to the named service's mailbox. Any exception,
 		/// including one from creating the API object, becomes a false result.
 		/// </summary>
-		static private bool EgServiceShutdown(INI_STRING targetservicename) {
+		static private bool EgServiceShutdown(string targetservicename) {
 			try {
 				RTedge.edge_API egapi = new RTedge.edge_API();
 
