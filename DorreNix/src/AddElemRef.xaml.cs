@@ -1,10 +1,7 @@
-using System;
 using System.Collections.Generic;
 
 
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Markup;
 
 using RTedgeXmlObj;
 

@@ -1,12 +1,8 @@
-using System;
 using System.Collections.Generic;
 
 using RTedgeXmlObj;
 
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Shapes;
 
 namespace DorreNix
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Markup;
 using System.Windows.Media;
 using System.Reflection;
 

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using Define = DorreNix.Define;
 
 namespace DorreNix
 {

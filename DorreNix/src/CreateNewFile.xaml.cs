@@ -1,5 +1,4 @@
 using EgBoot;
-using Microsoft.Win32;
 using System;
 using System.Windows;
 using MsgBox = System.Windows.Forms.MessageBox;

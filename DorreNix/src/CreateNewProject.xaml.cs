@@ -1,6 +1,4 @@
-using Microsoft.Win32;
 using System;
-using System.IO;
 using System.Windows;
 using IOPath = System.IO.Path;
 using IOFile = System.IO.File;

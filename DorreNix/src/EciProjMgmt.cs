@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Reflection;
-using System.Windows;
-using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 
-using DorreNix;
 using EgBoot;
-using RTedgeXmlObj;
-using DorreNix.Properties;
 
 namespace DorreNix
 {

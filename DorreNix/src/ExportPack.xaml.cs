@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Forms;
 using System.IO;
-using System.IO.Compression;
-using DorreNix.Properties;
 
 namespace DorreNix
 {

@@ -1,9 +1,7 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Shapes;
 using System.IO;
 
 namespace DorreNix
