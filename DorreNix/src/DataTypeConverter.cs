@@ -26,7 +26,7 @@ namespace DorreNix
                 // accepted range without editing this code.
                 foreach (Define.PropertyWindow.TagType enumType in Enum.GetValues(typeof(Define.PropertyWindow.TagType)))
                 {
-                    if (firstIndex == true)
+                    if (firstIndex)
                     {
                         minTypeIndex = (int)enumType;
                         maxTypeIndex = (int)enumType;

@@ -386,9 +386,9 @@ namespace DorreNix
 
                 // Paths come back in list order. The result is true as soon as one changed file is
                 // found.
-                if (eciFile.isChanged == true)
+                if (eciFile.isChanged)
                 {
-                    if (ret == false)
+                    if (!ret)
                     {
                         ret = true;
                     }
@@ -480,7 +480,7 @@ namespace DorreNix
             // ECIプロジェクトの保存
             ret = SaveEciProject();
             // The project file is written first. If that fails, no ECI file is written.
-            if (ret == false)
+            if (!ret)
             {
                 return ret;
             }

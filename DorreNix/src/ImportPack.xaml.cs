@@ -70,7 +70,7 @@ namespace DorreNix
                                 MessageBoxIcon.Error);
                 return;
             }
-            if (File.Exists(FileNameTextBox.Text) == false)
+            if (!File.Exists(FileNameTextBox.Text))
             {
                 System.Windows.Forms.MessageBox.Show(Properties.Resources.MSGBOX_ERROR_020_MSGTEXT,
                                 Properties.Resources.MSGBOX_ERROR_020_CAPTION,
@@ -87,7 +87,7 @@ namespace DorreNix
                                 MessageBoxIcon.Error);
                 return;
             }
-            if (Directory.Exists(FolderNameTextBox.Text) == false)
+            if (!Directory.Exists(FolderNameTextBox.Text))
             {
                 System.Windows.Forms.MessageBox.Show(Properties.Resources.MSGBOX_ERROR_018_MSGTEXT,
                                 Properties.Resources.MSGBOX_ERROR_018_CAPTION,
