@@ -56,7 +56,7 @@ namespace RTedge
     public struct EGTAGTRIGINFO
     {
         public ushort arrNo;
-        public System.UInt64 var;
+        public UInt64 var;
     }
 
 
@@ -72,6 +72,6 @@ namespace RTedge
         /// follows process bitness, so the struct is 6 bytes in a 32-bit process and 10 in a 64-bit
         /// one.
         /// </summary>
-        public System.IntPtr pTblTagTriggers;
+        public IntPtr pTblTagTriggers;
     }
 }

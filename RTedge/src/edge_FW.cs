@@ -312,7 +312,7 @@ namespace RTedge
 
 			// Gives pending native callbacks or log writes 500 ms before the base class releases
 			// resources.
-			System.Threading.Thread.Sleep(500);
+			Thread.Sleep(500);
 
 			base.fnReleaseManagedObject();
 
