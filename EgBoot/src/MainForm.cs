@@ -301,7 +301,7 @@ namespace EgBoot
                         case (ushort)edge_API.EgTagDataType.TYPE_FLOAT: wkTagValData = CUtility.fStringToFloat(wkTagVal.Value); break;
                         case (ushort)edge_API.EgTagDataType.TYPE_DOUBLE: wkTagValData = CUtility.fStringToDouble(wkTagVal.Value); break;
                         case (ushort)edge_API.EgTagDataType.TYPE_DATE: wkTagValData = CUtility.fStringToDateTime(wkTagVal.Value); break;
-                        case (ushort)edge_API.EgTagDataType.TYPE_STRING: wkTagValData = (string)wkTagVal.Value; break;
+                        case (ushort)edge_API.EgTagDataType.TYPE_STRING: wkTagValData = wkTagVal.Value; break;
                         default:
                             // 未定義のタグデータタイプ
                             edge_FW._PrintSysLog(MnConvertDefFile.CORE_SERVICE_NAME, "ERR", "ReloadAllTagDefaultValues -> TAG Invalid type setting. Name : {0}, Type : {1}", wkTagVal.Name, wkTagVal.Type);

@@ -280,7 +280,7 @@ namespace EgBoot
                         // String types are created as segments whose Size comes from the
                         // configuration.
                         ret = EGAPI.EgTagCreateSegment(Tag.Name, (UInt16)egCommonFunc.SetString2TagType(Tag.Type),
-                        (UInt16)CUtility.fStringToUshort(Tag.Size), Tag.Address, Tag.Comment, ref outDummyString, ref linkFlag);
+                        CUtility.fStringToUshort(Tag.Size), Tag.Address, Tag.Comment, ref outDummyString, ref linkFlag);
                         break;
 
                     case (EGDEFINE.egTagDataType.eg_TYPE_FIFO8):
@@ -289,8 +289,8 @@ namespace EgBoot
                     case (EGDEFINE.egTagDataType.eg_TYPE_FIFOD):
                         // FIFO types take both Size and RecordCount from the configuration.
                         ret = EGAPI.EgTagCreateFIFO(Tag.Name,
-                        (UInt16)CUtility.fStringToUshort(Tag.Size),
-                        (UInt16)CUtility.fStringToUshort(Tag.RecordCount),
+                        CUtility.fStringToUshort(Tag.Size),
+                        CUtility.fStringToUshort(Tag.RecordCount),
                         false,
                         Tag.Comment, ref outDummyString, ref linkFlag);
                         break;
@@ -387,7 +387,7 @@ namespace EgBoot
                     {
                         // EDGE_TTABLE_NOEMPTY is the only result that stops the loop and is
                         // returned; callers treat it as fatal.
-                        if (ret == (int)EGDEFINE.EDGE_TTABLE_NOEMPTY)
+                        if (ret == EGDEFINE.EDGE_TTABLE_NOEMPTY)
                         {
                             break;
                         }
@@ -1191,7 +1191,7 @@ namespace EgBoot
                 // Tags are created after the wait, whether or not it timed out. They carry the
                 // service name, so their link entries are recorded under this service.
                 iRet = AttachTags(serv.Name, serv.Tags);
-                if (iRet == (int)EGDEFINE.EDGE_TTABLE_NOEMPTY)
+                if (iRet == EGDEFINE.EDGE_TTABLE_NOEMPTY)
                 {
                     MessageBox.Show("Failed to TAG create." + Environment.NewLine + "Please check the config." + Environment.NewLine + "EgTagCreate error: 0x" + iRet.ToString("X8"),
                                     "EgBoot error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1254,7 +1254,7 @@ namespace EgBoot
                 // Only tags and datasets are created at this stage. Everything that may reference
                 // other services' tags waits for AttachServiceCommonAfter.
                 int iRet = AttachTags(serv.Name, serv.Tags);
-                if (iRet == (int)EGDEFINE.EDGE_TTABLE_NOEMPTY)
+                if (iRet == EGDEFINE.EDGE_TTABLE_NOEMPTY)
                 {
                     MessageBox.Show("Failed to TAG create." + Environment.NewLine + "Please check the config." + Environment.NewLine + "EgTagCreate error: 0x" + iRet.ToString("X8"),
                                     "EgBoot error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1835,7 +1835,7 @@ namespace EgBoot
                     // carry an empty ServiceName and become the fallback name that GetLinkTagName
                     // gives to every service.
                     int iRet = AttachTags("", edgeXmlData.Tags);
-                    if (iRet == (int)EGDEFINE.EDGE_TTABLE_NOEMPTY)
+                    if (iRet == EGDEFINE.EDGE_TTABLE_NOEMPTY)
                     {
                         MessageBox.Show("Failed to TAG create." + Environment.NewLine + "Please check the config." + Environment.NewLine + "EgTagCreate error: 0x" + iRet.ToString("X8"),
                                         "EgBoot error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1869,7 +1869,7 @@ namespace EgBoot
                 {
                     #region tag Create
                     int iRet = AttachTags(senderName, edgeXmlData.Tags);
-                    if (iRet == (int)EGDEFINE.EDGE_TTABLE_NOEMPTY)
+                    if (iRet == EGDEFINE.EDGE_TTABLE_NOEMPTY)
                     {
                         MessageBox.Show("Failed to TAG create." + Environment.NewLine + "Please check the config." + Environment.NewLine + "EgTagCreate error: 0x" + iRet.ToString("X8"),
                                         "EgBoot error", MessageBoxButtons.OK, MessageBoxIcon.Error);
