@@ -64,7 +64,7 @@ namespace EgBrow
             {
                 try
                 {
-                    if ((byte)rec.Var_Status == 1)
+                    if ((byte)rec.Var_Status == (byte)EGDEFINE.SERVICE_STATE.SERVICE_STATE_RUNNING)
                     {
                         return "Working";
                     }

@@ -38,7 +38,7 @@ namespace EgBrow {
 		public String Status {
 			get {
 				try {
-					return ((Byte)(this.rec.Var_Status) == 1) ? "Working" : "-";
+					return ((Byte)(this.rec.Var_Status) == (Byte)EGDEFINE.SERVICE_STATE.SERVICE_STATE_RUNNING) ? "Working" : "-";
 				} catch (System.Exception) {
 					return "NaN";
 				}
