@@ -32,7 +32,7 @@ namespace EgBrow
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void Notifiy(String propertyName)
+        private void Notify(String propertyName)
         {
             if (PropertyChanged != null)
             {
@@ -46,7 +46,7 @@ namespace EgBrow
         /// </summary>
         public void Refresh()
         {
-            Notifiy("NumItems");
+            Notify("NumItems");
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace EgBrow
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void Notifiy(String propertyName)
+        private void Notify(String propertyName)
         {
             if (PropertyChanged != null)
             {
@@ -65,7 +65,7 @@ namespace EgBrow
         /// </summary>
         public void Refresh()
         {
-            Notifiy("Name");
+            Notify("Name");
         }
     }
 }

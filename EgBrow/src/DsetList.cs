@@ -29,7 +29,7 @@ namespace EgBrow
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void Notifiy(String propertyName)
+        private void Notify(String propertyName)
         {
             if (PropertyChanged != null)
             {
@@ -39,7 +39,7 @@ namespace EgBrow
 
         public void Refresh()
         {
-            Notifiy("NumItems");
+            Notify("NumItems");
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace EgBrow
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void Notifiy(String propertyName)
+        private void Notify(String propertyName)
         {
             if (PropertyChanged != null)
             {
@@ -40,7 +40,7 @@ namespace EgBrow
 
         public void Refresh()
         {
-            Notifiy("NumItems");
+            Notify("NumItems");
         }
 
         /// <summary>

@@ -138,7 +138,7 @@ namespace EgBrow
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void Notifiy(String propertyName)
+        private void Notify(String propertyName)
         {
             if (PropertyChanged != null)
             {
@@ -152,10 +152,10 @@ namespace EgBrow
         /// </summary>
         public void Refresh()
         {
-            Notifiy("Status");
-            Notifiy("Error");
-            Notifiy("Run");
-            Notifiy("Live");
+            Notify("Status");
+            Notify("Error");
+            Notify("Run");
+            Notify("Live");
         }
     }
 }

@@ -198,7 +198,7 @@ namespace EgBrow
                 if (rec.WriteVar != value)
                 {
                     rec.WriteVar = value;
-                    Notifiy("WriteValue");
+                    Notify("WriteValue");
                 }
             }
         }
@@ -223,7 +223,7 @@ namespace EgBrow
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void Notifiy(String propertyName)
+        private void Notify(String propertyName)
         {
             if (PropertyChanged != null)
             {
@@ -237,8 +237,8 @@ namespace EgBrow
         /// </summary>
         public void Refresh()
         {
-            Notifiy("CurrentValue");
-            Notifiy("Update");
+            Notify("CurrentValue");
+            Notify("Update");
         }
 
         /// <summary>

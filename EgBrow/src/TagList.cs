@@ -26,7 +26,7 @@ namespace EgBrow
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void Notifiy(String propertyName)
+        private void Notify(String propertyName)
         {
             if (PropertyChanged != null)
             {
@@ -36,7 +36,7 @@ namespace EgBrow
 
         public void Refresh()
         {
-            Notifiy("NumItems");
+            Notify("NumItems");
         }
 
         /// <summary>

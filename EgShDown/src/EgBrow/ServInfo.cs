@@ -85,7 +85,7 @@ namespace EgBrow {
 		//--------------------------------------------------------
 		//-- PropertyChanged --
 		public event PropertyChangedEventHandler PropertyChanged;
-		private void Notifiy(string propertyName) {
+		private void Notify(string propertyName) {
 			if (null != this.PropertyChanged) {
 				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
 			}
@@ -94,10 +94,10 @@ namespace EgBrow {
 		/// Only the tag-backed properties are announced.
 		/// </summary>
 		public void Refresh() {
-			this.Notifiy("Status");
-			this.Notifiy("Error");
-			this.Notifiy("Run");
-			this.Notifiy("Live");
+			this.Notify("Status");
+			this.Notify("Error");
+			this.Notify("Run");
+			this.Notify("Live");
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace EgBrow {
 		}
 		//-- PropertyChanged --
 		public event PropertyChangedEventHandler PropertyChanged;
-		private void Notifiy(string propertyName) {
+		private void Notify(string propertyName) {
 			if (null != this.PropertyChanged) {
 				this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
 			}
@@ -30,7 +30,7 @@ namespace EgBrow {
 		/// NumItems is announced only here, not on Add or Remove.
 		/// </summary>
 		public void Refresh() {
-			this.Notifiy("NumItems");
+			this.Notify("NumItems");
 		}
 		//--------
 		public List<List<string>> GetCsvOutData() {
