@@ -101,7 +101,7 @@ namespace RTedge
 			// DLLの格納場所を読込みの第一優先とする
 			dllDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			dllAbsolutePath = dllDir + "\\eghgapiWin.dll";
-			if (Directory.Exists(dllDir) == true && File.Exists(dllAbsolutePath) == true)
+			if (Directory.Exists(dllDir) && File.Exists(dllAbsolutePath))
 			{
 				SetDllDirectory(dllDir);
 				return true;
@@ -110,7 +110,7 @@ namespace RTedge
 			// RTedgeの格納場所を読込みの第二優先とする
 			dllDir = Environment.GetEnvironmentVariable("RTEDGE");
 			dllAbsolutePath = dllDir + "eghgapiWin.dll";
-			if (Directory.Exists(dllDir) == true && File.Exists(dllAbsolutePath) == true)
+			if (Directory.Exists(dllDir) && File.Exists(dllAbsolutePath))
 			{
 				SetDllDirectory(dllDir);
 				return true;
@@ -119,7 +119,7 @@ namespace RTedge
 			// RTedgeのbinフォルダの格納場所を読込みの第三優先とする
 			dllDir = Environment.GetEnvironmentVariable("RTEDGE");
 			dllAbsolutePath = dllDir + "bin\\eghgapiWin.dll";
-			if (Directory.Exists(dllDir) == true && File.Exists(dllAbsolutePath) == true)
+			if (Directory.Exists(dllDir) && File.Exists(dllAbsolutePath))
 			{
 				SetDllDirectory(dllDir + "bin");
 				return true;
