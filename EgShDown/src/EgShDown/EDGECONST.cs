@@ -20,10 +20,7 @@ namespace EgShDown {
         public const int MODE_AUTO = 1;
         public const int MODE_SEMIAUTO = 2;    //default
         public const int MODE_MANUAL = 3;
-        /// <summary>
-        /// Same value as MODE_SEMIAUTO. Keep the two equal.
-        /// </summary>
-        public const int DEFAULT_MODE = 2;
+        public const int DEFAULT_MODE = MODE_SEMIAUTO;
 
         public const string PROP_MYSERV_CYCLE = "SERVICE.EgShDown.Cycle";
         public const int DEFAULT_CYCLE = 1;
