@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace RTedge
 {
 	/// <summary>
-	/// Numbers and layouts shared by EgBoot, its services and the engine (shared/DESIGN.md).
+	/// Numbers and layouts shared by EgBoot, its services and the engine.
 	/// </summary>
 	public static class EGDEFINE
 	{

@@ -37,7 +37,7 @@ namespace RTedge
 			EG_ATT_WRONCE = 0x0004,
 		}
 
-		/// <summary>Stored type codes (shared/DESIGN.md), as EGDEFINE.egTagDataType.</summary>
+		/// <summary>Stored type codes, as EGDEFINE.egTagDataType.</summary>
 		public enum EG_DATATYPE : ushort
 		{
 			EG_UINT32 = 7,
