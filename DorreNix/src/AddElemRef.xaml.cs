@@ -300,7 +300,7 @@ namespace DorreNix
 
                 List<TagRef> newTagRefsINList = new List<TagRef>();
 
-                Service service = new Service();
+                Service service;
                 foreach (TagRef item in this.ElemRefLBX.SelectedItems)
                 {
                     newTagRefsINList.Add(item);
@@ -342,7 +342,7 @@ namespace DorreNix
 
                 List<TagRef> newTagRefsOUTList = new List<TagRef>();
 
-                Service service = new Service();
+                Service service;
                 foreach (TagRef item in this.ElemRefLBX.SelectedItems)
                 {
                     newTagRefsOUTList.Add(item);
@@ -385,7 +385,7 @@ namespace DorreNix
 
                 List<CollectorRef> newCollectorRefList = new List<CollectorRef>();
 
-                Service service = new Service();
+                Service service;
                 // Collectors are stored by name only, so each selected Collector becomes a new
                 // CollectorRef that carries its Name.
                 foreach (Collector item in this.ElemRefLBX.SelectedItems)

@@ -79,11 +79,9 @@ namespace DorreNix
                         object itemData = MainWindow.projMgmt.GetItemData(services);
                         if (itemData != null)
                         {
-                            List<RTedgeXmlObj.Service> tmp = itemData as List<RTedgeXmlObj.Service>;
-                            if (tmp != null)
+                            List<RTedgeXmlObj.Service> list = itemData as List<RTedgeXmlObj.Service>;
+                            if (list != null)
                             {
-                                List<RTedgeXmlObj.Service> list = tmp;
-
                                 // The service list is moved with the same indices as the tree,
                                 // which requires both to be in the same order beforehand.
                                 RTedgeXmlObj.Service selected_item = list[i];

@@ -239,13 +239,11 @@ namespace DorreNix
             EciFileMgmt eciFileMgmt;
             readFailures = new List<string>();
 
-            EciProject prjPath = new EciProject();
-
             // The project path is set even if no listed file loads. It can therefore be saved
             // back, with an empty file list.
             eciProj.eciProjName = filename;
 
-            prjPath = MnXmlUtility.LoadFromFile<EciProject>(filename);
+            EciProject prjPath = MnXmlUtility.LoadFromFile<EciProject>(filename);
 
             // eciList keeps the order of EciFiles in the project file, minus any entries that
             // failed.
@@ -261,7 +259,6 @@ namespace DorreNix
                     continue;
                 }
 
-                eciFileMgmt = new EciFileMgmt();
                 // ReadEciFile returns null for a file it cannot read. That file is reported in
                 // readFailures, and loading continues with the rest.
                 eciFileMgmt = EciFileMgmt.ReadEciFile(filename_next);

@@ -224,7 +224,6 @@ namespace DorreNix
 
             foreach (EciFileMgmt obj in eciProjMgmt.eciList)
             {
-                item = new TreeItem();
                 item = EciFileMgmt2TreeItem(obj);
                 item.Index = index++;
                 column.Add(item);
@@ -249,8 +248,6 @@ namespace DorreNix
             column.Filename = eciFileMgmt.eciFileName;
             column.Children = new ObservableCollection<TreeItem>();
 
-            item = new TreeItem();
-            tmp = new TreeItem();
             // RTedge gets its children in the order Tags, Datasets, Services. AddTags,
             // AddDatasets, SearchMailboxes(int) and SearchDatasetTagRef all depend on that order.
             item = GetListRTedge(eciFileMgmt, column);
@@ -714,11 +711,9 @@ namespace DorreNix
         /// <param name="data"></param>
         public void AddDataset(RTedgeXmlObj.Dataset data)
         {
-            TreeItem dataset = new TreeItem();
-            TreeItem datasets = new TreeItem();
-            dataset = CreateDataset(data);
+            TreeItem dataset = CreateDataset(data);
 
-            datasets = SearchDatasets();
+            TreeItem datasets = SearchDatasets();
             dataset.Parent = datasets;
             dataset.Filename = datasets.Filename;
             // Index is the count before Add, so the dataset lands last and already matches its
@@ -746,15 +741,13 @@ namespace DorreNix
         /// <param name="tagRefs"></param>
         public void AddDatasetTagRef(int index, List<RTedgeXmlObj.TagRef> tagRefs)
         {
-            TreeItem SelectedItem = new TreeItem();
             // This node must be a Dataset, its TagRefs group or one of its refs. For other types
             // the search returns null. A Dataset without a TagRefs group gets one created.
-            SelectedItem = SearchDatasetTagRefs();
+            TreeItem SelectedItem = SearchDatasetTagRefs();
 
             TreeItem tmpItem;
             foreach (RTedgeXmlObj.TagRef data in tagRefs)
             {
-                tmpItem = new TreeItem();
                 tmpItem = CreateDatasetTagRef(data);
                 tmpItem.Parent = SelectedItem;
                 tmpItem.Filename = SelectedItem.Filename;
@@ -784,15 +777,13 @@ namespace DorreNix
         /// <param name="tagRefs"></param>
         public void AddTagRef(int index, List<RTedgeXmlObj.TagRef> tagRefs)
         {
-            TreeItem SelectedItem = new TreeItem();
             // This node must be a Service, its TagRefs group or a TagRef. A Service without the
             // group gets one inserted.
-            SelectedItem = SearchTagRefs();
+            TreeItem SelectedItem = SearchTagRefs();
 
             TreeItem tmpItem;
             foreach (RTedgeXmlObj.TagRef data in tagRefs)
             {
-                tmpItem = new TreeItem();
                 tmpItem = CreateTagRef(data);
                 tmpItem.Parent = SelectedItem;
                 tmpItem.Filename = SelectedItem.Filename;
@@ -820,15 +811,13 @@ namespace DorreNix
         /// <param name="tagRefs"></param>
         public void AddTagRefIN(int index, List<RTedgeXmlObj.TagRef> tagRefs)
         {
-            TreeItem SelectedItem = new TreeItem();
             // This node must be a Service, its TagRefs_IN group or a TagRef_IN. Other types give
             // null.
-            SelectedItem = SearchTagRefsIN();
+            TreeItem SelectedItem = SearchTagRefsIN();
 
             TreeItem tmpItem;
             foreach (RTedgeXmlObj.TagRef data in tagRefs)
             {
-                tmpItem = new TreeItem();
                 tmpItem = CreateTagRefIN(data);
                 tmpItem.Parent = SelectedItem;
                 tmpItem.Filename = SelectedItem.Filename;
@@ -856,15 +845,13 @@ namespace DorreNix
         /// <param name="tagRefs"></param>
         public void AddTagRefOUT(int index, List<RTedgeXmlObj.TagRef> tagRefs)
         {
-            TreeItem SelectedItem = new TreeItem();
             // This node must be a Service, its TagRefs_OUT group or a TagRef_OUT. Other types give
             // null.
-            SelectedItem = SearchTagRefsOUT();
+            TreeItem SelectedItem = SearchTagRefsOUT();
 
             TreeItem tmpItem;
             foreach (RTedgeXmlObj.TagRef data in tagRefs)
             {
-                tmpItem = new TreeItem();
                 tmpItem = CreateTagRefOUT(data);
                 tmpItem.Parent = SelectedItem;
                 tmpItem.Filename = SelectedItem.Filename;
@@ -879,12 +866,11 @@ namespace DorreNix
         /// <param name="tagRef"></param>
         public static TreeItem CreateTagRefOUT(RTedgeXmlObj.TagRef tagRef)
         {
-            TreeItem tmpItem = new TreeItem
+            return new TreeItem
             {
                 Name = tagRef.Name,
                 ItemType = (int)DorreNix.ItemType.TagRefOUT
             };
-            return tmpItem;
         }
 
         /// <summary>
@@ -910,12 +896,11 @@ namespace DorreNix
         /// <param name="collector"></param>
         public static TreeItem CreateCollector(RTedgeXmlObj.Collector collector)
         {
-            TreeItem tmpItem = new TreeItem
+            return new TreeItem
             {
                 Name = collector.Name,
                 ItemType = (int)DorreNix.ItemType.Collector
             };
-            return tmpItem;
         }
 
         /// <summary>
@@ -944,12 +929,11 @@ namespace DorreNix
         /// <param name="collectorref"></param>
         public static TreeItem CreateCollectorRef(RTedgeXmlObj.CollectorRef collectorref)
         {
-            TreeItem tmpItem = new TreeItem
+            return new TreeItem
             {
                 Name = collectorref.Name,
                 ItemType = (int)DorreNix.ItemType.CollectorRef
             };
-            return tmpItem;
         }
 
         /// <summary>
@@ -975,12 +959,11 @@ namespace DorreNix
         /// <param name="mailbox"></param>
         public static TreeItem CreateMailbox(RTedgeXmlObj.MailBox mailbox)
         {
-            TreeItem tmpItem = new TreeItem
+            return new TreeItem
             {
                 Name = mailbox.Name,
                 ItemType = (int)DorreNix.ItemType.MailBox
             };
-            return tmpItem;
         }
 
         /// <summary>
@@ -1005,13 +988,12 @@ namespace DorreNix
         /// </summary>
         private TreeItem SearchMailboxes(int index)
         {
-            TreeItem SelectedItem = new TreeItem();
             // This path is purely positional: first child, then its third child, then the child at
             // index, then that child's eighth child, MailBoxes. It depends on the exact child order
             // built by EciFileMgmt2TreeItem and GetListServices. This node must be a file-level
             // node and index a position in the services list. A level with too few children throws
             // ArgumentOutOfRangeException.
-            SelectedItem = _children[0]._children[2]._children[index]._children[7];
+            TreeItem SelectedItem = _children[0]._children[2]._children[index]._children[7];
             return SelectedItem;
         }
 
@@ -1020,9 +1002,7 @@ namespace DorreNix
         /// </summary>
         public void AddTag2Tags(RTedgeXmlObj.Tag tag)
         {
-            TreeItem tags = new TreeItem();
-
-            tags = SearchTags();
+            TreeItem tags = SearchTags();
 
             // SearchTags returns null from node types it does not handle, such as a Dataset, and
             // then nothing is added.
@@ -1037,11 +1017,9 @@ namespace DorreNix
         /// </summary>
         public void AddService2Services(RTedgeXmlObj.Service service)
         {
-            TreeItem services = new TreeItem();
-
             // This must be a file, RTedge or Services node. From other types the search returns
             // null.
-            services = SearchServices();
+            TreeItem services = SearchServices();
 
             services.AddService(service);
         }
@@ -1051,10 +1029,8 @@ namespace DorreNix
         /// </summary>
         public void AddMailbox2Mailboxes(RTedgeXmlObj.MailBox mailBox)
         {
-            TreeItem mailboxes = new TreeItem();
-
             // This must be a Service, MailBoxes or MailBox node. Other types return null.
-            mailboxes = SearchMailboxes();
+            TreeItem mailboxes = SearchMailboxes();
 
             mailboxes.AddMailbox(mailBox);
         }
@@ -1315,13 +1291,11 @@ namespace DorreNix
         /// <returns></returns>
         private TreeItem SearchDatasetTagRef(int index)
         {
-            TreeItem tagrefs = new TreeItem();
-
             // Positional path from a file-level node: RTedge at 0, then its Datasets group at 1
             // (order set in EciFileMgmt2TreeItem), then the dataset at index, then its TagRefs
             // group, which GetListDatasets always puts first. Any change in that order changes
             // which node is returned.
-            tagrefs = _children[0]._children[1]._children[index]._children[0];
+            TreeItem tagrefs = _children[0]._children[1]._children[index]._children[0];
 
             return tagrefs;
         }
