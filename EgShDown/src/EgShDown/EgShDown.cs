@@ -38,12 +38,12 @@ namespace EgShDown {
 				int timeOutSec = 1;//Default
 				if (1 <= args.Count()) {
 					for (int i = 0; i < args.Count(); i++) {
-						string[] str2 = args[i].Split('=');
-						if (1 < str2.Count()) {
-							if (str2[0].Trim() == "Timeout") {
+						string[] keyValue = args[i].Split('=');
+						if (1 < keyValue.Count()) {
+							if (keyValue[0].Trim() == "Timeout") {
 								// If the value doesn't parse, TryParse sets timeOutSec to 0, so
 								// both waits below return without polling.
-								int.TryParse(str2[1].Trim(), out timeOutSec);
+								int.TryParse(keyValue[1].Trim(), out timeOutSec);
 							}
 						}
 					}
@@ -138,7 +138,7 @@ namespace EgShDown {
 				object objPath = new object();
 				object objArg = new object();
 				object objNode = new object();
-				object objLSName = new object();
+				object objMboxName = new object();
 				object varStatus = new object();
 				object varError = new object();
 				object varRun = new object();
@@ -151,7 +151,7 @@ namespace EgShDown {
 				ret |= this.EGAPI.EgServiceGetPropertyByIndex(idx, "Path", ref objPath);
 				ret |= this.EGAPI.EgServiceGetPropertyByIndex(idx, "Arg", ref objArg);
 				ret |= this.EGAPI.EgServiceGetPropertyByIndex(idx, "NodeName", ref objNode);
-				ret |= this.EGAPI.EgServiceGetPropertyByIndex(idx, "MailboxName", ref objLSName);
+				ret |= this.EGAPI.EgServiceGetPropertyByIndex(idx, "MailboxName", ref objMboxName);
 				ret |= this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Status", objName.ToString()), ref varStatus, false);
 				ret |= this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Error", objName.ToString()), ref varError, false);
 				ret |= this.EGAPI.EgTagRead(string.Format("SERVICE.{0}.Run", objName.ToString()), ref varRun, false);
@@ -166,7 +166,7 @@ namespace EgShDown {
 					item.Var_Error = varError;
 					item.Var_Run = varRun;
 					item.Var_Live = varLive;
-					item.MboxName = objLSName.ToString();
+					item.MboxName = objMboxName.ToString();
 
 					return item;
 				} else {
@@ -233,7 +233,7 @@ namespace EgShDown {
 				// enumeration time. Zero or a negative value gives no polls. The check comes
 				// before the sleep, so the method returns at once if nothing is active.
 				int cnt = timeOutSec * 10;
-				for (int sec = 0; sec < cnt; sec++) {
+				for (int poll = 0; poll < cnt; poll++) {
 					System.Console.Write(".");
 					if (!HasActiveContainer(excludedCont)) break;
 					System.Threading.Thread.Sleep(100);
