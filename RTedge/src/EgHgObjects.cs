@@ -106,10 +106,10 @@ namespace RTedge
 		{
 		}
 
-		public EgHgEdgeIOPort(IntPtr entry, string srcAddr, string addrName, uint index, uint offset, byte bitUse, byte bitPos, byte maxBit, byte isValied)
+		public EgHgEdgeIOPort(IntPtr entry, string srcAddr, string addrName, uint index, uint offset, byte bitUse, byte bitPos, byte maxBit, byte isValid)
 		{
 			Entry = entry; SrcAddr = srcAddr; AddrName = addrName; Index = index; Offset = offset;
-			BitUse = bitUse; BitPos = bitPos; MaxBit = maxBit; IsValied = isValied;
+			BitUse = bitUse; BitPos = bitPos; MaxBit = maxBit; IsValied = isValid;
 		}
 	}
 
