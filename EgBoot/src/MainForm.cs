@@ -110,9 +110,7 @@ namespace EgBoot
                 //--------------------------------
                 // RT-edge初期化
                 //--------------------------------
-                edge_API.EDGECONFIG c_egf;
-                c_egf = new edge_API.EDGECONFIG();
-                c_egf = EGAPI.EDGE_CONFIG_DEFAULT;
+                edge_API.EDGECONFIG c_egf = EGAPI.EDGE_CONFIG_DEFAULT;
                 c_egf.bReadXmlF = 0;
 
                 // Engine messages from other services reach UserMessageHandler through this

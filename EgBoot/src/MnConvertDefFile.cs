@@ -47,7 +47,7 @@ namespace EgBoot
         /// </summary>
         public ObjList<TagTriggerInfo> ListTagTriggers;
         
-        private edge_API EGAPI = new edge_API();
+        private edge_API EGAPI;
 
         //リンクタグ情報格納
         public LinkTag LinkTagTbl = new LinkTag();
@@ -1754,15 +1754,12 @@ namespace EgBoot
         {
             try
             {
-                string[] args = new string[] { };
                 Object wk = new EGDEFINE.RGMSPRAMTSTRING1();
                 // If the parameter block cannot be unpacked, the method returns silently.
                 if (RTedge.egCommonFunc.fnByToObj(paramArray, ref wk) != 0)
                     return;
                 EGDEFINE.RGMSPRAMTSTRING1 stRgmsClct = (EGDEFINE.RGMSPRAMTSTRING1)wk;
-                Array.Resize<string>(ref args, args.Length + 1);
-                args[args.Length - 1] = stRgmsClct.stParam;
-                string fileName = args[0];
+                string fileName = stRgmsClct.stParam;
                 if (System.IO.Path.GetFileNameWithoutExtension(fileName) != "xml")
                 {
                     fileName = System.IO.Path.ChangeExtension(fileName, "xml");
