@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using RTedge;
-using edge_API = RTedge.edge_API;
 
 namespace EgBrow {
 	//----------------------------------------------------------------------

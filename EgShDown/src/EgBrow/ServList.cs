@@ -1,4 +1,3 @@
-using System.IO;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
