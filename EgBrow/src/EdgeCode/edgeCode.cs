@@ -22,7 +22,7 @@ namespace EdgeCode
         private CancellationTokenSource mThreadOutServiceTS;
 
         // message numbers
-        private const int MSG_KILL = 101;
+        private const int MSG_KILL = (int)EGDEFINE.emMessageDefine.MESS_SERVICE_STOP;
         private const int MSG_START = 102;
         private const int MSG_PAUSE = 103;
         private const int MSG_NOTIFICATION = 104;
@@ -44,7 +44,7 @@ namespace EdgeCode
         private const ushort TYPE_FIFO16 = 14;
 
         // status codes
-        private const int ERR_TAG_NOT_EXIST = -2147482365;
+        private const int ERR_TAG_NOT_EXIST = (int)edge_API.EG_STATUS.ERR_TAG_NOT_EXIST;
 
         // for main app
         public delegate void CallbackMainClose();
