@@ -540,67 +540,67 @@ namespace DorreNix
             switch (treeItem.ItemType)
             {
                 case (int)ItemType.ECI:
-                    ret = (object)(GetEciData(listNo));
+                    ret = GetEciData(listNo);
                     break;
                 case (int)ItemType.Tags:
-                    ret = (object)(GetTagsData(listNo, treeItem));
+                    ret = GetTagsData(listNo, treeItem);
                     break;
                 case (int)ItemType.Tag:
-                    ret = (object)(GetTagData(listNo, treeItem));
+                    ret = GetTagData(listNo, treeItem);
                     break;
                 case (int)ItemType.Datasets:
-                    ret = (object)(GetDatasetsData(listNo, treeItem));
+                    ret = GetDatasetsData(listNo, treeItem);
                     break;
                 case (int)ItemType.Dataset:
-                    ret = (object)(GetDatasetData(listNo, treeItem));
+                    ret = GetDatasetData(listNo, treeItem);
                     break;
                 case (int)ItemType.DatasetTagRefs:
-                    ret = (object)(GetDatasetTagRefsData(listNo, treeItem));
+                    ret = GetDatasetTagRefsData(listNo, treeItem);
                     break;
                 case (int)ItemType.DatasetTagRef:
-                    ret = (object)(GetDatasetTagRefData(listNo, treeItem));
+                    ret = GetDatasetTagRefData(listNo, treeItem);
                     break;
                 case (int)ItemType.TagRefs:
-                    ret = (object)(GetTagRefsData(listNo, treeItem));
+                    ret = GetTagRefsData(listNo, treeItem);
                     break;
                 case (int)ItemType.TagRef:
-                    ret = (object)(GetTagRefData(listNo, treeItem));
+                    ret = GetTagRefData(listNo, treeItem);
                     break;
                 case (int)ItemType.TagRefsIN:
-                    ret = (object)(GetTagRefsINData(listNo, treeItem));
+                    ret = GetTagRefsINData(listNo, treeItem);
                     break;
                 case (int)ItemType.TagRefIN:
-                    ret = (object)(GetTagRefINData(listNo, treeItem));
+                    ret = GetTagRefINData(listNo, treeItem);
                     break;
                 case (int)ItemType.TagRefsOUT:
-                    ret = (object)(GetTagRefsOUTData(listNo, treeItem));
+                    ret = GetTagRefsOUTData(listNo, treeItem);
                     break;
                 case (int)ItemType.TagRefOUT:
-                    ret = (object)(GetTagRefOUTData(listNo, treeItem));
+                    ret = GetTagRefOUTData(listNo, treeItem);
                     break;
                 case (int)ItemType.Services:
-                    ret = (object)(GetServicesData(listNo));
+                    ret = GetServicesData(listNo);
                     break;
                 case (int)ItemType.Service:
-                    ret = (object)(GetServiceData(listNo, treeItem));
+                    ret = GetServiceData(listNo, treeItem);
                     break;
                 case (int)ItemType.Collectors:
-                    ret = (object)(GetCollectorsData(listNo, treeItem));
+                    ret = GetCollectorsData(listNo, treeItem);
                     break;
                 case (int)ItemType.Collector:
-                    ret = (object)(GetCollectorData(listNo, treeItem));
+                    ret = GetCollectorData(listNo, treeItem);
                     break;
                 case (int)ItemType.CollectorRefs:
-                    ret = (object)(GetCollectorRefsData(listNo, treeItem));
+                    ret = GetCollectorRefsData(listNo, treeItem);
                     break;
                 case (int)ItemType.CollectorRef:
-                    ret = (object)(GetCollectorRefData(listNo, treeItem));
+                    ret = GetCollectorRefData(listNo, treeItem);
                     break;
                 case (int)ItemType.MailBoxes:
-                    ret = (object)(GetMailboxesData(listNo, treeItem));
+                    ret = GetMailboxesData(listNo, treeItem);
                     break;
                 case (int)ItemType.MailBox:
-                    ret = (object)(GetMailboxData(listNo, treeItem));
+                    ret = GetMailboxData(listNo, treeItem);
                     break;
             }
             return ret;
@@ -614,7 +614,7 @@ namespace DorreNix
         private object GetEciData(int listNo)
         {
             // The index is wrapped as given, without a range check.
-            return (object)(new RTedgeECI(listNo));
+            return new RTedgeECI(listNo);
         }
 
         #region Tags
@@ -638,7 +638,7 @@ namespace DorreNix
             {
                 if (nTreeItem == null)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Tags);
+                    ret = this.eciList[listNo].eciData.Tags;
                 }
                 else
                 {
@@ -647,7 +647,7 @@ namespace DorreNix
                     nListNo = treeItem.Parent.Index;    // サービス要素リストアドレス
                     if (nListNo < this.eciList[listNo].eciData.Services.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Services[nListNo].Tags);
+                        ret = this.eciList[listNo].eciData.Services[nListNo].Tags;
                     }
                 }
             }
@@ -675,7 +675,7 @@ namespace DorreNix
                 {
                     if (treeItem.Index < this.eciList[listNo].eciData.Tags.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Tags[treeItem.Index]);
+                        ret = this.eciList[listNo].eciData.Tags[treeItem.Index];
                     }
                 }
                 else
@@ -685,7 +685,7 @@ namespace DorreNix
                     nListNo = GetIndexOfParentList(treeItem);    // サービス要素リストアドレス
                     if (nListNo < this.eciList[listNo].eciData.Services.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nListNo].Tags.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Services[nListNo].Tags[treeItem.Index]);
+                        ret = this.eciList[listNo].eciData.Services[nListNo].Tags[treeItem.Index];
                     }
                 }
             }
@@ -713,7 +713,7 @@ namespace DorreNix
             {
                 if (nTreeItem == null)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Datasets);
+                    ret = this.eciList[listNo].eciData.Datasets;
                 }
                 else
                 {
@@ -722,7 +722,7 @@ namespace DorreNix
                     nListNo = treeItem.Parent.Index;    // サービス要素リストアドレス
                     if (nListNo < this.eciList[listNo].eciData.Services.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Services[nListNo].Datasets);
+                        ret = this.eciList[listNo].eciData.Services[nListNo].Datasets;
                     }
                 }
             }
@@ -750,7 +750,7 @@ namespace DorreNix
                 {
                     if (treeItem.Index < this.eciList[listNo].eciData.Datasets.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Datasets[treeItem.Index]);
+                        ret = this.eciList[listNo].eciData.Datasets[treeItem.Index];
                     }
                 }
                 else
@@ -759,7 +759,7 @@ namespace DorreNix
                     nListNo = GetIndexOfParentList(treeItem);    // サービス要素リストアドレス
                     if (nListNo < this.eciList[listNo].eciData.Services.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nListNo].Datasets.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Services[nListNo].Datasets[treeItem.Index]);
+                        ret = this.eciList[listNo].eciData.Services[nListNo].Datasets[treeItem.Index];
                     }
                 }
             }
@@ -790,7 +790,7 @@ namespace DorreNix
                 {
                     if (nListNo < this.eciList[listNo].eciData.Datasets.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Datasets[nListNo].TagRefs);
+                        ret = this.eciList[listNo].eciData.Datasets[nListNo].TagRefs;
                     }
                 }
                 else
@@ -799,7 +799,7 @@ namespace DorreNix
                     // datasets are searched.
                     if (nListNo < this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets[nListNo].TagRefs);
+                        ret = this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets[nListNo].TagRefs;
                     }
                 }
             }
@@ -830,14 +830,14 @@ namespace DorreNix
                 {
                     if (nListNo < this.eciList[listNo].eciData.Datasets.Count && treeItem.Index < this.eciList[listNo].eciData.Datasets[nListNo].TagRefs.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Datasets[nListNo].TagRefs[treeItem.Index]);
+                        ret = this.eciList[listNo].eciData.Datasets[nListNo].TagRefs[treeItem.Index];
                     }
                 }
                 else
                 {
                     if (nListNo < this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets[nListNo].TagRefs.Count)
                     {
-                        ret = (object)(this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets[nListNo].TagRefs[treeItem.Index]);
+                        ret = this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets[nListNo].TagRefs[treeItem.Index];
                     }
                 }
 
@@ -864,7 +864,7 @@ namespace DorreNix
                 nListNo = treeItem.Parent.Index;    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].TagRefs);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].TagRefs;
                 }
             }
 
@@ -888,7 +888,7 @@ namespace DorreNix
                 nListNo = GetIndexOfParentList(treeItem);    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nListNo].TagRefs.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].TagRefs[treeItem.Index]);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].TagRefs[treeItem.Index];
                 }
             }
 
@@ -914,7 +914,7 @@ namespace DorreNix
                 nListNo = treeItem.Parent.Index;    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].TagRefs_IN);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].TagRefs_IN;
                 }
             }
 
@@ -936,7 +936,7 @@ namespace DorreNix
                 nListNo = GetIndexOfParentList(treeItem);    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nListNo].TagRefs_IN.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].TagRefs_IN[treeItem.Index]);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].TagRefs_IN[treeItem.Index];
                 }
             }
             return ret;
@@ -961,7 +961,7 @@ namespace DorreNix
                 nListNo = treeItem.Parent.Index;    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].TagRefs_OUT);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].TagRefs_OUT;
                 }
             }
 
@@ -983,7 +983,7 @@ namespace DorreNix
                 nListNo = GetIndexOfParentList(treeItem);    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nListNo].TagRefs_OUT.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].TagRefs_OUT[treeItem.Index]);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].TagRefs_OUT[treeItem.Index];
                 }
             }
             return ret;
@@ -1002,7 +1002,7 @@ namespace DorreNix
 
             if (listNo < this.eciList.Count)
             {
-                ret = (object)(this.eciList[listNo].eciData.Services);
+                ret = this.eciList[listNo].eciData.Services;
             }
 
             return ret;
@@ -1020,7 +1020,7 @@ namespace DorreNix
 
             if (listNo < this.eciList.Count && treeItem.Index < this.eciList[listNo].eciData.Services.Count)
             {
-                ret = (object)(this.eciList[listNo].eciData.Services[treeItem.Index]);
+                ret = this.eciList[listNo].eciData.Services[treeItem.Index];
             }
 
             return ret;
@@ -1045,7 +1045,7 @@ namespace DorreNix
                 nListNo = treeItem.Parent.Index;    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].Collectors);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].Collectors;
                 }
             }
 
@@ -1068,7 +1068,7 @@ namespace DorreNix
                 nListNo = GetIndexOfParentList(treeItem);    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nListNo].Collectors.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].Collectors[treeItem.Index]);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].Collectors[treeItem.Index];
                 }
             }
 
@@ -1094,7 +1094,7 @@ namespace DorreNix
                 nListNo = treeItem.Parent.Index;    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].CollectorRefs);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].CollectorRefs;
                 }
             }
 
@@ -1117,7 +1117,7 @@ namespace DorreNix
                 nListNo = GetIndexOfParentList(treeItem);    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nListNo].CollectorRefs.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].CollectorRefs[treeItem.Index]);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].CollectorRefs[treeItem.Index];
                 }
             }
             return ret;
@@ -1142,7 +1142,7 @@ namespace DorreNix
                 nListNo = treeItem.Parent.Index;    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].MailBoxes);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].MailBoxes;
                 }
             }
 
@@ -1166,7 +1166,7 @@ namespace DorreNix
                 nListNo = GetIndexOfParentList(treeItem);    // サービス要素リストアドレス
                 if (listNo < this.eciList.Count && nListNo < this.eciList[listNo].eciData.Services.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nListNo].MailBoxes.Count)
                 {
-                    ret = (object)(this.eciList[listNo].eciData.Services[nListNo].MailBoxes[treeItem.Index]);
+                    ret = this.eciList[listNo].eciData.Services[nListNo].MailBoxes[treeItem.Index];
                 }
             }
 
