@@ -1128,7 +1128,7 @@ namespace RTedge
 				else
 				{
 					this.PrintSysLog(edge_FW.EG_LOG_ERR, "Could not be added TagTrigger because the number of TagTrigger exceeded.", new string[0]);
-					this.tagTriggerList.Add(new EgHgTagTrigger("__ERROR__", 0, 0, "", IntPtr.Zero, Convert.ToByte(0)));
+					this.tagTriggerList.Add(new EgHgTagTrigger("__ERROR__", 0, 0, "", IntPtr.Zero, 0));
 					nRet = -1;
 				}
 				return nRet;
