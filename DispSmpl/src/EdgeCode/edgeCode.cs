@@ -282,7 +282,7 @@ namespace EdgeCode
                         {
                             // Cancellation is checked once per pass, so the loop may run up to one
                             // more full cycle after Release.
-                            if (cancelToken.IsCancellationRequested == true) break;
+                            if (cancelToken.IsCancellationRequested) break;
 
                             // The heartbeat counter wraps to 0 after uint.MaxValue.
                             STATE.Live++;
@@ -339,7 +339,7 @@ namespace EdgeCode
                     await STATE.hInTrigSem.WaitAsync();
                     // The token is checked only after a wake-up, so a cancelled thread ends only
                     // after one more kick.
-                    if (cancelToken.IsCancellationRequested == true) break;
+                    if (cancelToken.IsCancellationRequested) break;
                     STATE.Error = (result != 0) ? true : false;
                 }
 
@@ -376,7 +376,7 @@ namespace EdgeCode
 
                         // As with the input thread, a cancelled waiter ends at its next kick;
                         // Release gives that kick.
-                        if (cancelToken.IsCancellationRequested == true) break;
+                        if (cancelToken.IsCancellationRequested) break;
 
                         //queueに空く余裕あれば
                         bool recRet;
@@ -426,7 +426,7 @@ namespace EdgeCode
                     {
                         STATE.hOutTrigSem2.Wait();
 
-                        if (cancelToken.IsCancellationRequested == true) break;
+                        if (cancelToken.IsCancellationRequested) break;
 
                         // With no collect reference there is no dataset to decode by, so the
                         // records stay in the mailbox.
