@@ -340,7 +340,7 @@ namespace EdgeCode
                     // The token is checked only after a wake-up, so a cancelled thread ends only
                     // after one more kick.
                     if (cancelToken.IsCancellationRequested) break;
-                    STATE.Error = (result != 0) ? true : false;
+                    STATE.Error = result != 0;
                 }
 
             }
@@ -362,7 +362,7 @@ namespace EdgeCode
                 // at once and never waits on the semaphore.
                 if (EGAPI.EGFW.clctRefList.Count == 0)
                 {
-                    STATE.Error = (result != 0) ? true : false;
+                    STATE.Error = result != 0;
                     return;
                 }
 
