@@ -605,15 +605,15 @@ namespace EgBoot
                     msgObj.No = CUtility.fStringToUint(_message.No);
                     msgObj.DestName = _message.DestName;
                     // Casting to byte keeps the low 8 bits, so 300 becomes 44.
-                    msgObj.ExecTiming = (byte)CUtility.fStringToUint(_message.ExecTiming); ;
-                    msgObj.Timer = (byte)CUtility.fStringToUint(_message.Timer); ;
+                    msgObj.ExecTiming = (byte)CUtility.fStringToUint(_message.ExecTiming);
+                    msgObj.Timer = (byte)CUtility.fStringToUint(_message.Timer);
                     msgObj.ArgType = (byte)egCommonFunc.SetString2TagType(_message.ArgType);
                     // Size is taken from the configuration only for string-or-later types and ANY;
                     // for other types it is left unset.
                     if (msgObj.ArgType >= (byte)EGDEFINE.egTagDataType.eg_TYPE_STRING ||
                         msgObj.ArgType == (byte)EGDEFINE.egTagDataType.eg_TYPE_ANY)
                     {
-                        msgObj.Size = CUtility.fStringToUint(_message.Size); ;
+                        msgObj.Size = CUtility.fStringToUint(_message.Size);
                     }
                     // The argument buffer is EG_MESSAGE_ARG_SIZE + 1 bytes. Longer converted
                     // arguments make Array.Copy throw, which abandons the remaining messages and
@@ -1375,7 +1375,7 @@ namespace EgBoot
                     }
 
                     // The 10 ms gap spaces out consecutive launches.
-                    System.Threading.Thread.Sleep(10); ;
+                    System.Threading.Thread.Sleep(10);
                 }
                 // The owner's references, collectors, mailboxes, messages and INITEND are sent
                 // once, after every other service has been dispatched.
