@@ -28,20 +28,20 @@ namespace EdgeCode
         private const int MSG_NOTIFICATION = 104;
 
         // tag types
-        private const ushort TYPE_BOOL = 1;
-        private const ushort TYPE_I1 = 2;
-        private const ushort TYPE_UI1 = 3;
-        private const ushort TYPE_I2 = 4;
-        private const ushort TYPE_UI2 = 5;
-        private const ushort TYPE_I4 = 6;
-        private const ushort TYPE_UI4 = 7;
-        private const ushort TYPE_I8 = 8;
-        private const ushort TYPE_UI8 = 9;
-        private const ushort TYPE_R4 = 10;
-        private const ushort TYPE_R8 = 11;
-        private const ushort TYPE_VOID = 12;
-        private const ushort TYPE_BYTEARRAY = 13;
-        private const ushort TYPE_FIFO16 = 14;
+        private const ushort TYPE_BOOL = (ushort)EGDEFINE.egTagDataType.egBOOL;
+        private const ushort TYPE_I1 = (ushort)EGDEFINE.egTagDataType.egINT8;
+        private const ushort TYPE_UI1 = (ushort)EGDEFINE.egTagDataType.egUINT8;
+        private const ushort TYPE_I2 = (ushort)EGDEFINE.egTagDataType.egINT16;
+        private const ushort TYPE_UI2 = (ushort)EGDEFINE.egTagDataType.egUINT16;
+        private const ushort TYPE_I4 = (ushort)EGDEFINE.egTagDataType.egINT32;
+        private const ushort TYPE_UI4 = (ushort)EGDEFINE.egTagDataType.egUINT32;
+        private const ushort TYPE_I8 = (ushort)EGDEFINE.egTagDataType.egINT64;
+        private const ushort TYPE_UI8 = (ushort)EGDEFINE.egTagDataType.egUINT64;
+        private const ushort TYPE_R4 = (ushort)EGDEFINE.egTagDataType.egFLOAT32;
+        private const ushort TYPE_R8 = (ushort)EGDEFINE.egTagDataType.egFLOAT64;
+        private const ushort TYPE_VOID = (ushort)EGDEFINE.egTagDataType.egSTRING;
+        private const ushort TYPE_BYTEARRAY = (ushort)EGDEFINE.egTagDataType.egSEGMENT;
+        private const ushort TYPE_FIFO16 = (ushort)EGDEFINE.egTagDataType.egFIFO;
 
         // status codes
         private const int ERR_TAG_NOT_EXIST = (int)edge_API.EG_STATUS.ERR_TAG_NOT_EXIST;
