@@ -651,8 +651,7 @@ namespace EdgeCode
                 int result = 0;
                 LOG("[LOG] Start DispSmpl Service");
 
-                edge_API.EDGECONFIG egconf = new edge_API.EDGECONFIG();
-                egconf = EGAPI.EDGE_CONFIG_DEFAULT;
+                edge_API.EDGECONFIG egconf = EGAPI.EDGE_CONFIG_DEFAULT;
                 egconf.mInstMessFunc = MsgHandler;
                 result = EGAPI.EgInit(egconf);
                 // Init failures are only logged. Start-up goes on and the last result decides the
