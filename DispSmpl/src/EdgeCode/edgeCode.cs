@@ -681,20 +681,16 @@ namespace EdgeCode
 
                 //task start
                 mThreadInServiceTS = new CancellationTokenSource();
-                CancellationToken token1 = mThreadInServiceTS.Token;
-                this.ThreadInService(token1);
+                this.ThreadInService(mThreadInServiceTS.Token);
 
                 mThreadOutService1TS = new CancellationTokenSource();
-                var token3 = mThreadOutService1TS.Token;
-                this.ThreadOutService1(token3);
+                this.ThreadOutService1(mThreadOutService1TS.Token);
 
                 mThreadOutService2TS = new CancellationTokenSource();
-                var token4 = mThreadOutService2TS.Token;
-                this.ThreadOutService2(token4);
+                this.ThreadOutService2(mThreadOutService2TS.Token);
 
                 mThreadAutoTS = new CancellationTokenSource();
-                var token2 = mThreadAutoTS.Token;
-                this.ThreadAutoCycle(token2);
+                this.ThreadAutoCycle(mThreadAutoTS.Token);
 
                 // The status is set only after all threads have started. Any exception before this
                 // returns -1 with the status still false.
