@@ -222,15 +222,15 @@ namespace DorreNix
                 MainWindow.projMgmt.GetDataset(selectedItem).TagRefs.AddRange(newTagRefsList);
 
                 // The tree call needs the index of the dataset node itself. When a child node is
-                // selected (ItemType 6), the parent holds that index; for a grandchild (ItemType
-                // 7), the grandparent does.
+                // selected (DatasetTagRefs), the parent holds that index; for a grandchild
+                // (DatasetTagRef), the grandparent does.
                 int index = selectedItem.Index;
                 switch (selectedItem.ItemType)
                 {
-                    case 6:
+                    case (int)ItemType.DatasetTagRefs:
                         index = selectedItem.Parent.Index;
                         break;
-                    case 7:
+                    case (int)ItemType.DatasetTagRef:
                         index = selectedItem.Parent.Parent.Index;
                         break;
                 }
@@ -269,16 +269,16 @@ namespace DorreNix
 
                 service.TagRefs.AddRange(newTagRefsList);
 
-                // Same mapping for service tag references: ItemType 8 reads the index from the
-                // parent and 9 from the grandparent; any other type uses the selected node's own
-                // index.
+                // Same mapping for service tag references: TagRefs reads the index from the
+                // parent and TagRef from the grandparent; any other type uses the selected node's
+                // own index.
                 int index = selectedItem.Index;
                 switch (selectedItem.ItemType)
                 {
-                    case 8:
+                    case (int)ItemType.TagRefs:
                         index = selectedItem.Parent.Index;
                         break;
-                    case 9:
+                    case (int)ItemType.TagRef:
                         index = selectedItem.Parent.Parent.Index;
                         break;
                 }
@@ -314,14 +314,14 @@ namespace DorreNix
 
                 service.TagRefs_IN.AddRange(newTagRefsINList);
 
-                // ItemType 10 takes the index from the parent and 11 from the grandparent.
+                // TagRefsIN takes the index from the parent and TagRefIN from the grandparent.
                 int index = selectedItem.Index;
                 switch (selectedItem.ItemType)
                 {
-                    case 10:
+                    case (int)ItemType.TagRefsIN:
                         index = selectedItem.Parent.Index;
                         break;
-                    case 11:
+                    case (int)ItemType.TagRefIN:
                         index = selectedItem.Parent.Parent.Index;
                         break;
                 }
@@ -356,14 +356,14 @@ namespace DorreNix
 
                 service.TagRefs_OUT.AddRange(newTagRefsOUTList);
 
-                // ItemType 12 takes the index from the parent and 13 from the grandparent.
+                // TagRefsOUT takes the index from the parent and TagRefOUT from the grandparent.
                 int index = selectedItem.Index;
                 switch (selectedItem.ItemType)
                 {
-                    case 12:
+                    case (int)ItemType.TagRefsOUT:
                         index = selectedItem.Parent.Index;
                         break;
-                    case 13:
+                    case (int)ItemType.TagRefOUT:
                         index = selectedItem.Parent.Parent.Index;
                         break;
                 }
@@ -401,14 +401,14 @@ namespace DorreNix
 
                 service.CollectorRefs.AddRange(newCollectorRefList);
 
-                // ItemType 16 takes the index from the parent and 17 from the grandparent.
+                // CollectorRefs takes the index from the parent and CollectorRef from the grandparent.
                 int index = selectedItem.Index;
                 switch (selectedItem.ItemType)
                 {
-                    case 16:
+                    case (int)ItemType.CollectorRefs:
                         index = selectedItem.Parent.Index;
                         break;
-                    case 17:
+                    case (int)ItemType.CollectorRef:
                         index = selectedItem.Parent.Parent.Index;
                         break;
                 }

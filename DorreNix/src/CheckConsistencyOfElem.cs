@@ -40,7 +40,7 @@ namespace DorreNix
             {
                 // This placeholder entry keeps the result list from being empty when every check
                 // passes.
-                errList.Add(new ElemCheckMsg(ErrorKind.Info.ToString(), 0, "", "", "", "[エラーチェック]の結果、エラーはありませんでした。", new TreeItem()));
+                errList.Add(new ElemCheckMsg(ErrorKind.Info.ToString(), Define.ErrorCode.NONE, "", "", "", "[エラーチェック]の結果、エラーはありませんでした。", new TreeItem()));
             }
             //Listの内容をObservableCollectionに移し替える(画面一覧表示用)
             foreach (ElemCheckMsg errdata in errList)
@@ -65,12 +65,12 @@ namespace DorreNix
 
             foreach (TreeItem childItem in treeItem.Children)
             {
-                // The case number decides which data type the item is cast to. A cast that gives
+                // The item type decides which data type the item is cast to. A cast that gives
                 // null makes the item produce no message of its own.
                 switch (childItem.ItemType)
                 {
                     // A Tag item is checked on its own fields only, through CheckTagData.
-                    case 3:
+                    case (int)ItemType.Tag:
                         //タグデータ チェック
                         RTedgeXmlObj.Tag tag = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.Tag;
                         if (tag != null)
@@ -79,7 +79,7 @@ namespace DorreNix
                         }
                         break;
 
-                    case 5:
+                    case (int)ItemType.Dataset:
                         //dataset チェック
                         RTedgeXmlObj.Dataset dset = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.Dataset;
                         if (dset != null)
@@ -113,7 +113,7 @@ namespace DorreNix
                         }
                         break;
 
-                    case 7:
+                    case (int)ItemType.DatasetTagRef:
                         //taglistref in dataset チェック
                         RTedgeXmlObj.TagRef dsetTagRef = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.TagRef;
                         if (dsetTagRef != null)
@@ -145,7 +145,7 @@ namespace DorreNix
                         }
                         break;
 
-                    case 21:
+                    case (int)ItemType.Service:
                         //dependent attribute チェック
                         RTedgeXmlObj.Service srv = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.Service;
                         if (srv != null)
@@ -303,7 +303,7 @@ namespace DorreNix
                         }
                         break;
 
-                    case 9:
+                    case (int)ItemType.TagRef:
                         //taglistref チェック
                         RTedgeXmlObj.TagRef srvTagRef = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.TagRef;
                         if (srvTagRef != null)
@@ -332,7 +332,7 @@ namespace DorreNix
                         }
                         break;
 
-                    case 11:
+                    case (int)ItemType.TagRefIN:
                         //taglistinref チェック
                         RTedgeXmlObj.TagRef tagInRef = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.TagRef;
                         if (tagInRef != null)
@@ -361,7 +361,7 @@ namespace DorreNix
                         }
                         break;
 
-                    case 13:
+                    case (int)ItemType.TagRefOUT:
                         //taglistoutref チェック
                         RTedgeXmlObj.TagRef tagOutRef = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.TagRef;
                         if (tagOutRef != null)
@@ -390,7 +390,7 @@ namespace DorreNix
                         }
                         break;
 
-                    case 15:
+                    case (int)ItemType.Collector:
                         //collector チェック
                         RTedgeXmlObj.Collector clct = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.Collector;
                         if (clct != null)
@@ -513,7 +513,7 @@ namespace DorreNix
                         }
                         break;
 
-                    case 17:
+                    case (int)ItemType.CollectorRef:
                         //collectorref チェック
                         RTedgeXmlObj.CollectorRef clctRef = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.CollectorRef;
                         if (clctRef != null)
@@ -542,7 +542,7 @@ namespace DorreNix
                         }
                         break;
 
-                    case 19:
+                    case (int)ItemType.MailBox:
                         //mailbox チェック
                         RTedgeXmlObj.MailBox mb = eciProjMgmt.GetItemData(childItem) as RTedgeXmlObj.MailBox;
                         if (mb != null)
@@ -736,7 +736,7 @@ namespace DorreNix
                 return Define.ErrorCode.EXCEPT_NUM;
             }
             // The range is inclusive: 1 and 11 pass, 0 and 12 give NUM_OUT_OF_RANGE.
-            if (!IsStrWithinRange(type, 1, 11))
+            if (!IsStrWithinRange(type, (int)Define.PropertyWindow.TagType.Boolean, (int)Define.PropertyWindow.TagType.Double))
             {
                 return Define.ErrorCode.NUM_OUT_OF_RANGE;
             }

@@ -69,9 +69,8 @@ namespace DorreNix
             }
             else if (ret == Define.ErrorCode.OVER_BYTE)
             {
-                // The "24" fills the byte limit into the message text and must match the limit that
-                // the name check applies (Define.DEF_EG_MAX_SERVICENAME).
-                MsgBox.Show(string.Format(Properties.Resources.MSGBOX_ERROR_002_MSGTEXT, "24"), Properties.Resources.MSGBOX_ERROR_002_CAPTION,
+                // The message gives the same byte limit that the name check applies.
+                MsgBox.Show(string.Format(Properties.Resources.MSGBOX_ERROR_002_MSGTEXT, Define.DEF_EG_MAX_SERVICENAME), Properties.Resources.MSGBOX_ERROR_002_CAPTION,
                             System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                 return;
             }

@@ -271,7 +271,7 @@ namespace DorreNix
                 }
                 else if (result == Define.ErrorCode.OVER_BYTE)
                 {
-                    System.Windows.Forms.MessageBox.Show(string.Format(DorreNix.Properties.Resources.MSGBOX_ERROR_002_MSGTEXT, "24"),
+                    System.Windows.Forms.MessageBox.Show(string.Format(DorreNix.Properties.Resources.MSGBOX_ERROR_002_MSGTEXT, Define.DEF_EG_MAX_SERVICENAME),
                                                          DorreNix.Properties.Resources.MSGBOX_ERROR_002_CAPTION,
                                                          System.Windows.Forms.MessageBoxButtons.OK,
                                                          System.Windows.Forms.MessageBoxIcon.Error);
