@@ -223,7 +223,7 @@ namespace EdgeCode
                         case 102: //service start
                             result = StartService();
                             break;
-                        case 101: //service end
+                        case (int)EGDEFINE.emMessageDefine.MESS_SERVICE_STOP: //service end
                             // When a close callback is set, the main form handles shutdown and
                             // KillService is not called here.
                             if (mInstMainClose != null)
