@@ -564,7 +564,7 @@ namespace EdgeCode
         {
             try
             {
-                object ret = new object();
+                object ret = null;
 
                 // The casts below need the tag to hold exactly a byte or a uint. Any other boxed
                 // type throws, the catch returns -1, and the settings after it keep their old
