@@ -774,13 +774,11 @@ namespace EdgeCode
                         byte[] dataEG = new byte[128];
                         object size = new object();
                         object type = new object();
-                        ushort wSize = 0;
-                        ushort wType = 0;
                         uint readSize = 0;
                         var result = this.EGAPI.EgTagGetProperty(TdsLink.pTagName, "Size", ref size);
                         var result2 = this.EGAPI.EgTagGetProperty(TdsLink.pTagName, "Type", ref type);
-                        wSize = (ushort)size;
-                        wType = (ushort)type;
+                        ushort wSize = (ushort)size;
+                        ushort wType = (ushort)type;
                         // A failed property read or decode stops the walk, and 0 is still returned
                         // with the points filled so far.
                         if (result != 0 || result2 != 0 || wSize <= 0)
