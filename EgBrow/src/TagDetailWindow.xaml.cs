@@ -28,8 +28,7 @@ namespace EgBrow
             {
                 Int32 ret;
                 TagItem item = (TagItem)this.DataContext;
-                Object RefVar = EgProc.ConvertData(item);
-                ret = EgProc.WriteTagValue(item.Name, RefVar);
+                ret = EgProc.WriteTagValue(item.Name, EgProc.ConvertData(item));
                 if (ret != 0)
                 {
                     MessageBox.Show("EgTagWrite Error. [" + ret.ToString() + "]", 

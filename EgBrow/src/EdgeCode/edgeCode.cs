@@ -405,10 +405,7 @@ namespace EdgeCode
                 LOG("[LOG] Start EgBrow Service");
 
                 // config edge API
-                edge_API.EDGECONFIG _edgeConf = new edge_API.EDGECONFIG();
-                // This replaces the new instance with the default config, so only the message
-                // handler below differs from the defaults.
-                _edgeConf = EGAPI.EDGE_CONFIG_DEFAULT;
+                edge_API.EDGECONFIG _edgeConf = EGAPI.EDGE_CONFIG_DEFAULT;
                 _edgeConf.mInstMessFunc = new edge_API.InstanceMessageHandler(MsgHandler);
                 result = EGAPI.EgInit(_edgeConf);
                 if (result != 0) { WARN(result); }
@@ -429,18 +426,15 @@ namespace EdgeCode
 
                 // create task thread for receiver
                 mThreadInServiceTS = new CancellationTokenSource();
-                CancellationToken ct1 = mThreadInServiceTS.Token;
-                ThreadInService(ct1);
+                ThreadInService(mThreadInServiceTS.Token);
 
                 // create task thread for sender
                 mThreadOutServiceTS = new CancellationTokenSource();
-                CancellationToken ct2 = mThreadOutServiceTS.Token;
-                ThreadOutService(ct2);
+                ThreadOutService(mThreadOutServiceTS.Token);
 
                 // create task thread for auto cycle
                 mThreadAutoTS = new CancellationTokenSource();
-                CancellationToken ct3 = mThreadAutoTS.Token;
-                ThreadAutoCycle(ct3);
+                ThreadAutoCycle(mThreadAutoTS.Token);
                 
                 // update state
                 STATE.State = true;
@@ -718,7 +712,6 @@ namespace EdgeCode
         {
             int result = 0;
             edge_API.RTCDHEADER _info = new edge_API.RTCDHEADER();
-            object _val = new object();
             writePos = 0;
             rcvNum = 0;
 
