@@ -63,7 +63,7 @@ namespace DorreNix
             Yes_Btn.Visibility = Visibility.Visible;
             No_Btn.Visibility = Visibility.Visible;
 
-            Yes_Btn.Click += AddXML_YES__Click;
+            Yes_Btn.Click += AddXML_YES_Click;
         }        
         
         private void CreateXML()
@@ -98,7 +98,7 @@ namespace DorreNix
         }
 
         // プロジェクトに追加
-        private void AddXML_YES__Click(object sender, RoutedEventArgs e)
+        private void AddXML_YES_Click(object sender, RoutedEventArgs e)
         {
             // This relies on AddEciFile appending to the end of eciList, because the new tree item
             // is built from the last entry.

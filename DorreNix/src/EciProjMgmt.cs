@@ -243,11 +243,11 @@ namespace DorreNix
             // back, with an empty file list.
             eciProj.eciProjName = filename;
 
-            EciProject prjPath = MnXmlUtility.LoadFromFile<EciProject>(filename);
+            EciProject project = MnXmlUtility.LoadFromFile<EciProject>(filename);
 
             // eciList keeps the order of EciFiles in the project file, minus any entries that
             // failed.
-            foreach (EciFile eciFile in prjPath.EciFiles)
+            foreach (EciFile eciFile in project.EciFiles)
             {
                 filename_next = System.IO.Path.Combine(Path.GetDirectoryName(filename), eciFile.Name);
 

@@ -24,17 +24,17 @@ namespace DorreNix
 
         private void ReferenceBtn_Click(object sender, RoutedEventArgs e)
         {
-            using (FolderBrowserDialog sfd = new FolderBrowserDialog())
+            using (FolderBrowserDialog dialog = new FolderBrowserDialog())
             {
-                sfd.Description = "フォルダを選択してください";
-                sfd.SelectedPath = SaveFolderTextBox.Text;
-                sfd.ShowNewFolderButton = false;
+                dialog.Description = "フォルダを選択してください";
+                dialog.SelectedPath = SaveFolderTextBox.Text;
+                dialog.ShowNewFolderButton = false;
 
-                if (sfd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
-                SaveFolderTextBox.Text = sfd.SelectedPath;
+                SaveFolderTextBox.Text = dialog.SelectedPath;
             }
         }
 

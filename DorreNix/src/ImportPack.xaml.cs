@@ -191,17 +191,17 @@ namespace DorreNix
                 // makes Check return false, and OkBtn_Click then returns without any message.
                 using (ZipArchive existPack = ZipFile.OpenRead(filepath))
                 {
-                    foreach (string dir in files)
+                    foreach (string file in files)
                     {
                         // Matching is by file name alone, so an entry in any subfolder of the
                         // archive counts as a duplicate of a top-level folder file with the same
                         // name.
-                        var ret0 = existPack.Entries.Where(x => x.Name == Path.GetFileName(dir));
-                        if (ret0.Count() <= 0)
+                        var entries = existPack.Entries.Where(x => x.Name == Path.GetFileName(file));
+                        if (entries.Count() <= 0)
                         {
                             continue;
                         }
-                        dupList.Add(dir);
+                        dupList.Add(file);
                     }
                     result = true;
                 }

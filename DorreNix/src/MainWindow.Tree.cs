@@ -342,19 +342,19 @@ namespace DorreNix
         {
             int dataset_index = 0;
             int tagRef_index = 0;
+            TreeItem datasets;
             TreeItem dataset;
-            TreeItem datas;
-            TreeItem subdataset;
-            TreeItem subdatas;
+            TreeItem tagRefs;
+            TreeItem tagRef;
 
-            dataset = new TreeItem
+            datasets = new TreeItem
             {
                 Name = "Datasets",
                 Filename = eciFile.eciFileName,
                 ItemType = (int)DorreNix.ItemType.Datasets, // Datasetsの場合は4
                 Index = 0
             };
-            dataset.Children = new ObservableCollection<TreeItem>();
+            datasets.Children = new ObservableCollection<TreeItem>();
 
             foreach (RTedgeXmlObj.Dataset obj in eciFile.eciData.Datasets)
             {
@@ -362,49 +362,49 @@ namespace DorreNix
                 // group.
                 tagRef_index = 0;
 
-                datas = new TreeItem
+                dataset = new TreeItem
                 {
                     Children = new ObservableCollection<TreeItem>(),
-                    Parent = dataset,
+                    Parent = datasets,
                     Name = obj.Name,
                     Filename = eciFile.eciFileName,
                     ItemType = (int)DorreNix.ItemType.Dataset, // Datasetの場合は5
                     Index = dataset_index++
                 };
 
-                subdataset = new TreeItem();
+                tagRefs = new TreeItem();
                 // As with Tags, Children already exists from the constructor, so an empty TagRefs
                 // list still yields an empty, non-null collection.
                 if (0 < obj.TagRefs.Count)
                 {
-                    subdataset.Children = new ObservableCollection<TreeItem>();
+                    tagRefs.Children = new ObservableCollection<TreeItem>();
                 }
 
-                subdataset.Parent = datas;
-                subdataset.Name = "TagRefs";
-                subdataset.Filename = eciFile.eciFileName;
+                tagRefs.Parent = dataset;
+                tagRefs.Name = "TagRefs";
+                tagRefs.Filename = eciFile.eciFileName;
                 // The TagRefs group keeps Index 0 as the only child of its dataset, and
                 // SearchDatasetTagRef reads it at position 0.
-                subdataset.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
+                tagRefs.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
 
                 foreach (RTedgeXmlObj.TagRef val in obj.TagRefs)
                 {
-                    subdatas = new TreeItem
+                    tagRef = new TreeItem
                     {
                         Name = val.Name,
-                        Parent = subdataset,
+                        Parent = tagRefs,
                         Filename = eciFile.eciFileName,
                         ItemType = (int)DorreNix.ItemType.DatasetTagRef, // Dataset_TagRefの場合は7
                         Index = tagRef_index++
                     };
-                    subdataset.Children.Add(subdatas);
+                    tagRefs.Children.Add(tagRef);
                 }
 
-                datas.Children.Add(subdataset);
-                dataset.Children.Add(datas);
+                dataset.Children.Add(tagRefs);
+                datasets.Children.Add(dataset);
             }
 
-            return dataset;
+            return datasets;
         }
 
         /// <summary>
@@ -543,13 +543,13 @@ namespace DorreNix
                 tagRefsOUT.Index = 3;
                 foreach (RTedgeXmlObj.TagRef val in obj.TagRefs_OUT)
                 {
-                    TreeItem tagroup = new TreeItem();
-                    tagroup.Filename = eciFile.eciFileName;
-                    tagroup.Parent = tagRefsOUT;
-                    tagroup.Name = val.Name;
-                    tagroup.ItemType = (int)DorreNix.ItemType.TagRefOUT;
-                    tagroup.Index = tagRefsOUT_index++;
-                    tagRefsOUT.Children.Add(tagroup);
+                    TreeItem tagRefOUT = new TreeItem();
+                    tagRefOUT.Filename = eciFile.eciFileName;
+                    tagRefOUT.Parent = tagRefsOUT;
+                    tagRefOUT.Name = val.Name;
+                    tagRefOUT.ItemType = (int)DorreNix.ItemType.TagRefOUT;
+                    tagRefOUT.Index = tagRefsOUT_index++;
+                    tagRefsOUT.Children.Add(tagRefOUT);
                 }
 
                 TreeItem tagRefsIN = new TreeItem();
