@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Datasets, collectors and the decoding of their records (issue 3).</summary>
+    /// <summary>Datasets, collectors and the decoding of their records.</summary>
     public class DatasetTests : EngineTest
     {
         [Fact]

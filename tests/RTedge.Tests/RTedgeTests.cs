@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The RTedge library on the engine stand-in, as other programs call it (issue 2).</summary>
+    /// <summary>The RTedge library on the engine stand-in, as other programs call it.</summary>
     public class RTedgeTests : EngineTest
     {
         const int ERR_TAG_NOT_EXIST = unchecked((int)0x80000503);
