@@ -573,7 +573,7 @@ namespace EdgeCode
                 result |= EGAPI.EgTagReadByIndex(idx, ref _val, false);
                 // FIFO tags also need their record count and the remaining space. For other types,
                 // FIFO_RecordCount stays unset and FIFO_Remain stays 0.
-                if (((object)_type) is ushort && (ushort)_type == TYPE_FIFO16)
+                if (_type is ushort && (ushort)_type == TYPE_FIFO16)
                 {
                     _fifo_rec_cnt = new object();
                     result |= EGAPI.EgTagGetPropertyByIndex(idx, "RecordCount", ref _fifo_rec_cnt);
@@ -629,7 +629,7 @@ namespace EdgeCode
                 result |= EGAPI.EgTagGetProperty(name, "Source", ref _src);
                 result |= EGAPI.EgTagGetProperty(name, "Comment", ref _comm);
                 result |= EGAPI.EgTagRead(name, ref _val, false);
-                if (((object)_type) is ushort && (ushort)_type == TYPE_FIFO16)
+                if (_type is ushort && (ushort)_type == TYPE_FIFO16)
                 {
                     _fifo_rec_cnt = new object();
                     result |= EGAPI.EgTagGetProperty(name, "RecordCount", ref _fifo_rec_cnt);
