@@ -207,8 +207,6 @@ namespace DorreNix
 
             if (selectedItem != null)
             {
-                int tempIndex = MainWindow.projMgmt.SearchEciIndex(selectedItem.Filename);
-                
                 List<TagRef> newTagRefsList = new List<TagRef>();
                 
                 foreach (TagRef item in this.ElemRefLBX.SelectedItems)
@@ -247,8 +245,6 @@ namespace DorreNix
 
             if (selectedItem != null)
             {
-                int tempIndex = MainWindow.projMgmt.SearchEciIndex(selectedItem.Filename);
-                
                 List<TagRef> newTagRefsList = new List<TagRef>();
                 
                 Service service;
@@ -296,8 +292,6 @@ namespace DorreNix
 
             if (selectedItem != null)
             {
-                int tempIndex = MainWindow.projMgmt.SearchEciIndex(selectedItem.Filename);
-
                 List<TagRef> newTagRefsINList = new List<TagRef>();
 
                 Service service;
@@ -338,8 +332,6 @@ namespace DorreNix
 
             if (selectedItem != null)
             {
-                int tempIndex = MainWindow.projMgmt.SearchEciIndex(selectedItem.Filename);
-
                 List<TagRef> newTagRefsOUTList = new List<TagRef>();
 
                 Service service;
@@ -381,8 +373,6 @@ namespace DorreNix
 
             if (selectedItem != null)
             {
-                int tempIndex = MainWindow.projMgmt.SearchEciIndex(selectedItem.Filename);
-
                 List<CollectorRef> newCollectorRefList = new List<CollectorRef>();
 
                 Service service;

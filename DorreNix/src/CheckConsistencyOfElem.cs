@@ -20,7 +20,6 @@ namespace DorreNix
         {
             ObservableCollection<ElemCheckMsg> errs = new ObservableCollection<ElemCheckMsg>();
             List<ElemCheckMsg> errList = new List<ElemCheckMsg>();
-            int errCode = Define.ErrorCode.NONE;
             string filename = "";
             string servicename = "";
 

@@ -171,7 +171,7 @@ namespace DorreNix
                     {
                         errXmlList += (Path.GetFileName(errXml) + "\n");
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
 
                         errXmlList += "\n";
