@@ -131,7 +131,7 @@ namespace DorreNix
             {
                 // SearchEciIndex finds the configuration file that owns the selected node; every
                 // lookup below indexes eciList with it.
-                int tempIndex = MainWindow.projMgmt.SearchEciIndex(selectedItem.Filename);
+                int fileIndex = MainWindow.projMgmt.SearchEciIndex(selectedItem.Filename);
                 MainWindow.projMgmt.AddDatasetElem(selectedItem, dataset);
 
                 int index = 0;
@@ -142,13 +142,13 @@ namespace DorreNix
                     // AddDatasetElem is taken to append at the end, so the last entry is the one
                     // just added; with 3 datasets the new one is at index 2. The tree then gets
                     // the stored instance rather than the dialog's own field.
-                    index = MainWindow.projMgmt.eciList[tempIndex].eciData.Datasets.Count - 1;
-                    this.dataset = MainWindow.projMgmt.eciList[tempIndex].eciData.Datasets[index];
+                    index = MainWindow.projMgmt.eciList[fileIndex].eciData.Datasets.Count - 1;
+                    this.dataset = MainWindow.projMgmt.eciList[fileIndex].eciData.Datasets[index];
                 }
                 else
                 {
-                    index = MainWindow.projMgmt.eciList[tempIndex].eciData.Services[serviceItem.Index].Datasets.Count - 1;
-                    this.dataset = MainWindow.projMgmt.eciList[tempIndex].eciData.Services[serviceItem.Index].Datasets[index];
+                    index = MainWindow.projMgmt.eciList[fileIndex].eciData.Services[serviceItem.Index].Datasets.Count - 1;
+                    this.dataset = MainWindow.projMgmt.eciList[fileIndex].eciData.Services[serviceItem.Index].Datasets[index];
                 }
 
                 selectedItem.AddDataset(this.dataset);
@@ -163,7 +163,7 @@ namespace DorreNix
 
             if (selectedItem != null)
             {
-                int tempIndex = MainWindow.projMgmt.SearchEciIndex(selectedItem.Filename);
+                int fileIndex = MainWindow.projMgmt.SearchEciIndex(selectedItem.Filename);
                 Dataset addedDataset;
 
                 // Each selected item is cast to TagRef, so the list must be bound to TagRef
@@ -183,13 +183,13 @@ namespace DorreNix
 
                 if (serviceItem == null)
                 {
-                    index = MainWindow.projMgmt.eciList[tempIndex].eciData.Datasets.Count - 1;
-                    addedDataset = MainWindow.projMgmt.eciList[tempIndex].eciData.Datasets[index];
+                    index = MainWindow.projMgmt.eciList[fileIndex].eciData.Datasets.Count - 1;
+                    addedDataset = MainWindow.projMgmt.eciList[fileIndex].eciData.Datasets[index];
                 }
                 else
                 {
-                    index = MainWindow.projMgmt.eciList[tempIndex].eciData.Services[serviceItem.Index].Datasets.Count - 1;
-                    addedDataset = MainWindow.projMgmt.eciList[tempIndex].eciData.Services[serviceItem.Index].Datasets[index];
+                    index = MainWindow.projMgmt.eciList[fileIndex].eciData.Services[serviceItem.Index].Datasets.Count - 1;
+                    addedDataset = MainWindow.projMgmt.eciList[fileIndex].eciData.Services[serviceItem.Index].Datasets[index];
                 }
 
                 selectedItem.AddDataset(addedDataset);
