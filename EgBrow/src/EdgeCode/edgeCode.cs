@@ -1149,18 +1149,18 @@ namespace EdgeCode
             try
             {
                 int result = 0;
-                object _clctName = new object();
-                object _ownerName = new object();
+                object _dsetName = new object();
+                object _itemNum = new object();
                 edge_API.TDSLINK tdsLink = new edge_API.TDSLINK();
 
-                result |= EGAPI.EgDatasetGetPropertyByIndex(idx, "Name", ref _clctName);
-                result |= EGAPI.EgDatasetGetPropertyByIndex(idx, "ItemNum", ref _ownerName);
+                result |= EGAPI.EgDatasetGetPropertyByIndex(idx, "Name", ref _dsetName);
+                result |= EGAPI.EgDatasetGetPropertyByIndex(idx, "ItemNum", ref _itemNum);
 
                 if (result == 0)
                 {
                     DsetInfo item = new DsetInfo();
-                    item.Name = _clctName.ToString();
-                    item.Count = (uint)_ownerName;
+                    item.Name = _dsetName.ToString();
+                    item.Count = (uint)_itemNum;
 
                     for (uint i = 0; i < item.Count; i++)
                     {
