@@ -628,15 +628,15 @@ namespace DorreNix
         {
             object ret = 0;
             int nListNo = 0;
-            TreeItem nTreeItem;
+            TreeItem serviceItem;
 
             // A non-null result means the node lies under a Service node. Tags then come from that
             // service instead of from the file's top-level list.
-            nTreeItem = treeItem.SearchService();
+            serviceItem = treeItem.SearchService();
 
             if (listNo < this.eciList.Count)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     ret = this.eciList[listNo].eciData.Tags;
                 }
@@ -665,13 +665,13 @@ namespace DorreNix
         {
             object ret = 0;
             int nListNo = 0;
-            TreeItem nTreeItem;
+            TreeItem serviceItem;
 
-            nTreeItem = treeItem.SearchService();
+            serviceItem = treeItem.SearchService();
 
             if (listNo < this.eciList.Count)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     if (treeItem.Index < this.eciList[listNo].eciData.Tags.Count)
                     {
@@ -705,13 +705,13 @@ namespace DorreNix
         {
             object ret = 0;
             int nListNo = 0;
-            TreeItem nTreeItem;
+            TreeItem serviceItem;
 
-            nTreeItem = treeItem.SearchService();
+            serviceItem = treeItem.SearchService();
 
             if (listNo < this.eciList.Count)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     ret = this.eciList[listNo].eciData.Datasets;
                 }
@@ -740,13 +740,13 @@ namespace DorreNix
         {
             object ret = 0;
             int nListNo = 0;
-            TreeItem nTreeItem;
+            TreeItem serviceItem;
 
-            nTreeItem = treeItem.SearchService();
+            serviceItem = treeItem.SearchService();
 
             if (listNo < this.eciList.Count)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     if (treeItem.Index < this.eciList[listNo].eciData.Datasets.Count)
                     {
@@ -777,16 +777,16 @@ namespace DorreNix
         {
             object ret = 0;
             int nListNo = 0;
-            TreeItem nTreeItem;
+            TreeItem serviceItem;
 
-            nTreeItem = treeItem.SearchService();
+            serviceItem = treeItem.SearchService();
 
             if (listNo < this.eciList.Count && treeItem.Parent != null)
             {
                 // A DatasetTagRefs node sits under its Dataset node, so the parent's index selects
                 // the dataset.
                 nListNo = treeItem.Parent.Index;    // Datasets要素リストアドレス
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     if (nListNo < this.eciList[listNo].eciData.Datasets.Count)
                     {
@@ -795,11 +795,11 @@ namespace DorreNix
                 }
                 else
                 {
-                    // nTreeItem is the Service ancestor, so its Index selects the service whose
+                    // serviceItem is the Service ancestor, so its Index selects the service whose
                     // datasets are searched.
-                    if (nListNo < this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets.Count)
+                    if (nListNo < this.eciList[listNo].eciData.Services[serviceItem.Index].Datasets.Count)
                     {
-                        ret = this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets[nListNo].TagRefs;
+                        ret = this.eciList[listNo].eciData.Services[serviceItem.Index].Datasets[nListNo].TagRefs;
                     }
                 }
             }
@@ -817,16 +817,16 @@ namespace DorreNix
         {
             object ret = 0;
             int nListNo = 0;
-            TreeItem nTreeItem;
+            TreeItem serviceItem;
 
-            nTreeItem = treeItem.SearchService();
+            serviceItem = treeItem.SearchService();
 
             if (listNo < this.eciList.Count && treeItem.Parent != null)
             {
                 // For a DatasetTagRef node the grandparent is the Dataset, one level above the
                 // DatasetTagRefs node.
                 nListNo = GetIndexOfParentList(treeItem);    // Datasets要素リストアドレス
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     if (nListNo < this.eciList[listNo].eciData.Datasets.Count && treeItem.Index < this.eciList[listNo].eciData.Datasets[nListNo].TagRefs.Count)
                     {
@@ -835,9 +835,9 @@ namespace DorreNix
                 }
                 else
                 {
-                    if (nListNo < this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets.Count && treeItem.Index < this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets[nListNo].TagRefs.Count)
+                    if (nListNo < this.eciList[listNo].eciData.Services[serviceItem.Index].Datasets.Count && treeItem.Index < this.eciList[listNo].eciData.Services[serviceItem.Index].Datasets[nListNo].TagRefs.Count)
                     {
-                        ret = this.eciList[listNo].eciData.Services[nTreeItem.Index].Datasets[nListNo].TagRefs[treeItem.Index];
+                        ret = this.eciList[listNo].eciData.Services[serviceItem.Index].Datasets[nListNo].TagRefs[treeItem.Index];
                     }
                 }
 
@@ -1196,30 +1196,30 @@ namespace DorreNix
         /// <param name="tag">追加する要素</param>
         public void AddTag(TreeItem treeItem, RTedgeXmlObj.Tag tag)
         {
-            TreeItem nTreeItem;
+            TreeItem serviceItem;
             // Tags under a service are added through that service's index. Top-level tags go to
             // the file directly.
-            nTreeItem = treeItem.SearchService();
+            serviceItem = treeItem.SearchService();
             int listNo;
 
             listNo = SearchEciIndex(treeItem.Filename);
             if (0 <= listNo)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     this.eciList[listNo].AddTag(tag);
                 }
                 else
                 {
-                    this.eciList[listNo].AddServiceTag(nTreeItem.Index, tag);
+                    this.eciList[listNo].AddServiceTag(serviceItem.Index, tag);
                 }
             }
         }
 
         public void AddMailbox(TreeItem treeItem, RTedgeXmlObj.MailBox mailBox)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             int listNo;
 
             listNo = SearchEciIndex(treeItem.Filename);
@@ -1227,7 +1227,7 @@ namespace DorreNix
             {
                 // The mailbox always goes into the service found above the node. The node must
                 // therefore lie under a Service.
-                this.eciList[listNo].AddMailbox(nTreeItem.Index, mailBox);
+                this.eciList[listNo].AddMailbox(serviceItem.Index, mailBox);
             }
         }
 
@@ -1238,15 +1238,15 @@ namespace DorreNix
         /// <param name="collector">追加する要素</param>
         public void AddCollector(TreeItem treeItem, RTedgeXmlObj.Collector collector)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             int listNo;
 
             listNo = SearchEciIndex(treeItem.Filename);
             if (0 <= listNo)
             {
                 // Collectors exist only inside a service, as mailboxes do.
-                this.eciList[listNo].AddCollector(nTreeItem.Index, collector);
+                this.eciList[listNo].AddCollector(serviceItem.Index, collector);
             }
         }
 
@@ -1257,14 +1257,14 @@ namespace DorreNix
         /// <param name="dataset">追加する要素</param>
         public void AddDatasetElem(TreeItem treeItem, RTedgeXmlObj.Dataset dataset)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             int listNo;
 
             listNo = SearchEciIndex(treeItem.Filename);
             if (0 <= listNo)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     // Top-level datasets are appended straight to the file's list. Service
                     // datasets go through EciFileMgmt.
@@ -1272,7 +1272,7 @@ namespace DorreNix
                 }
                 else
                 {
-                    this.eciList[listNo].AddServiceDataset(nTreeItem.Index, dataset);
+                    this.eciList[listNo].AddServiceDataset(serviceItem.Index, dataset);
                 }
             }
         }
@@ -1371,7 +1371,7 @@ namespace DorreNix
             }
 
             // 親TreeItemがサービスか判定
-            TreeItem treeItemSearch = treeItem.SearchService();
+            TreeItem serviceItem = treeItem.SearchService();
 
             eciFile = SearchEciFileMgmt(treeItem.Filename);
             if (eciFile == null)
@@ -1379,7 +1379,7 @@ namespace DorreNix
                 return ret;
             }
 
-            if (treeItemSearch == null)
+            if (serviceItem == null)
             {
                 if (nListNo < eciFile.eciData.Datasets.Count)
                 {
@@ -1389,11 +1389,11 @@ namespace DorreNix
             else
             {
                 // A service's Datasets list may be null, and then the empty default is returned.
-                if (eciFile.eciData.Services[treeItemSearch.Index].Datasets != null)
+                if (eciFile.eciData.Services[serviceItem.Index].Datasets != null)
                 {
-                    if (nListNo < eciFile.eciData.Services[treeItemSearch.Index].Datasets.Count)
+                    if (nListNo < eciFile.eciData.Services[serviceItem.Index].Datasets.Count)
                     {
-                        ret = eciFile.eciData.Services[treeItemSearch.Index].Datasets[nListNo];
+                        ret = eciFile.eciData.Services[serviceItem.Index].Datasets[nListNo];
                     }
                 }
             }
@@ -1460,41 +1460,41 @@ namespace DorreNix
         #region 削除系
         public void RemoveTags(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             int listNo;
 
             // Nothing is removed when the node's file is not loaded.
             listNo = SearchEciIndex(treeItem.Filename);
             if (0 <= listNo)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     this.eciList[listNo].RemoveTags();
                 }
                 else
                 {
                     // Inside a service, the service index selects which Tags list is affected.
-                    this.eciList[listNo].RemoveTags(nTreeItem.Index);
+                    this.eciList[listNo].RemoveTags(serviceItem.Index);
                 }
             }
         }
 
         public void RemoveTag(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             int listNo;
             listNo = SearchEciIndex(treeItem.Filename);
             if (0 <= listNo)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     this.eciList[listNo].RemoveTag(treeItem);
                 }
                 else
                 {
-                    this.eciList[listNo].RemoveTag(nTreeItem.Index, treeItem);
+                    this.eciList[listNo].RemoveTag(serviceItem.Index, treeItem);
                 }
 
             }
@@ -1502,19 +1502,19 @@ namespace DorreNix
 
         public void RemoveDatasets(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             int listNo;
             listNo = SearchEciIndex(treeItem.Filename);
             if (0 <= listNo)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     this.eciList[listNo].RemoveDatasets();
                 }
                 else
                 {
-                    this.eciList[listNo].RemoveDatasets(nTreeItem.Index);
+                    this.eciList[listNo].RemoveDatasets(serviceItem.Index);
                 }
 
             }
@@ -1522,27 +1522,27 @@ namespace DorreNix
 
         public void RemoveDataset(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             int listNo;
             listNo = SearchEciIndex(treeItem.Filename);
             if (0 <= listNo)
             {
-                if (nTreeItem == null)
+                if (serviceItem == null)
                 {
                     this.eciList[listNo].RemoveDataset(treeItem);
                 }
                 else
                 {
-                    this.eciList[listNo].RemoveDataset(nTreeItem.Index, treeItem);
+                    this.eciList[listNo].RemoveDataset(serviceItem.Index, treeItem);
                 }
             }
         }
 
         public void RemoveDatasetTagRefs(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             int listNo;
 
             // The Dataset ancestor is required. Without one, nothing is removed.
@@ -1552,13 +1552,13 @@ namespace DorreNix
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    if (nTreeItem == null)
+                    if (serviceItem == null)
                     {
                         this.eciList[listNo].RemoveDatasetTagRefs(parentTreeItem);
                     }
                     else
                     {
-                        this.eciList[listNo].RemoveDatasetTagRefs(nTreeItem.Index, parentTreeItem);
+                        this.eciList[listNo].RemoveDatasetTagRefs(serviceItem.Index, parentTreeItem);
                     }
                 }
             }
@@ -1566,8 +1566,8 @@ namespace DorreNix
 
         public void RemoveDatasetTagRef(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             int listNo;
 
             TreeItem parentTreeItem = treeItem.SearchDataset();
@@ -1576,7 +1576,7 @@ namespace DorreNix
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    if (nTreeItem == null)
+                    if (serviceItem == null)
                     {
                         // parentTreeItem.Index selects the dataset that owns the reference.
                         this.eciList[listNo].RemoveDatasetTagRef(parentTreeItem.Index, treeItem);
@@ -1585,7 +1585,7 @@ namespace DorreNix
                     {
                         // Under a service, both the service index and the dataset index are
                         // passed.
-                        this.eciList[listNo].RemoveDatasetTagRef(nTreeItem.Index, parentTreeItem.Index, treeItem);
+                        this.eciList[listNo].RemoveDatasetTagRef(serviceItem.Index, parentTreeItem.Index, treeItem);
                     }
                 }
 
@@ -1594,188 +1594,188 @@ namespace DorreNix
 
         public void RemoveTagRefs(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
             // These collections exist only inside a service, so a node with no Service ancestor is
             // ignored.
-            if (nTreeItem != null)
+            if (serviceItem != null)
             {
                 int listNo;
 
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveTagRefs(nTreeItem.Index);
+                    this.eciList[listNo].RemoveTagRefs(serviceItem.Index);
                 }
             }
         }
 
         public void RemoveTagRef(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveTagRef(nTreeItem.Index, treeItem);
+                    this.eciList[listNo].RemoveTagRef(serviceItem.Index, treeItem);
                 }
             }
         }
 
         public void RemoveTagRefsIN(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
 
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveTagRefsIN(nTreeItem.Index);
+                    this.eciList[listNo].RemoveTagRefsIN(serviceItem.Index);
                 }
             }
         }
 
         public void RemoveTagRefIN(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveTagRefIN(nTreeItem.Index, treeItem);
+                    this.eciList[listNo].RemoveTagRefIN(serviceItem.Index, treeItem);
                 }
             }
         }
 
         public void RemoveTagRefsOUT(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
 
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveTagRefsOUT(nTreeItem.Index);
+                    this.eciList[listNo].RemoveTagRefsOUT(serviceItem.Index);
                 }
             }
         }
 
         public void RemoveTagRefOUT(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveTagRefOUT(nTreeItem.Index, treeItem);
+                    this.eciList[listNo].RemoveTagRefOUT(serviceItem.Index, treeItem);
                 }
             }
         }
 
         public void RemoveCollectors(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
 
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveCollectors(nTreeItem.Index);
+                    this.eciList[listNo].RemoveCollectors(serviceItem.Index);
                 }
             }
         }
 
         public void RemoveCollector(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveCollector(nTreeItem.Index, treeItem);
+                    this.eciList[listNo].RemoveCollector(serviceItem.Index, treeItem);
                 }
             }
         }
 
         public void RemoveCollectorRefs(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
 
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveCollectorRefs(nTreeItem.Index);
+                    this.eciList[listNo].RemoveCollectorRefs(serviceItem.Index);
                 }
             }
         }
 
         public void RemoveCollectorRef(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveCollectorRef(nTreeItem.Index, treeItem);
+                    this.eciList[listNo].RemoveCollectorRef(serviceItem.Index, treeItem);
                 }
             }
         }
 
         public void RemoveMailboxes(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
 
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveMailboxes(nTreeItem.Index);
+                    this.eciList[listNo].RemoveMailboxes(serviceItem.Index);
                 }
             }
         }
 
         public void RemoveMailbox(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
                 listNo = SearchEciIndex(treeItem.Filename);
                 if (0 <= listNo)
                 {
-                    this.eciList[listNo].RemoveMailbox(nTreeItem.Index, treeItem);
+                    this.eciList[listNo].RemoveMailbox(serviceItem.Index, treeItem);
                 }
             }
         }
@@ -1794,9 +1794,9 @@ namespace DorreNix
 
         public void RemoveService(TreeItem treeItem)
         {
-            TreeItem nTreeItem;
-            nTreeItem = treeItem.SearchService();
-            if (nTreeItem != null)
+            TreeItem serviceItem;
+            serviceItem = treeItem.SearchService();
+            if (serviceItem != null)
             {
                 int listNo;
                 listNo = SearchEciIndex(treeItem.Filename);
