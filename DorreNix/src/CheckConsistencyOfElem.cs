@@ -1414,7 +1414,7 @@ namespace DorreNix
             return ret;
         }
         /// <summary>
-        /// EG_SERVERVICE/@name の値が一意であるかチェックする
+        /// EG_SERVICE/@name の値が一意であるかチェックする
         /// </summary>
         /// <param name="service"></param>
         /// <param name="services"></param>
@@ -1709,7 +1709,7 @@ namespace DorreNix
             return ret;
         }
         /// <summary>
-        /// EG_SERVERVICE/@name の値が一意であるかチェックする
+        /// EG_SERVICE/@name の値が一意であるかチェックする
         /// </summary>
         /// <param name="service"></param>
         /// <param name="eciFiles"></param>

@@ -659,7 +659,7 @@ namespace DorreNix
         /// Tag要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>Tag要素データ実体</returns>
         private object GetTagData(int listNo, TreeItem treeItem)
         {
@@ -734,7 +734,7 @@ namespace DorreNix
         /// Dataset要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>Dataset要素データ実体</returns>
         private object GetDatasetData(int listNo, TreeItem treeItem)
         {
@@ -811,7 +811,7 @@ namespace DorreNix
         /// DatasetTagRef要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>DatasetTagRef要素データ実体</returns>
         private object GetDatasetTagRefData(int listNo, TreeItem treeItem)
         {
@@ -875,7 +875,7 @@ namespace DorreNix
         /// TagRef要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>TagRef要素データ実体</returns>
         private object GetTagRefData(int listNo, TreeItem treeItem)
         {
@@ -924,7 +924,7 @@ namespace DorreNix
         /// TagRef_IN要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>TagRef_IN要素データ実体</returns>
         private object GetTagRefINData(int listNo, TreeItem treeItem)
         {
@@ -971,7 +971,7 @@ namespace DorreNix
         /// TagRef_OUT要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>TagRef_OUT要素データ実体</returns>
         private object GetTagRefOUTData(int listNo, TreeItem treeItem)
         {
@@ -1012,7 +1012,7 @@ namespace DorreNix
         /// Service要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>Service要素データ実体</returns>
         private object GetServiceData(int listNo, TreeItem treeItem)
         {
@@ -1056,7 +1056,7 @@ namespace DorreNix
         /// Collector要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>Collector要素データ実体</returns>
         private object GetCollectorData(int listNo, TreeItem treeItem)
         {
@@ -1105,7 +1105,7 @@ namespace DorreNix
         /// CollectorRef要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>CollectorRef要素データ実体</returns>
         private object GetCollectorRefData(int listNo, TreeItem treeItem)
         {
@@ -1153,7 +1153,7 @@ namespace DorreNix
         /// MailBox要素のデータ取得
         /// </summary>
         /// <param name="listNo">ECIファイルリスト番号</param>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <returns>MailBox要素データ実体</returns>
         private object GetMailboxData(int listNo, TreeItem treeItem)
         {
@@ -1192,7 +1192,7 @@ namespace DorreNix
         /// <summary>
         /// Tag要素の追加
         /// </summary>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <param name="tag">追加する要素</param>
         public void AddTag(TreeItem treeItem, RTedgeXmlObj.Tag tag)
         {
@@ -1234,7 +1234,7 @@ namespace DorreNix
         /// <summary>
         /// Collector要素の追加
         /// </summary>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <param name="collector">追加する要素</param>
         public void AddCollector(TreeItem treeItem, RTedgeXmlObj.Collector collector)
         {
@@ -1253,7 +1253,7 @@ namespace DorreNix
         /// <summary>
         /// Dataset要素の追加
         /// </summary>
-        /// <param name="treeItem">This EGTreeViewItem</param>
+        /// <param name="treeItem">TreeItem</param>
         /// <param name="dataset">追加する要素</param>
         public void AddDatasetElem(TreeItem treeItem, RTedgeXmlObj.Dataset dataset)
         {
