@@ -1,8 +1,3 @@
-using RTedge;
-using System;
-using System.Runtime;
-using static RTedge.edge_API;
-
 namespace EgBrow
 {
 	#region DataObject

@@ -2,8 +2,6 @@ using System;
 
 using System.Collections.ObjectModel;
 
-using RTedge;
-
 namespace EgBrow
 {
     /// <summary>

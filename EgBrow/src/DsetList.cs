@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Net.Sockets;
 
-using System.Windows;
 using System.Windows.Data;
-
-using RTedge;
 
 namespace EgBrow
 {

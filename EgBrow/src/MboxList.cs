@@ -1,14 +1,9 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Net.Sockets;
 
-using System.Windows;
 using System.Windows.Data;
-
-using RTedge;
 
 namespace EgBrow
 {

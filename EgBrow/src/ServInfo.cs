@@ -1,7 +1,5 @@
 using System;
 
-using RTedge;
-
 namespace EgBrow
 {
     /// <summary>

@@ -1,14 +1,10 @@
 using System;
-using System.Net.Sockets;
 
-using System.Windows;
 using System.Windows.Data;
 
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-
-using RTedge;
 
 namespace EgBrow
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 using RTedge;
-using EGDEFINE = RTedge.EGDEFINE;
 
 namespace EgBrow
 {
