@@ -1,7 +1,4 @@
-using System.ComponentModel;
-using System.Drawing;
 using System.Windows.Forms;
-using EgBoot;
 
 
 namespace EgBoot

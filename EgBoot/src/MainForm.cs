@@ -1,17 +1,10 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Data;
-using System.Drawing;
 using System.IO;
-using System.Text;
 using System.Windows.Forms;
 using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
 
 using RTedge;
-using RTedgeXmlObj;
 
 namespace EgBoot
 {

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 // The engine's XML definition files (EgBoot.xml, a service's .xml, EgSysDef.xml) as XmlSerializer
