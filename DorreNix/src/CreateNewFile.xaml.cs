@@ -123,16 +123,16 @@ namespace DorreNix
             xmlFile.Tags = new System.Collections.Generic.List<RTedgeXmlObj.Tag>();
             xmlFile.Datasets = new System.Collections.Generic.List<RTedgeXmlObj.Dataset>();
             xmlFile.Services = new System.Collections.Generic.List<RTedgeXmlObj.Service>();
-            RTedgeXmlObj.Service tmp = new RTedgeXmlObj.Service();
-            tmp.TagRefs = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
-            tmp.TagRefs_IN = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
-            tmp.TagRefs_OUT = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
-            tmp.Collectors = new System.Collections.Generic.List<RTedgeXmlObj.Collector>();
-            tmp.CollectorRefs = new System.Collections.Generic.List<RTedgeXmlObj.CollectorRef>();
-            tmp.MailBoxes = new System.Collections.Generic.List<RTedgeXmlObj.MailBox>();
+            RTedgeXmlObj.Service service = new RTedgeXmlObj.Service();
+            service.TagRefs = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
+            service.TagRefs_IN = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
+            service.TagRefs_OUT = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
+            service.Collectors = new System.Collections.Generic.List<RTedgeXmlObj.Collector>();
+            service.CollectorRefs = new System.Collections.Generic.List<RTedgeXmlObj.CollectorRef>();
+            service.MailBoxes = new System.Collections.Generic.List<RTedgeXmlObj.MailBox>();
             // The single service takes the file name without the extension.
-            tmp.Name = FileNameTextBox.Text;
-            xmlFile.Services.Add(tmp);
+            service.Name = FileNameTextBox.Text;
+            xmlFile.Services.Add(service);
 
             MnXmlUtility.SaveToFile(path, xmlFile, typeof(RTedgeXmlObj.RTedge));
             // GetFullPath normalizes a relative base folder so the caller gets an absolute path.

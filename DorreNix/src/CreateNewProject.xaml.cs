@@ -156,17 +156,17 @@ namespace DorreNix
                 xmlFile.Tags = new System.Collections.Generic.List<RTedgeXmlObj.Tag>();
                 xmlFile.Datasets = new System.Collections.Generic.List<RTedgeXmlObj.Dataset>();
                 xmlFile.Services = new System.Collections.Generic.List<RTedgeXmlObj.Service>();
-                RTedgeXmlObj.Service tmp = new RTedgeXmlObj.Service();
-                tmp.TagRefs = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
-                tmp.TagRefs_IN = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
-                tmp.TagRefs_OUT = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
-                tmp.Collectors = new System.Collections.Generic.List<RTedgeXmlObj.Collector>();
-                tmp.CollectorRefs = new System.Collections.Generic.List<RTedgeXmlObj.CollectorRef>();
-                tmp.MailBoxes = new System.Collections.Generic.List<RTedgeXmlObj.MailBox>();
+                RTedgeXmlObj.Service service = new RTedgeXmlObj.Service();
+                service.TagRefs = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
+                service.TagRefs_IN = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
+                service.TagRefs_OUT = new System.Collections.Generic.List<RTedgeXmlObj.TagRef>();
+                service.Collectors = new System.Collections.Generic.List<RTedgeXmlObj.Collector>();
+                service.CollectorRefs = new System.Collections.Generic.List<RTedgeXmlObj.CollectorRef>();
+                service.MailBoxes = new System.Collections.Generic.List<RTedgeXmlObj.MailBox>();
                 // The boot service is always named "EgBoot"; the file is created with the same
                 // empty lists as a new service file.
-                tmp.Name = "EgBoot";
-                xmlFile.Services.Add(tmp);
+                service.Name = "EgBoot";
+                xmlFile.Services.Add(service);
 
                 EgBoot.MnXmlUtility.SaveToFile(edgebootPath, xmlFile, typeof(RTedgeXmlObj.RTedge));
             }

@@ -218,7 +218,7 @@ namespace DorreNix
         {
             // One top-level node per loaded file, in eciList order, with Index equal to that
             // position.
-            ObservableCollection<TreeItem> column = new ObservableCollection<TreeItem>();
+            ObservableCollection<TreeItem> items = new ObservableCollection<TreeItem>();
             TreeItem item;
             int index = 0;
 
@@ -226,10 +226,10 @@ namespace DorreNix
             {
                 item = EciFileMgmt2TreeItem(obj);
                 item.Index = index++;
-                column.Add(item);
+                items.Add(item);
             }
 
-            return column;
+            return items;
         }
 
         /// <summary>
@@ -241,16 +241,16 @@ namespace DorreNix
         {
             // The file node's ItemType is never set here, so it keeps the int default 0. Searches
             // that start at a file node switch on that value.
-            TreeItem column = new TreeItem();
+            TreeItem fileItem = new TreeItem();
             TreeItem item;
             TreeItem tmp;
-            column.Name = System.IO.Path.GetFileName(eciFileMgmt.eciFileName);
-            column.Filename = eciFileMgmt.eciFileName;
-            column.Children = new ObservableCollection<TreeItem>();
+            fileItem.Name = System.IO.Path.GetFileName(eciFileMgmt.eciFileName);
+            fileItem.Filename = eciFileMgmt.eciFileName;
+            fileItem.Children = new ObservableCollection<TreeItem>();
 
             // RTedge gets its children in the order Tags, Datasets, Services. AddTags,
             // AddDatasets, SearchMailboxes(int) and SearchDatasetTagRef all depend on that order.
-            item = GetListRTedge(eciFileMgmt, column);
+            item = GetListRTedge(eciFileMgmt, fileItem);
             tmp = GetListTags(eciFileMgmt);
             // GetListTags and GetListDatasets take no parent, so the link is made here. Without
             // it, upward walks such as SearchRoot stop at the group.
@@ -264,10 +264,10 @@ namespace DorreNix
             // setter ignores an equal value.
             tmp.Parent = item;
             item.Children.Add(tmp);
-            item.Parent = column;
-            column.Children.Add(item);
+            item.Parent = fileItem;
+            fileItem.Children.Add(item);
 
-            return column;
+            return fileItem;
         }
 
         /// <summary>
