@@ -790,8 +790,8 @@ namespace EdgeCode
                     case TYPE_FIFO16:
                         bool isErrorFlag = false;
                         string[] splt = item.WriteValue.Split('|');
-                        byte[] stringPayload = new byte[splt.Length];
-                        for (int l = 0; l < stringPayload.Length; l++)
+                        byte[] bytePayload = new byte[splt.Length];
+                        for (int l = 0; l < bytePayload.Length; l++)
                         {
                             if (splt[l] == "")
                             {
@@ -800,7 +800,7 @@ namespace EdgeCode
                             }
                             else if (byte.TryParse(splt[l],System.Globalization.NumberStyles.HexNumber, null, out byte result))
                             {
-                                stringPayload[l] = result;
+                                bytePayload[l] = result;
                             }
                             else
                             {
@@ -811,7 +811,7 @@ namespace EdgeCode
 
                         if (!isErrorFlag)
                         {
-                            data = stringPayload;
+                            data = bytePayload;
                         }
                         break;
                     default:
