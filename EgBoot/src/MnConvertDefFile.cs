@@ -268,7 +268,7 @@ namespace EgBoot
             int ret = -1;
             try
             {
-                object outDummyString = String.Empty;
+                object linkName = String.Empty;
                 UInt16 linkFlag = 0;
 
                 switch (egCommonFunc.SetString2TagType(Tag.Type))
@@ -278,7 +278,7 @@ namespace EgBoot
                         // String types are created as segments whose Size comes from the
                         // configuration.
                         ret = EGAPI.EgTagCreateSegment(Tag.Name, (UInt16)egCommonFunc.SetString2TagType(Tag.Type),
-                        CUtility.fStringToUshort(Tag.Size), Tag.Address, Tag.Comment, ref outDummyString, ref linkFlag);
+                        CUtility.fStringToUshort(Tag.Size), Tag.Address, Tag.Comment, ref linkName, ref linkFlag);
                         break;
 
                     case (EGDEFINE.egTagDataType.eg_TYPE_FIFO8):
@@ -290,11 +290,11 @@ namespace EgBoot
                         CUtility.fStringToUshort(Tag.Size),
                         CUtility.fStringToUshort(Tag.RecordCount),
                         false,
-                        Tag.Comment, ref outDummyString, ref linkFlag);
+                        Tag.Comment, ref linkName, ref linkFlag);
                         break;
 
                     default:
-                        ret = EGAPI.EgTagCreateSp(Tag.Name, (UInt16)egCommonFunc.SetString2TagType(Tag.Type), Tag.Address, Tag.Comment, ref outDummyString, ref linkFlag);
+                        ret = EGAPI.EgTagCreateSp(Tag.Name, (UInt16)egCommonFunc.SetString2TagType(Tag.Type), Tag.Address, Tag.Comment, ref linkName, ref linkFlag);
                         break;
                 }
 
@@ -341,10 +341,10 @@ namespace EgBoot
 
                         if (linkFlag != 0)
                         {
-                            // outDummyString holds the name returned by the create call. It is
+                            // linkName holds the name returned by the create call. It is
                             // stored with the creating service's name so that service's references
                             // resolve to it.
-                            LinkTagTbl.AddLinkTag(hex, new LinkTagDetail((string)outDummyString, stSendServiceName));
+                            LinkTagTbl.AddLinkTag(hex, new LinkTagDetail((string)linkName, stSendServiceName));
                         }
                     }
                     else
@@ -982,13 +982,13 @@ namespace EgBoot
          */
         public void AttachService(string senderName, Service serv)
         {
-            // bodyFlg records that this call added the name to BootingSet, so the finally block
+            // bootingAdded records that this call added the name to BootingSet, so the finally block
             // removes only an entry it owns.
-            bool bodyFlg = false;
+            bool bootingAdded = false;
 
             try
             {
-                object hposValue = new object();
+                object nameValue = new object();
                 object resultValue = new object();
 
                 // 作成時のレスポンスウエイト制御
@@ -1019,7 +1019,7 @@ namespace EgBoot
                 {
                     #region サービス起動
                     // ステータスタグの存在チェック
-                    if ((EGAPI.EgTagGetProperty(tagName, "Name", ref hposValue) == 0) &&
+                    if ((EGAPI.EgTagGetProperty(tagName, "Name", ref nameValue) == 0) &&
                         (EGAPI.EgTagRead(tagName, ref resultValue, false) == 0) && 
                         ((Byte)resultValue != 0))
                     {
@@ -1033,7 +1033,7 @@ namespace EgBoot
                         // Marking the service as booting keeps GetTargetFromXml from queuing it
                         // and keeps GetTargetFromWaitList from treating it as ready.
                         BootingSet.Add(serv.Name);
-                        bodyFlg = true;
+                        bootingAdded = true;
 
                         long _pid = 0;
                         string argument = "";
@@ -1139,7 +1139,7 @@ namespace EgBoot
                     bool bootEnd = false;
                     while (true)
                     {
-                        if ((EGAPI.EgTagGetProperty(tagName, "Name", ref hposValue) == 0) &&
+                        if ((EGAPI.EgTagGetProperty(tagName, "Name", ref nameValue) == 0) &&
                             (EGAPI.EgTagRead(tagName, ref resultValue, false) == 0))
                         {
                             // BOOTING is accepted as well as RUNNING, so attaching starts before
@@ -1238,7 +1238,7 @@ namespace EgBoot
             finally
             {
                 // This runs on every exit path, including the early returns and exceptions.
-                if (bodyFlg)
+                if (bootingAdded)
                     BootingSet.Remove(serv.Name);
             }
             
@@ -1491,7 +1491,7 @@ namespace EgBoot
                 // unknown keys and empty items are ignored. A known key without '=' throws, and
                 // initialisation returns -1.
                 string[] argList = egServiceBoot.Argument.Split(';');
-                UInt32 isCreatedSysTag = 0;
+                UInt32 createSysTagFlag = 0;
 
                 foreach (string item in argList)
                 {
@@ -1510,7 +1510,7 @@ namespace EgBoot
                     }
                     else if (wk[0].Trim() == "CreateSysTagF")
                     {
-                        UInt32.TryParse(wk[1].Trim(), out isCreatedSysTag);
+                        UInt32.TryParse(wk[1].Trim(), out createSysTagFlag);
                     }
                     else if (wk[0].Trim() == "WaitF")
                     {
@@ -1577,7 +1577,7 @@ namespace EgBoot
                 }
 
                 // システムタグ生成
-                if (isCreatedSysTag > 0)
+                if (createSysTagFlag > 0)
                 {
                     edge_API._C__EgSysTagCreate();
                 }
@@ -1756,8 +1756,8 @@ namespace EgBoot
                 // If the parameter block cannot be unpacked, the method returns silently.
                 if (RTedge.egCommonFunc.fnByToObj(paramArray, ref wk) != 0)
                     return;
-                EGDEFINE.RGMSPRAMTSTRING1 stRgmsClct = (EGDEFINE.RGMSPRAMTSTRING1)wk;
-                string fileName = stRgmsClct.stParam;
+                EGDEFINE.RGMSPRAMTSTRING1 pathParam = (EGDEFINE.RGMSPRAMTSTRING1)wk;
+                string fileName = pathParam.stParam;
                 if (System.IO.Path.GetFileNameWithoutExtension(fileName) != "xml")
                 {
                     fileName = System.IO.Path.ChangeExtension(fileName, "xml");
@@ -2125,12 +2125,12 @@ namespace EgBoot
             object value = new object();
             object value2 = new object();
 
-            string containerName = string.Format("SERVICE.{0}.State2Depend", name);
+            string stateTagName = string.Format("SERVICE.{0}.State2Depend", name);
 
             // A dependency counts as ready only when SERVICE.<name>.State2Depend exists and reads
             // SERVICE_STATE_2_DEPEND_INITEND. A missing tag or any other value means not ready.
-            if ((EGAPI.EgTagGetProperty(containerName, "Name", ref value) == 0) &&
-                (EGAPI.EgTagRead(containerName, ref value2, false) == 0) && (byte)value2 == SERVICE_STATE_2_DEPEND_INITEND)
+            if ((EGAPI.EgTagGetProperty(stateTagName, "Name", ref value) == 0) &&
+                (EGAPI.EgTagRead(stateTagName, ref value2, false) == 0) && (byte)value2 == SERVICE_STATE_2_DEPEND_INITEND)
             {
                 // A ready dependency is also dropped from BootingSet, so the set only holds
                 // services still on their way to INITEND.
