@@ -79,7 +79,7 @@ namespace Tests
         {
             var values = new ConcurrentQueue<uint>();
             edgeCode p = new edgeCode();
-            p.mRefleshEvent += (sender, e) => values.Enqueue(e.Value);
+            p.mRefreshEvent += (sender, e) => values.Enqueue(e.Value);
             Init(p);
             try
             {
@@ -105,7 +105,7 @@ namespace Tests
             var closed = new ManualResetEventSlim();
             edgeCode p = new edgeCode();
             p.mInstMainClose += () => closed.Set();
-            p.mRefleshEvent += (sender, e) => values.Add(e.Value);
+            p.mRefreshEvent += (sender, e) => values.Add(e.Value);
             Init(p);
             api.EgTagCreate("SERVICE.IOSample.Mode", 3, 0, "", "");
             try

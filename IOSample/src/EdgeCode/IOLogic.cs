@@ -63,7 +63,7 @@ namespace EdgeCode
         /// Handlers receive the input tag value as a uint; it is raised only after a successful
         /// read of the input tag.
         /// </summary>
-        public delegate void ReflreshInputValueEventHandler(object sender, RefleshValueInputEventArgs e);
+        public delegate void RefreshInputValueEventHandler(object sender, RefreshValueInputEventArgs e);
 
         /// <summary>
         /// ãµã¼ãã¹æ©è½ {1} ãªã½ã¼ã¹
@@ -83,7 +83,7 @@ namespace EdgeCode
         private CancellationTokenSource mThreadOutServiceTS;
         public CallbackMainClose mInstMainClose;
         public string InputTagName;
-        public event ReflreshInputValueEventHandler mRefleshEvent;
+        public event RefreshInputValueEventHandler mRefreshEvent;
 
         #region æ§é­ä½å®ç¾©
 
@@ -136,12 +136,12 @@ namespace EdgeCode
         //=====================================  é¢æ°å®ç¾©é å  =======================================================
         #region äºæ³å¤åé¨é¢æ°å®ç¾©
 
-        private void NofifyRefleshValue(uint value)
+        private void NotifyRefreshValue(uint value)
         {
             //ã¤ãã³ãçºè¡
-            if (mRefleshEvent != null)
+            if (mRefreshEvent != null)
             {
-                mRefleshEvent(this, new RefleshValueInputEventArgs(value));
+                mRefreshEvent(this, new RefreshValueInputEventArgs(value));
             }
         }
 
@@ -608,7 +608,7 @@ namespace EdgeCode
                         // requires the tag to hold a uint.
                         if (reason == (int)RTedge.edge_API.EG_STATUS.EG_NO_ERROR)
                         {
-                            NofifyRefleshValue((uint)data);
+                            NotifyRefreshValue((uint)data);
                         }
                     }
                     catch (Exception ex)
@@ -624,11 +624,11 @@ namespace EdgeCode
         }
     }
 
-    public class RefleshValueInputEventArgs : EventArgs
+    public class RefreshValueInputEventArgs : EventArgs
     {
         public uint Value { get; set; }
 
-        public RefleshValueInputEventArgs(uint value)
+        public RefreshValueInputEventArgs(uint value)
         {
             Value = value;
         }

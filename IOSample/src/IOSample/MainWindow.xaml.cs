@@ -36,7 +36,7 @@ namespace IOSample
             EgProc = new edgeCode();
             //ã¡ã¤ã³éæé¢æ°ã®ç»é²
             EgProc.mInstMainClose += new edgeCode.CallbackMainClose(Stop);
-            EgProc.mRefleshEvent += new EdgeCode.edgeCode.ReflreshInputValueEventHandler(MainWindow_refleshEvent);
+            EgProc.mRefreshEvent += new EdgeCode.edgeCode.RefreshInputValueEventHandler(MainWindow_refreshEvent);
             // InitService must run after both handlers are attached, because its loops can report
             // or request close immediately.
             EgProc.InitService(TAG_INPUT_VALUE);
@@ -114,7 +114,7 @@ namespace IOSample
             }
         }
 
-        private void MainWindow_refleshEvent(object sender, RefleshValueInputEventArgs e)
+        private void MainWindow_refreshEvent(object sender, RefreshValueInputEventArgs e)
         {
             //CALL BACK
             txtInput.Text = e.Value.ToString();
