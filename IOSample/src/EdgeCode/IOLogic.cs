@@ -542,7 +542,7 @@ namespace EdgeCode
                             // effect on the next pass.
                             GetProperty();
 
-                            if (STATE.Run == EDGECONST.SERVICE_UP)
+                            if (STATE.Run)
                             {
                                 switch (STATE.Mode)
                                 {
