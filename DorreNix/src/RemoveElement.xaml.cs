@@ -382,7 +382,7 @@ namespace DorreNix
         }
 
         // ****************************************************
-        // UTAGE Tag 関連
+        // UTAGE Collector 関連
         // ****************************************************
         private void RemoveCollectors()
         {
