@@ -313,11 +313,8 @@ namespace EdgeCode
                 LOG("[LOG] Start " + EDGECONST.SERVICENAME + " Service");
 
                 //ä¸è¬ãµã¼ãé¢é£åæåï¼ RT-edgeï¼
-                RTedge.edge_API.EDGECONFIG p;
-                // The new instance is overwritten on the next line. EgInit receives the default
-                // config with only the message handler replaced.
-                p = new RTedge.edge_API.EDGECONFIG();
-                p = EGAPI.EDGE_CONFIG_DEFAULT;
+                RTedge.edge_API.EDGECONFIG p = EGAPI.EDGE_CONFIG_DEFAULT;
+                // EgInit receives the default config with only the message handler replaced.
                 p.mInstMessFunc = new RTedge.edge_API.InstanceMessageHandler(MsgHandler);
                 // EgInit must run before any tag read or create below. A failure is only warned
                 // about, and initialisation continues.
