@@ -196,7 +196,7 @@ namespace EgBoot
         /// Also runs after Application.Exit closes the form, so CloseProcess can run twice on a
         /// stop; its errors are swallowed.
         /// </summary>
-        private void Form_Closing(object sender, FormClosedEventArgs e)
+        private void MainForm_FormClosed(object sender, FormClosedEventArgs e)
         {
             CloseProcess();
         }
@@ -485,7 +485,7 @@ namespace EgBoot
             this.Name = "MainForm";
             this.Text = "EgBoot";
             this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form_Closing);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.MainForm_FormClosed);
             this.Load += new System.EventHandler(this.MainForm_Load);
             this.contextMenuStrip1.ResumeLayout(false);
             this.ResumeLayout(false);
