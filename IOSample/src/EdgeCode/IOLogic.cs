@@ -332,16 +332,14 @@ namespace EdgeCode
                 STATE.hOutTrigSem = new SemaphoreSlim(0, 1);
 
                 mThreadOutServiceTS = new CancellationTokenSource();
-                CancellationToken ctoken1 = mThreadOutServiceTS.Token;
                 // The semaphore must exist before this call, because the loop awaits it
                 // immediately. The call returns at that first await.
-                ThreadOutService(ctoken1);
+                ThreadOutService(mThreadOutServiceTS.Token);
 
                 mThreadAutoTS = new CancellationTokenSource();
-                CancellationToken ctoken2 = mThreadAutoTS.Token;
                 // This starts the periodic loop on a pool thread. Its first pass runs GetProperty
                 // and may kick output right away when Run is set.
-                ThreadAutoCycle(ctoken2);
+                ThreadAutoCycle(mThreadAutoTS.Token);
 
                 InputTagName = inputTagName;
 
