@@ -222,7 +222,7 @@ namespace EdgeCode
         {
             try
             {
-                object data = new object();
+                object data = null;
 
                 // The same boxed object is reused for both reads; each successful read replaces
                 // it.
@@ -587,7 +587,7 @@ namespace EdgeCode
 
                     try
                     {
-                        object data = new object();
+                        object data = null;
 
                         reason = EGAPI.EgTagRead(InputTagName, ref data, false);
                         if (reason == (int)RTedge.edge_API.EG_STATUS.EG_NO_ERROR)
