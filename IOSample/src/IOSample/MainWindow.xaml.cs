@@ -74,7 +74,7 @@ namespace IOSample
         /// <param name="e">ã¤ãã³ãçºçã¡ãã»ã¼ã¸</param>
         private void BtnOutput_Click(object sender, RoutedEventArgs e)
         {
-            uint val = 0;
+            uint val;
             // Only decimal text that fits in a uint is written; empty or out-of-range input is
             // silently ignored.
             if (uint.TryParse(txtOutput.Text, out val))
