@@ -39,7 +39,7 @@ namespace EdgeCode
         private const ushort TYPE_UI8 = (ushort)EGDEFINE.egTagDataType.egUINT64;
         private const ushort TYPE_R4 = (ushort)EGDEFINE.egTagDataType.egFLOAT32;
         private const ushort TYPE_R8 = (ushort)EGDEFINE.egTagDataType.egFLOAT64;
-        private const ushort TYPE_VOID = (ushort)EGDEFINE.egTagDataType.egSTRING;
+        private const ushort TYPE_STRING = (ushort)EGDEFINE.egTagDataType.egSTRING;
         private const ushort TYPE_BYTEARRAY = (ushort)EGDEFINE.egTagDataType.egSEGMENT;
         private const ushort TYPE_FIFO16 = (ushort)EGDEFINE.egTagDataType.egFIFO;
 
@@ -780,7 +780,7 @@ namespace EdgeCode
                     case TYPE_R8:
                         data = double.Parse(item.WriteValue);
                         break;
-                    case TYPE_VOID:
+                    case TYPE_STRING:
                         data = item.WriteValue;
                         break;
                     // Byte arrays are hex bytes joined by '|', e.g. "0A|FF|1" gives {0x0A, 0xFF,
