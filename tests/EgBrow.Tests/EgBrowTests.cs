@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// EgBrow on the engine stand-in (issue 7): the parts that load without WPF. The rows are built
+    /// EgBrow on the engine stand-in: the parts that load without WPF. The rows are built
     /// as the Get*List loaders build them; the lists themselves need WPF.
     /// </summary>
     public class EgBrowTests : EngineTest
