@@ -2143,7 +2143,7 @@ namespace EgBoot
         /// <summary>起動処理継続可能か？</summary>
         /// <param name="s">起動対象サービス</param>
         /// <param name="senderName">自アイテム名</param>
-        /// <returns>Ture.起動処理継続 , False.起動処理中断</returns>
+        /// <returns>True.起動処理継続 , False.起動処理中断</returns>
         /// <remarks>以下の場合起動処理継続不可
         ///          ・「オーナーのみ起動」が「True」、「1」以外
         ///          ・起動対象サービス名と自アイテム名が不一致
