@@ -131,7 +131,7 @@ namespace EgBoot
             {
                 try
                 {
-                    string lrTagName = "";
+                    string fallbackName = "";
                     List<LinkTagDetail> linkTags;
                     if (dic.TryGetValue(hex, out linkTags))
                     {
@@ -145,9 +145,9 @@ namespace EgBoot
                         foreach (LinkTagDetail detail in tmpL)
                         {
                             // 先頭があればそれを仮名称に
-                            if (lrTagName.Length == 0 && detail.ServiceName.Length == 0)
+                            if (fallbackName.Length == 0 && detail.ServiceName.Length == 0)
                             {
-                                lrTagName = detail.TagName;
+                                fallbackName = detail.TagName;
                             }
 
 
@@ -162,7 +162,7 @@ namespace EgBoot
 
                     // The result is empty when the hash is unknown, or when it has neither a
                     // matching entry nor an entry with an empty ServiceName.
-                    return lrTagName;
+                    return fallbackName;
                 }
                 catch (System.Exception ex)
                 {
@@ -823,15 +823,15 @@ namespace EgBoot
                 foreach (RTedgeXmlObj.MailBox _mailBox in mailBoxes)
                 {
                     // 送信引数に設定
-                    EGDEFINE.EGWMAILBOXINFO ary = new EGDEFINE.EGWMAILBOXINFO();
-                    ary.MailBoxName = _mailBox.Name;
-                    ary.dwColSize = CUtility.fStringToUint(_mailBox.ColSize);
-                    ary.dwRowSize = CUtility.fStringToUint(_mailBox.RowSize);
+                    EGDEFINE.EGWMAILBOXINFO mailboxInfo = new EGDEFINE.EGWMAILBOXINFO();
+                    mailboxInfo.MailBoxName = _mailBox.Name;
+                    mailboxInfo.dwColSize = CUtility.fStringToUint(_mailBox.ColSize);
+                    mailboxInfo.dwRowSize = CUtility.fStringToUint(_mailBox.RowSize);
 
                     // The buffer is sized to the marshalled struct. A conversion failure skips
                     // only this mailbox, and a failed send does not stop the list.
                     byte[] aryData = new byte[Marshal.SizeOf(typeof(EGDEFINE.EGWMAILBOXINFO))];
-                    ret = egCommonFunc.fnObjToBy(ary, ref aryData);
+                    ret = egCommonFunc.fnObjToBy(mailboxInfo, ref aryData);
                     if (ret != 0)
                     {
                         edge_FW._PrintSysLog(MnConvertDefFile.CORE_SERVICE_NAME, "ERR", "AttachServiceMailBoxes ARG ERROR. Name : {0}, State : 0x{1}", _mailBox.Name, ret.ToString("X8"));
