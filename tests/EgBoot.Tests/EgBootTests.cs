@@ -9,7 +9,7 @@ namespace Tests
 {
     /// <summary>
     /// EgBoot.exe started as a user starts it, with an EgBoot.xml beside it, seen from outside
-    /// through the engine (issue 4).
+    /// through the engine.
     /// </summary>
     public class EgBootTests : EngineTest, IDisposable
     {
