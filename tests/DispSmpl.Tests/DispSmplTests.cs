@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>DispSmpl's edgeCode as its MainWindow joins it, configured as EgBoot configures a service (issue 6).</summary>
+    /// <summary>DispSmpl's edgeCode as its MainWindow joins it, configured as EgBoot configures a service.</summary>
     public class DispSmplTests : EngineTest
     {
         /// <summary>EgInit registers this process under its own name, the test host's file name.</summary>
@@ -122,8 +122,10 @@ namespace Tests
             edgeCode p = Open();
             try
             {
-                // records wait in both mailboxes once the output threads' start passes are over
+                // records wait in both mailboxes once the output threads' start passes are over; a
+                // pass ends when a receive has waited 100 ms in vain, between records 500 ms apart
                 Assert.True(WaitFor(() => p.STATE.hOutTrigSem.CurrentCount == 0 && p.STATE.hOutTrigSem2.CurrentCount == 0));
+                Thread.Sleep(1000);
                 Assert.True(WaitFor(() => Pending("CLCT1") && Pending("CLCTMBOX")));
                 GraphData g;
                 while (p.EgClctCollection.TryTake(out g) || p.MyClctCollection.TryTake(out g)) { }
