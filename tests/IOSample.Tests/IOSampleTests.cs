@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>IOSample's edgeCode (IOLogic.cs) as its MainWindow joins it (issue 5).</summary>
+    /// <summary>IOSample's edgeCode (IOLogic.cs) as its MainWindow joins it.</summary>
     public class IOSampleTests : EngineTest
     {
         /// <summary>EgInit registers this process under its own name, the test host's file name.</summary>
@@ -84,6 +84,8 @@ namespace Tests
             try
             {
                 Assert.True(values.IsEmpty);
+                // the first pass has written the input tag, so no read after the start can see Init's 0
+                Assert.True(WaitFor(() => Read(Input) is uint n && n >= 1));
                 p.StartService();
                 Assert.Equal(true, Read("SERVICE.IOSample.Run"));
                 // the input tag is the service's own Live count: every pass reads it anew
