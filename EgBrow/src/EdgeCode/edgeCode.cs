@@ -494,13 +494,13 @@ namespace EdgeCode
         #region Tag management
         public uint GetTagListCount()
         {
-            uint metnum = 0;
+            uint count = 0;
 
             // Any API error is reported as a count of 0, so an empty list and a failed query look
             // the same to the caller.
-            if (EGAPI.EgTagGetCount(ref metnum) == 0)
+            if (EGAPI.EgTagGetCount(ref count) == 0)
             {
-                return metnum;
+                return count;
             }
             else
             {
@@ -517,24 +517,24 @@ namespace EdgeCode
         {
             try
             {
-                uint metnum = 0;
+                uint count = 0;
                 // get count
-                if (EGAPI.EgTagGetCount(ref metnum) != 0) return;
+                if (EGAPI.EgTagGetCount(ref count) != 0) return;
 
                 // let's start to get all idx information
-                edge_API.EGOBJINDEX[] eg_indexs = new edge_API.EGOBJINDEX[metnum];
-                if (EGAPI.EgTagGetEnum(ref eg_indexs, ref metnum) != 0) return;
+                edge_API.EGOBJINDEX[] eg_indexes = new edge_API.EGOBJINDEX[count];
+                if (EGAPI.EgTagGetEnum(ref eg_indexes, ref count) != 0) return;
 
-                for (int i = 0; i < metnum; i++)
+                for (int i = 0; i < count; i++)
                 {
                     // get _tag rec
-                    TagInfo _rec = GetTagProperty(eg_indexs[i]);
+                    TagInfo _rec = GetTagProperty(eg_indexes[i]);
 
                     if (_rec == null) continue;
                     else
                     {
                         // add tag in list
-                        _taglist.Add(new TagItem(i, eg_indexs[i], _rec));
+                        _taglist.Add(new TagItem(i, eg_indexes[i], _rec));
                     }
 
                 }
@@ -836,11 +836,11 @@ namespace EdgeCode
         #region Service management
         public uint GetServListCount()
         {
-            uint metnum = 0;
+            uint count = 0;
 
-            if (EGAPI.EgServiceGetCount(ref metnum) == 0)
+            if (EGAPI.EgServiceGetCount(ref count) == 0)
             {
-                return metnum;
+                return count;
             }
             else
             {
@@ -855,24 +855,24 @@ namespace EdgeCode
         {
             try
             {
-                uint metnum = 0;
+                uint count = 0;
                 // get count
-                if (EGAPI.EgServiceGetCount(ref metnum) != 0) return;
+                if (EGAPI.EgServiceGetCount(ref count) != 0) return;
 
                 // let's start to get all idx information
-                edge_API.EGOBJINDEX[] eg_indexs = new edge_API.EGOBJINDEX[metnum];
-                if (EGAPI.EgServiceGetEnum(ref eg_indexs, ref metnum) != 0) return;
+                edge_API.EGOBJINDEX[] eg_indexes = new edge_API.EGOBJINDEX[count];
+                if (EGAPI.EgServiceGetEnum(ref eg_indexes, ref count) != 0) return;
 
-                for (int i = 0; i < metnum; i++)
+                for (int i = 0; i < count; i++)
                 {
                     // get _rec
-                    ServInfo _rec = GetServProperty(eg_indexs[i]);
+                    ServInfo _rec = GetServProperty(eg_indexes[i]);
 
                     if (_rec == null) continue;
                     else
                     {
                         // add item in list
-                        _list.Add(new ServItem(i, eg_indexs[i], _rec));
+                        _list.Add(new ServItem(i, eg_indexes[i], _rec));
                     }
 
                 }
@@ -964,11 +964,11 @@ namespace EdgeCode
         #region Collector management
         public uint GetClctListCount()
         {
-            uint metnum = 0;
+            uint count = 0;
 
-            if (EGAPI.EgCollectorGetCount(ref metnum) == 0)
+            if (EGAPI.EgCollectorGetCount(ref count) == 0)
             {
-                return metnum;
+                return count;
             }
             else
             {
@@ -984,24 +984,24 @@ namespace EdgeCode
         {
             try
             {
-                uint metnum = 0;
+                uint count = 0;
                 // get count
-                if (EGAPI.EgCollectorGetCount(ref metnum) != 0) return;
+                if (EGAPI.EgCollectorGetCount(ref count) != 0) return;
 
                 // let's start to get all idx information
-                edge_API.EGOBJINDEX[] eg_indexs = new edge_API.EGOBJINDEX[metnum];
-                if (EGAPI.EgCollectorGetEnum(ref eg_indexs, ref metnum) != 0) return;
+                edge_API.EGOBJINDEX[] eg_indexes = new edge_API.EGOBJINDEX[count];
+                if (EGAPI.EgCollectorGetEnum(ref eg_indexes, ref count) != 0) return;
 
-                for (int i = 0; i < metnum; i++)
+                for (int i = 0; i < count; i++)
                 {
                     // get _rec
-                    ClctInfo _rec = GetClctProperty(eg_indexs[i], ref _servList);
+                    ClctInfo _rec = GetClctProperty(eg_indexes[i], ref _servList);
 
                     if (_rec == null) continue;
                     else
                     {
                         // add item in list
-                        _list.Add(new ClctItem(i, eg_indexs[i], _rec));
+                        _list.Add(new ClctItem(i, eg_indexes[i], _rec));
                     }
 
                 }
@@ -1096,11 +1096,11 @@ namespace EdgeCode
         #region Dataset management
         public uint GetDsetListCount()
         {
-            uint metnum = 0;
+            uint count = 0;
 
-            if (EGAPI.EgDatasetGetCount(ref metnum) == 0)
+            if (EGAPI.EgDatasetGetCount(ref count) == 0)
             {
-                return metnum;
+                return count;
             }
             else
             {
@@ -1112,24 +1112,24 @@ namespace EdgeCode
         {
             try
             {
-                uint metnum = 0;
+                uint count = 0;
                 // get count
-                if (EGAPI.EgDatasetGetCount(ref metnum) != 0) return;
+                if (EGAPI.EgDatasetGetCount(ref count) != 0) return;
 
                 // let's start to get all idx information
-                edge_API.EGOBJINDEX[] eg_indexs = new edge_API.EGOBJINDEX[metnum];
-                if (EGAPI.EgDatasetGetEnum(ref eg_indexs, ref metnum) != 0) return;
+                edge_API.EGOBJINDEX[] eg_indexes = new edge_API.EGOBJINDEX[count];
+                if (EGAPI.EgDatasetGetEnum(ref eg_indexes, ref count) != 0) return;
 
-                for (int i = 0; i < metnum; i++)
+                for (int i = 0; i < count; i++)
                 {
                     // get _rec
-                    DsetInfo _rec = GetDsetProperty(eg_indexs[i]);
+                    DsetInfo _rec = GetDsetProperty(eg_indexes[i]);
 
                     if (_rec == null) continue;
                     else
                     {
                         // add item in list
-                        _list.Add(new DsetItem(i, eg_indexs[i], _rec));
+                        _list.Add(new DsetItem(i, eg_indexes[i], _rec));
                     }
 
                 }
@@ -1201,11 +1201,11 @@ namespace EdgeCode
         #region Mailbox management
         public uint GetMboxListCount()
         {
-            uint metnum = 0;
+            uint count = 0;
 
-            if (EGAPI.EgMailboxGetCount(ref metnum) == 0)
+            if (EGAPI.EgMailboxGetCount(ref count) == 0)
             {
-                return metnum;
+                return count;
             }
             else
             {
@@ -1220,24 +1220,24 @@ namespace EdgeCode
         {
             try
             {
-                uint metnum = 0;
+                uint count = 0;
                 // get count
-                if (EGAPI.EgMailboxGetCount(ref metnum) != 0) return;
+                if (EGAPI.EgMailboxGetCount(ref count) != 0) return;
 
                 // let's start to get all idx information
-                edge_API.EGOBJINDEX[] eg_indexs = new edge_API.EGOBJINDEX[metnum];
-                if (EGAPI.EgMailboxGetEnum(ref eg_indexs, ref metnum) != 0) return;
+                edge_API.EGOBJINDEX[] eg_indexes = new edge_API.EGOBJINDEX[count];
+                if (EGAPI.EgMailboxGetEnum(ref eg_indexes, ref count) != 0) return;
 
-                for (int i = 0; i < metnum; i++)
+                for (int i = 0; i < count; i++)
                 {
                     // get _rec
-                    MboxInfo _rec = GetMboxProperty(eg_indexs[i]);
+                    MboxInfo _rec = GetMboxProperty(eg_indexes[i]);
 
                     if (_rec == null) continue;
                     else
                     {
                         // add item in list
-                        _list.Add(new MboxItem(i, eg_indexs[i], _rec));
+                        _list.Add(new MboxItem(i, eg_indexes[i], _rec));
                     }
 
                 }
