@@ -124,16 +124,16 @@ namespace EgBoot
             }
 
             /// <summary>サービスにより使用する名称を取得</summary>
-            /// <param name="hex">指定タグHashCode</param>
+            /// <param name="hash">指定タグHashCode</param>
             /// <param name="stServiceName">サービス名</param>
             /// <returns>対象サービスに対応した名称 未設定の場合はリンクタグリストの先頭</returns>
-            public string GetLinkTagName(UInt64 hex, string stServiceName)
+            public string GetLinkTagName(UInt64 hash, string stServiceName)
             {
                 try
                 {
                     string fallbackName = "";
                     List<LinkTagDetail> linkTags;
-                    if (dic.TryGetValue(hex, out linkTags))
+                    if (dic.TryGetValue(hash, out linkTags))
                     {
                         // The search runs over a reversed copy, taken under AddLinkTag's lock, so the
                         // most recently added entries are checked first while the stored list keeps
@@ -173,30 +173,30 @@ namespace EgBoot
             }
 
             /// <summary>リンクタグ追加を行う</summary>
-            /// <param name="hex">指定タグHashCode</param>
+            /// <param name="hash">指定タグHashCode</param>
             /// <param name="detail">追加するリンクタグ情報</param>
-            public void AddLinkTag(UInt64 hex, LinkTagDetail detail)
+            public void AddLinkTag(UInt64 hash, LinkTagDetail detail)
             {
                 // The list for a hash is created on its first entry. Services may create tags on
                 // several threads at once (WaitF=0), so lists change only under the lock.
                 lock (_lock)
                 {
-                    if (!dic.ContainsKey(hex))
+                    if (!dic.ContainsKey(hash))
                     {
-                        dic[hex] = new List<LinkTagDetail>();
+                        dic[hash] = new List<LinkTagDetail>();
                     }
-                    dic[hex].Add(detail);
+                    dic[hash].Add(detail);
                 }
             }
 
             /// <summary>リンクタグ情報削除を行う</summary>
-            /// <param name="hex">指定タグHashCode</param>
+            /// <param name="hash">指定タグHashCode</param>
             /// <param name="detail">削除するリンクタグ情報</param>
             /// <returns>True．削除に成功 , False．削除失敗</returns>
-            public bool RemoveLinkTag(UInt64 hex, LinkTagDetail detail)
+            public bool RemoveLinkTag(UInt64 hash, LinkTagDetail detail)
             {
                 List<LinkTagDetail> linkTags;
-                if (dic.TryGetValue(hex, out linkTags))
+                if (dic.TryGetValue(hash, out linkTags))
                 {
                     // LinkTagDetail does not override Equals, so only the same instance that was
                     // added can be removed.
@@ -206,12 +206,12 @@ namespace EgBoot
             }
 
             /// <summary>辞書情報削除を行う</summary>
-            /// <param name="hex">指定タグHashCode</param>
+            /// <param name="hash">指定タグHashCode</param>
             /// <returns>True．削除に成功 , False．削除失敗</returns>
-            public bool RemoveKey(UInt64 hex)
+            public bool RemoveKey(UInt64 hash)
             {
                 List<LinkTagDetail> tmp;
-                return dic.TryRemove(hex, out tmp);
+                return dic.TryRemove(hash, out tmp);
             }
         }
 
@@ -337,14 +337,14 @@ namespace EgBoot
                     // flagged as links are recorded.
                     if (EGAPI.EgTagGetProperty(Tag.Name, "Hash", ref hashCode) == 0)
                     {
-                        ulong hex = ((edge_API.HASHCODE)hashCode).code;
+                        ulong hash = ((edge_API.HASHCODE)hashCode).code;
 
                         if (linkFlag != 0)
                         {
                             // linkName holds the name returned by the create call. It is
                             // stored with the creating service's name so that service's references
                             // resolve to it.
-                            LinkTagTbl.AddLinkTag(hex, new LinkTagDetail((string)linkName, stSendServiceName));
+                            LinkTagTbl.AddLinkTag(hash, new LinkTagDetail((string)linkName, stSendServiceName));
                         }
                     }
                     else
@@ -436,13 +436,13 @@ namespace EgBoot
                     ret = EGAPI.EgTagGetProperty(tagOrLink, "Hash", ref hashCode);
                     if (ret == 0)
                     {
-                        edge_API.HASHCODE hex = (edge_API.HASHCODE)hashCode;
+                        edge_API.HASHCODE hash = (edge_API.HASHCODE)hashCode;
 
                         // Only hashes with link entries are translated. Other tags, and tags whose
                         // hash lookup failed, are added under their configured name.
-                        if (LinkTagTbl.dic.ContainsKey(hex.code))
+                        if (LinkTagTbl.dic.ContainsKey(hash.code))
                         {
-                            tagOrLink = LinkTagTbl.GetLinkTagName(hex.code, stSendServiceName);
+                            tagOrLink = LinkTagTbl.GetLinkTagName(hash.code, stSendServiceName);
                             if (tagOrLink.Length == 0)
                             {
                                 tagOrLink = refTag.Name;
@@ -687,10 +687,10 @@ namespace EgBoot
                     ret = EGAPI.EgTagGetProperty(tagOrLink, "Hash", ref hashCode);
                     if (ret == 0)
                     {
-                        edge_API.HASHCODE hex = (edge_API.HASHCODE)hashCode;
+                        edge_API.HASHCODE hash = (edge_API.HASHCODE)hashCode;
                         // An empty lookup result, which includes hashes with no link entry, falls
                         // back to the configured name.
-                        tagOrLink = LinkTagTbl.GetLinkTagName(hex.code, stSendServiceName);
+                        tagOrLink = LinkTagTbl.GetLinkTagName(hash.code, stSendServiceName);
                         if (tagOrLink.Length == 0)
                         {
                             tagOrLink = _tagRef.Name;
@@ -738,8 +738,8 @@ namespace EgBoot
                     ret = EGAPI.EgTagGetProperty(tagOrLink, "Hash", ref hashCode);
                     if (ret == 0)
                     {
-                        edge_API.HASHCODE hex = (edge_API.HASHCODE)hashCode;
-                        tagOrLink = LinkTagTbl.GetLinkTagName(hex.code, stSendServiceName);
+                        edge_API.HASHCODE hash = (edge_API.HASHCODE)hashCode;
+                        tagOrLink = LinkTagTbl.GetLinkTagName(hash.code, stSendServiceName);
                         if (tagOrLink.Length == 0)
                         {
                             tagOrLink = _tagRef.Name;
@@ -786,8 +786,8 @@ namespace EgBoot
                     ret = EGAPI.EgTagGetProperty(tagOrLink, "Hash", ref hashCode);
                     if (ret == 0)
                     {
-                        edge_API.HASHCODE hex = (edge_API.HASHCODE)hashCode;
-                        tagOrLink = LinkTagTbl.GetLinkTagName(hex.code, stSendServiceName);
+                        edge_API.HASHCODE hash = (edge_API.HASHCODE)hashCode;
+                        tagOrLink = LinkTagTbl.GetLinkTagName(hash.code, stSendServiceName);
                         if (tagOrLink.Length == 0)
                         {
                             tagOrLink = _tagRef.Name;
