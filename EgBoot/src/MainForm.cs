@@ -327,9 +327,7 @@ namespace EgBoot
                 }
 
                 // レスポンス送信
-                Byte[] _retbyteArray = BitConverter.GetBytes(ercd);
-
-                EGAPI.EgMailboxSendSC(senderName, EGAPI.EGFW.ServiceName, (int)EGDEFINE.emMessageDefine.MESS_EGBOOT_RELOAD_DVAL_END, _retbyteArray);
+                EGAPI.EgMailboxSendSC(senderName, EGAPI.EGFW.ServiceName, (int)EGDEFINE.emMessageDefine.MESS_EGBOOT_RELOAD_DVAL_END, BitConverter.GetBytes(ercd));
             }
             catch (Exception ex)
             {

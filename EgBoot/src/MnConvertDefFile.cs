@@ -1965,12 +1965,10 @@ namespace EgBoot
         {
             try
             {
-                Service target = null;
-
                 // Services released from the wait list come first, so a dependant starts as soon
                 // as its dependencies are ready. Only after that does the next service in file
                 // order get a turn.
-                target = GetTargetFromWaitList(Services, waitList);
+                Service target = GetTargetFromWaitList(Services, waitList);
                 if (target != null)
                 {
                     return target;
@@ -2043,9 +2041,7 @@ namespace EgBoot
                     string[] dependents = container.Dependent.Split(';');
                     for (int i = 0; i < dependents.Length; i++)
                     {
-                        string wk = dependents[i];
-
-                        exist = IsExistContainer(wk);
+                        exist = IsExistContainer(dependents[i]);
                         if (!exist)
                         {
                             break;
