@@ -13,10 +13,9 @@ namespace DorreNix
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             FontWeight tempValue = FontWeights.Normal;
-            object obj = value;
-            if (obj is bool)
+            if (value is bool)
             {
-                bool isboldExpander = (bool)obj;
+                bool isboldExpander = (bool)value;
 
                 if (isboldExpander)
                 {
@@ -41,10 +40,9 @@ namespace DorreNix
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             bool tempValue = false;
-            object obj = value;
-            if (obj is FontWeight)
+            if (value is FontWeight)
             {
-                FontWeight weight = (FontWeight)obj;
+                FontWeight weight = (FontWeight)value;
 
                 if (weight == FontWeights.Bold)
                 {

@@ -14,10 +14,9 @@ namespace DorreNix
         {
             int returnValue = Define.PropertyWindow.Tab_None;
 
-            object obj = value;
-            if (obj is int)
+            if (value is int)
             {
-                switch ((int)obj)
+                switch ((int)value)
                 {
                     case (int)ItemType.Tag:
                         returnValue = Define.PropertyWindow.Tab_Tag;

@@ -993,8 +993,7 @@ namespace DorreNix
             // built by EciFileMgmt2TreeItem and GetListServices. This node must be a file-level
             // node and index a position in the services list. A level with too few children throws
             // ArgumentOutOfRangeException.
-            TreeItem SelectedItem = _children[0]._children[2]._children[index]._children[7];
-            return SelectedItem;
+            return _children[0]._children[2]._children[index]._children[7];
         }
 
         /// <summary>
@@ -1295,9 +1294,7 @@ namespace DorreNix
             // (order set in EciFileMgmt2TreeItem), then the dataset at index, then its TagRefs
             // group, which GetListDatasets always puts first. Any change in that order changes
             // which node is returned.
-            TreeItem tagrefs = _children[0]._children[1]._children[index]._children[0];
-
-            return tagrefs;
+            return _children[0]._children[1]._children[index]._children[0];
         }
 
         /// <summary>
