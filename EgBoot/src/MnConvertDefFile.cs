@@ -560,10 +560,10 @@ namespace EgBoot
                     ret = EGAPI.EgCollectorCreate(Col.Name, stSendServiceName, _interval, _priority, _colsize, _rowsize, _datasetref);
                     if (ret == 0)
                     {
-                        byte[] strName = Encoding.ASCII.GetBytes(Col.Name);
+                        byte[] name = Encoding.ASCII.GetBytes(Col.Name);
                         // Only a created collector is announced to the owning service, by sending
                         // its ASCII name to that service's mailbox.
-                        ret = EGAPI.EgMailboxSendSC(stSendServiceName, MnConvertDefFile.CORE_SERVICE_NAME, (UInt16)EGDEFINE.EGFW_SIGNAL.SIG_EGFW_ADD_COLLECTOR, strName);
+                        ret = EGAPI.EgMailboxSendSC(stSendServiceName, MnConvertDefFile.CORE_SERVICE_NAME, (UInt16)EGDEFINE.EGFW_SIGNAL.SIG_EGFW_ADD_COLLECTOR, name);
                         if (ret != 0)
                         {
                             edge_FW._PrintSysLog(MnConvertDefFile.CORE_SERVICE_NAME, "ERR", "EgMailboxSend ERROR. Name : {0}, State : 0x{1}", stSendServiceName, ret.ToString("X8"));
@@ -1213,9 +1213,9 @@ namespace EgBoot
                 // trigger tag may belong to a service that has not been created yet.
                 if (serv.TagTriggers.Count != 0)
                 {
-                    TagTriggerInfo TagTriggerInfoServNm = new TagTriggerInfo(0);
-                    EntryTagTriggerInfos(serv.Name, serv.TagTriggers, ref TagTriggerInfoServNm);
-                    ListTagTriggers.Add(TagTriggerInfoServNm);
+                    TagTriggerInfo tagTrigInfo = new TagTriggerInfo(0);
+                    EntryTagTriggerInfos(serv.Name, serv.TagTriggers, ref tagTrigInfo);
+                    ListTagTriggers.Add(tagTrigInfo);
                 }
                 AttachServiceMessages(serv.Name, serv.Messages);
 
