@@ -6,7 +6,6 @@ namespace DorreNix
     using System.Linq;
     using System.Windows;
     using System.Windows.Forms;
-    using MessageBox = System.Windows.MessageBox;
     using System.Collections.Generic;
 
     /// <summary>
