@@ -242,30 +242,30 @@ namespace DorreNix
             // The file node's ItemType is never set here, so it keeps the int default 0. Searches
             // that start at a file node switch on that value.
             TreeItem fileItem = new TreeItem();
-            TreeItem item;
-            TreeItem tmp;
+            TreeItem rtedgeItem;
+            TreeItem groupItem;
             fileItem.Name = System.IO.Path.GetFileName(eciFileMgmt.eciFileName);
             fileItem.Filename = eciFileMgmt.eciFileName;
             fileItem.Children = new ObservableCollection<TreeItem>();
 
             // RTedge gets its children in the order Tags, Datasets, Services. AddTags,
             // AddDatasets, SearchMailboxes(int) and SearchDatasetTagRef all depend on that order.
-            item = GetListRTedge(eciFileMgmt, fileItem);
-            tmp = GetListTags(eciFileMgmt);
+            rtedgeItem = GetListRTedge(eciFileMgmt, fileItem);
+            groupItem = GetListTags(eciFileMgmt);
             // GetListTags and GetListDatasets take no parent, so the link is made here. Without
             // it, upward walks such as SearchRoot stop at the group.
-            tmp.Parent = item;
-            item.Children.Add(tmp);
-            tmp = GetListDatasets(eciFileMgmt);
-            tmp.Parent = item;
-            item.Children.Add(tmp);
-            tmp = GetListServices(eciFileMgmt, item);
+            groupItem.Parent = rtedgeItem;
+            rtedgeItem.Children.Add(groupItem);
+            groupItem = GetListDatasets(eciFileMgmt);
+            groupItem.Parent = rtedgeItem;
+            rtedgeItem.Children.Add(groupItem);
+            groupItem = GetListServices(eciFileMgmt, rtedgeItem);
             // GetListServices already set this parent. Assigning it again is silent because the
             // setter ignores an equal value.
-            tmp.Parent = item;
-            item.Children.Add(tmp);
-            item.Parent = fileItem;
-            fileItem.Children.Add(item);
+            groupItem.Parent = rtedgeItem;
+            rtedgeItem.Children.Add(groupItem);
+            rtedgeItem.Parent = fileItem;
+            fileItem.Children.Add(rtedgeItem);
 
             return fileItem;
         }
@@ -495,26 +495,26 @@ namespace DorreNix
                     dataset.ItemType = (int)DorreNix.ItemType.Dataset;
                     dataset.Index = dataset_index++;
 
-                    TreeItem datum = new TreeItem();
+                    TreeItem datasetTagRefs = new TreeItem();
                     if (0 < val.TagRefs.Count)
                     {
-                        datum.Children = new ObservableCollection<TreeItem>();
+                        datasetTagRefs.Children = new ObservableCollection<TreeItem>();
                     }
-                    datum.Parent = dataset;
-                    datum.Name = "TagRefs";
-                    datum.Filename = eciFile.eciFileName;
-                    datum.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
+                    datasetTagRefs.Parent = dataset;
+                    datasetTagRefs.Name = "TagRefs";
+                    datasetTagRefs.Filename = eciFile.eciFileName;
+                    datasetTagRefs.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
                     foreach (RTedgeXmlObj.TagRef tagRefData in val.TagRefs)
                     {
                         TreeItem tag = new TreeItem();
                         tag.Name = tagRefData.Name;
-                        tag.Parent = datum;
+                        tag.Parent = datasetTagRefs;
                         tag.Filename = eciFile.eciFileName;
                         tag.ItemType = (int)DorreNix.ItemType.DatasetTagRef;
                         tag.Index = datasetTagRefs_index++;
-                        datum.Children.Add(tag);
+                        datasetTagRefs.Children.Add(tag);
                     }
-                    dataset.Children.Add(datum);
+                    dataset.Children.Add(datasetTagRefs);
                     datasets.Children.Add(dataset);
                 }
 
@@ -671,25 +671,25 @@ namespace DorreNix
             item.Name = dataset.Name;
             item.ItemType = (int)DorreNix.ItemType.Dataset; // Datasetの場合は5
 
-            TreeItem datum = new TreeItem();
+            TreeItem tagRefs = new TreeItem();
             if (0 < dataset.TagRefs.Count)
             {
-                datum.Children = new ObservableCollection<TreeItem>();
+                tagRefs.Children = new ObservableCollection<TreeItem>();
             }
-            datum.Parent = item;
-            datum.Name = "TagRefs";
-            datum.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
+            tagRefs.Parent = item;
+            tagRefs.Name = "TagRefs";
+            tagRefs.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
             foreach (RTedgeXmlObj.TagRef tag in dataset.TagRefs)
             {
                 TreeItem tagItem = new TreeItem();
                 tagItem.Name = tag.Name;
-                tagItem.Parent = datum;
+                tagItem.Parent = tagRefs;
                 tagItem.ItemType = (int)DorreNix.ItemType.DatasetTagRef;
                 // Refs are numbered from 0 in the order of dataset.TagRefs.
                 tagItem.Index = datasetTagRefs_index++;
-                datum.Children.Add(tagItem);
+                tagRefs.Children.Add(tagItem);
             }
-            item.Children.Add(datum);
+            item.Children.Add(tagRefs);
 
             return item;
         }
@@ -721,15 +721,15 @@ namespace DorreNix
             dataset.Index = datasets.Children.Count;
             // Walks the two levels CreateDataset builds, the TagRefs group and its refs, to stamp
             // this file's name and the parent links onto them.
-            foreach(TreeItem tmp in dataset.Children)
+            foreach(TreeItem tagRefs in dataset.Children)
             {
-                foreach (TreeItem setReparent in tmp.Children)
+                foreach (TreeItem tagRef in tagRefs.Children)
                 {
-                    setReparent.Parent = tmp;
-                    setReparent.Filename = datasets.Filename;
+                    tagRef.Parent = tagRefs;
+                    tagRef.Filename = datasets.Filename;
                 }
-                tmp.Parent = dataset;
-                tmp.Filename = datasets.Filename;
+                tagRefs.Parent = dataset;
+                tagRefs.Filename = datasets.Filename;
             }
 
             datasets.Children.Add(dataset);
