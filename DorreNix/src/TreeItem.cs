@@ -743,18 +743,18 @@ namespace DorreNix
         {
             // This node must be a Dataset, its TagRefs group or one of its refs. For other types
             // the search returns null. A Dataset without a TagRefs group gets one created.
-            TreeItem SelectedItem = SearchDatasetTagRefs();
+            TreeItem group = SearchDatasetTagRefs();
 
             TreeItem tmpItem;
             foreach (RTedgeXmlObj.TagRef data in tagRefs)
             {
                 tmpItem = CreateDatasetTagRef(data);
-                tmpItem.Parent = SelectedItem;
-                tmpItem.Filename = SelectedItem.Filename;
+                tmpItem.Parent = group;
+                tmpItem.Filename = group.Filename;
                 // Index is the count before Add, so appended refs keep numbering on. With 3 refs
                 // present, two new ones get 3 and 4.
-                tmpItem.Index = SelectedItem.Children.Count();
-                SelectedItem.Children.Add(tmpItem);
+                tmpItem.Index = group.Children.Count();
+                group.Children.Add(tmpItem);
             }
         }
 
@@ -779,16 +779,16 @@ namespace DorreNix
         {
             // This node must be a Service, its TagRefs group or a TagRef. A Service without the
             // group gets one inserted.
-            TreeItem SelectedItem = SearchTagRefs();
+            TreeItem group = SearchTagRefs();
 
             TreeItem tmpItem;
             foreach (RTedgeXmlObj.TagRef data in tagRefs)
             {
                 tmpItem = CreateTagRef(data);
-                tmpItem.Parent = SelectedItem;
-                tmpItem.Filename = SelectedItem.Filename;
-                tmpItem.Index = SelectedItem.Children.Count();
-                SelectedItem.Children.Add(tmpItem);
+                tmpItem.Parent = group;
+                tmpItem.Filename = group.Filename;
+                tmpItem.Index = group.Children.Count();
+                group.Children.Add(tmpItem);
             }
         }
 
@@ -813,16 +813,16 @@ namespace DorreNix
         {
             // This node must be a Service, its TagRefs_IN group or a TagRef_IN. Other types give
             // null.
-            TreeItem SelectedItem = SearchTagRefsIN();
+            TreeItem group = SearchTagRefsIN();
 
             TreeItem tmpItem;
             foreach (RTedgeXmlObj.TagRef data in tagRefs)
             {
                 tmpItem = CreateTagRefIN(data);
-                tmpItem.Parent = SelectedItem;
-                tmpItem.Filename = SelectedItem.Filename;
-                tmpItem.Index = SelectedItem.Children.Count();
-                SelectedItem.Children.Add(tmpItem);
+                tmpItem.Parent = group;
+                tmpItem.Filename = group.Filename;
+                tmpItem.Index = group.Children.Count();
+                group.Children.Add(tmpItem);
             }
         }
 
@@ -847,16 +847,16 @@ namespace DorreNix
         {
             // This node must be a Service, its TagRefs_OUT group or a TagRef_OUT. Other types give
             // null.
-            TreeItem SelectedItem = SearchTagRefsOUT();
+            TreeItem group = SearchTagRefsOUT();
 
             TreeItem tmpItem;
             foreach (RTedgeXmlObj.TagRef data in tagRefs)
             {
                 tmpItem = CreateTagRefOUT(data);
-                tmpItem.Parent = SelectedItem;
-                tmpItem.Filename = SelectedItem.Filename;
-                tmpItem.Index = SelectedItem.Children.Count();
-                SelectedItem.Children.Add(tmpItem);
+                tmpItem.Parent = group;
+                tmpItem.Filename = group.Filename;
+                tmpItem.Index = group.Children.Count();
+                group.Children.Add(tmpItem);
             }
         }
 
@@ -881,13 +881,13 @@ namespace DorreNix
         {
             // This node must be a Service, its Collectors group or a Collector. Other types give
             // null.
-            TreeItem SelectedItem = SearchCollectors();
+            TreeItem group = SearchCollectors();
 
             TreeItem tmpItem = CreateCollector(collector);
-            tmpItem.Parent = SelectedItem;
-            tmpItem.Filename = SelectedItem.Filename;
-            tmpItem.Index = SelectedItem.Children.Count();
-            SelectedItem.Children.Add(tmpItem);
+            tmpItem.Parent = group;
+            tmpItem.Filename = group.Filename;
+            tmpItem.Index = group.Children.Count();
+            group.Children.Add(tmpItem);
         }
 
         /// <summary>
@@ -911,15 +911,15 @@ namespace DorreNix
         {
             // This node must be a Service, its CollectorRefs group or a CollectorRef. Other types
             // give null.
-            TreeItem SelectedItem = SearchCollectorRefs();
+            TreeItem group = SearchCollectorRefs();
 
             foreach (RTedgeXmlObj.CollectorRef data in collectorRefs)
             {
                 TreeItem tmpItem = CreateCollectorRef(data);
-                tmpItem.Parent = SelectedItem;
-                tmpItem.Filename = SelectedItem.Filename;
-                tmpItem.Index = SelectedItem.Children.Count();
-                SelectedItem.Children.Add(tmpItem);
+                tmpItem.Parent = group;
+                tmpItem.Filename = group.Filename;
+                tmpItem.Index = group.Children.Count();
+                group.Children.Add(tmpItem);
             }
         }
 
@@ -944,13 +944,13 @@ namespace DorreNix
         {
             // This lookup is positional, so this must be the file-level node and index the
             // position of the service under Services.
-            TreeItem SelectedItem = SearchMailboxes(index);
+            TreeItem group = SearchMailboxes(index);
 
             TreeItem tmpItem = CreateMailbox(mailbox);
-            tmpItem.Parent = SelectedItem;
-            tmpItem.Filename = SelectedItem.Filename;
-            tmpItem.Index = SelectedItem.Children.Count();
-            SelectedItem.Children.Add(tmpItem);
+            tmpItem.Parent = group;
+            tmpItem.Filename = group.Filename;
+            tmpItem.Index = group.Children.Count();
+            group.Children.Add(tmpItem);
         }
 
         /// <summary>
