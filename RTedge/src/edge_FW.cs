@@ -778,10 +778,8 @@ namespace RTedge
 					EGIOPORT egIOPort = (EGIOPORT)Marshal.PtrToStructure(pPtr, typeof(EGIOPORT));
 					if (egIOPort.Entry != IntPtr.Zero)
 					{
-						EgHgEdgeIOPort portinfo = new EgHgEdgeIOPort(egIOPort.Entry, egIOPort.SrcAddr, egIOPort.AddrName
-							, egIOPort.Index, egIOPort.Offset, egIOPort.BitUse, egIOPort.BitPos, egIOPort.MaxBit, egIOPort.IsValied);
-
-						this.tagRef_OUT_IOPortList.Add(portinfo);
+						this.tagRef_OUT_IOPortList.Add(new EgHgEdgeIOPort(egIOPort.Entry, egIOPort.SrcAddr, egIOPort.AddrName
+							, egIOPort.Index, egIOPort.Offset, egIOPort.BitUse, egIOPort.BitPos, egIOPort.MaxBit, egIOPort.IsValied));
 					}
 				}
 				else
@@ -846,10 +844,8 @@ namespace RTedge
 					EGIOPORT egIOPort = (EGIOPORT)Marshal.PtrToStructure(pPtr, typeof(EGIOPORT));
 					if (egIOPort.Entry != IntPtr.Zero)
 					{
-						EgHgEdgeIOPort portinfo = new EgHgEdgeIOPort(egIOPort.Entry, egIOPort.SrcAddr, egIOPort.AddrName
-							, egIOPort.Index, egIOPort.Offset, egIOPort.BitUse, egIOPort.BitPos, egIOPort.MaxBit, egIOPort.IsValied);
-
-						this.tagRef_IN_IOPortList.Add(portinfo);
+						this.tagRef_IN_IOPortList.Add(new EgHgEdgeIOPort(egIOPort.Entry, egIOPort.SrcAddr, egIOPort.AddrName
+							, egIOPort.Index, egIOPort.Offset, egIOPort.BitUse, egIOPort.BitPos, egIOPort.MaxBit, egIOPort.IsValied));
 					}
 				}
 				else
@@ -915,10 +911,8 @@ namespace RTedge
 					EGIOPORT egIOPort = (EGIOPORT)Marshal.PtrToStructure(pPtr, typeof(EGIOPORT));
 					if (egIOPort.Entry != IntPtr.Zero)
 					{
-						EgHgEdgeIOPort portinfo = new EgHgEdgeIOPort(egIOPort.Entry, egIOPort.SrcAddr, egIOPort.AddrName
-							, egIOPort.Index, egIOPort.Offset, egIOPort.BitUse, egIOPort.BitPos, egIOPort.MaxBit, egIOPort.IsValied);
-
-						this.tagRef_IOPortList.Add(portinfo);
+						this.tagRef_IOPortList.Add(new EgHgEdgeIOPort(egIOPort.Entry, egIOPort.SrcAddr, egIOPort.AddrName
+							, egIOPort.Index, egIOPort.Offset, egIOPort.BitUse, egIOPort.BitPos, egIOPort.MaxBit, egIOPort.IsValied));
 
 					}
 				}
