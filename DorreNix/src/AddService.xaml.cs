@@ -103,11 +103,11 @@ namespace DorreNix
             // This relies on AddEciFile appending to the end of eciList, because the new tree item
             // is built from the last entry.
             MainWindow.projMgmt.AddEciFile(this.xmlFilename);
-            TreeItem add = TreeItem.EciFileMgmt2TreeItem(MainWindow.projMgmt.eciList[MainWindow.projMgmt.eciList.Count - 1]);
+            TreeItem fileItem = TreeItem.EciFileMgmt2TreeItem(MainWindow.projMgmt.eciList[MainWindow.projMgmt.eciList.Count - 1]);
 
             // treeItems and isFileChanged are kept as parallel lists, so both get exactly one
             // entry per added file.
-            MainWindow.treeItems.Add(add);
+            MainWindow.treeItems.Add(fileItem);
             MainWindow.isFileChanged.Add(false);
 
             Close();
@@ -148,9 +148,9 @@ namespace DorreNix
 
             // プロジェクトに追加
             MainWindow.projMgmt.AddEciFile(this.xmlFilename);
-            TreeItem add = TreeItem.EciFileMgmt2TreeItem(MainWindow.projMgmt.eciList[MainWindow.projMgmt.eciList.Count - 1]);
+            TreeItem fileItem = TreeItem.EciFileMgmt2TreeItem(MainWindow.projMgmt.eciList[MainWindow.projMgmt.eciList.Count - 1]);
 
-            MainWindow.treeItems.Add(add);
+            MainWindow.treeItems.Add(fileItem);
             MainWindow.isFileChanged.Add(false);
 
             // Only the create path reports true. The add-existing and No paths leave DialogResult

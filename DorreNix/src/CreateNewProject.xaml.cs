@@ -176,11 +176,11 @@ namespace DorreNix
             MainWindow.projMgmt = EciProjMgmt.ReadProjectFile(path, out errfiles);   // プロジェクトを作った後なので失敗してもファイルは見れるようになる
             if (0 < errfiles.Count)
             {
-                foreach (string trace in errfiles)
+                foreach (string failedPath in errfiles)
                 {
                     try
                     {
-                        errfile += IOPath.GetFileName(trace) + "\n";
+                        errfile += IOPath.GetFileName(failedPath) + "\n";
                     }
                     catch
                     {
@@ -193,11 +193,11 @@ namespace DorreNix
                             System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
             }
 
-            ObservableCollection<TreeItem> treeItems2 = TreeItem.EciProjMgmt2TreeItem(MainWindow.projMgmt); // 木構造を更新
+            ObservableCollection<TreeItem> newTreeItems = TreeItem.EciProjMgmt2TreeItem(MainWindow.projMgmt); // 木構造を更新
             // Cleared and refilled instead of replaced so bindings to the same collection keep
             // working.
             MainWindow.treeItems.Clear();
-            foreach (TreeItem item in treeItems2)
+            foreach (TreeItem item in newTreeItems)
             {
                 MainWindow.treeItems.Add(item);
             }

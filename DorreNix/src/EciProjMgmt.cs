@@ -119,7 +119,7 @@ namespace DorreNix
         public bool Import(string filepath, string folderpath)
         {
             bool ret = false;
-            EciProjMgmt _eci;
+            EciProjMgmt imported;
             string errXmlList;
             string projpath;
             List<string> readFailures;
@@ -157,9 +157,9 @@ namespace DorreNix
                 return false;
             }
             //読込失敗に備えてTempで引越し
-            _eci = EciProjMgmt.ReadProjectFile(projpath, out readFailures);
-            eciProjName = _eci.eciProjName;
-            eciList = _eci.eciList;
+            imported = EciProjMgmt.ReadProjectFile(projpath, out readFailures);
+            eciProjName = imported.eciProjName;
+            eciList = imported.eciList;
 
             // Files that could not be read are listed by name, one per line, in a single error
             // box. The import still returns true, and the remaining files stay loaded.

@@ -236,9 +236,9 @@ namespace DorreNix
         private static void ShowReadFailures(List<string> readFailures)
         {
             string errfile = "";
-            foreach (string trace in readFailures)
+            foreach (string failedPath in readFailures)
             {
-                errfile += System.IO.Path.GetFileName(trace) + "\n";
+                errfile += System.IO.Path.GetFileName(failedPath) + "\n";
             }
             MsgBox.Show(string.Format(Properties.Resources.MSGBOX_ERROR_003_MSGTEXT, errfile), Properties.Resources.MSGBOX_ERROR_003_CAPTION, MsgButtons.OK, MsgIcon.Hand);
         }
