@@ -51,7 +51,7 @@ namespace DorreNix
             }
             catch (Exception)
             {
-                // *.ecipackファイル以外を選択時の処理
+                // 読み込めないファイルを選択時の処理
             }
 
             return eciMgmt;
@@ -281,7 +281,7 @@ namespace DorreNix
         }
 
         /// <summary>
-        /// 特定のDatasetのTagsの全消去
+        /// 特定のDatasetのTagRefsの全消去
         /// </summary>
         /// <param name="treeItem"></param>
         public void RemoveDatasetTagRefs(TreeItem treeItem)
@@ -308,7 +308,7 @@ namespace DorreNix
 
 
         /// <summary>
-        /// 特定のServiceのDataset.Tagsの全消去
+        /// 特定のServiceのDataset.TagRefsの全消去
         /// </summary>
         /// <param name="serviceIndex"></param>
         public void RemoveDatasetTagRefs(int serviceIndex, TreeItem treeItem)
