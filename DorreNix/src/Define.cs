@@ -33,7 +33,7 @@ namespace DorreNix
         /// <summary>
         /// ステータスのマスク
         /// </summary>
-        public static readonly int MASK_STATE = ~(0b_0001_0000_0000_0000 - 1);
+        public static readonly int MASK_STATE = ~(STATE_PROJ - 1);
 
         /// <summary>
         /// 選択されているタブのマスク
