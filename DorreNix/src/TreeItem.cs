@@ -506,13 +506,13 @@ namespace DorreNix
                     datasetTagRefs.ItemType = (int)DorreNix.ItemType.DatasetTagRefs;
                     foreach (RTedgeXmlObj.TagRef tagRefData in val.TagRefs)
                     {
-                        TreeItem tag = new TreeItem();
-                        tag.Name = tagRefData.Name;
-                        tag.Parent = datasetTagRefs;
-                        tag.Filename = eciFile.eciFileName;
-                        tag.ItemType = (int)DorreNix.ItemType.DatasetTagRef;
-                        tag.Index = datasetTagRefs_index++;
-                        datasetTagRefs.Children.Add(tag);
+                        TreeItem datasetTagRef = new TreeItem();
+                        datasetTagRef.Name = tagRefData.Name;
+                        datasetTagRef.Parent = datasetTagRefs;
+                        datasetTagRef.Filename = eciFile.eciFileName;
+                        datasetTagRef.ItemType = (int)DorreNix.ItemType.DatasetTagRef;
+                        datasetTagRef.Index = datasetTagRefs_index++;
+                        datasetTagRefs.Children.Add(datasetTagRef);
                     }
                     dataset.Children.Add(datasetTagRefs);
                     datasets.Children.Add(dataset);
