@@ -22,7 +22,7 @@ namespace DorreNix
             // folder.
             path = IOPath.Combine(dir, Define.Editor.CONFIG_NAME);
 
-            // Editor.xmlからパス及び起動オプションを読み込む
+            // EgXmlEditor.xmlからパス及び起動オプションを読み込む
             if (File.Exists(path))
             {
                 xml = EgBoot.MnXmlUtility.LoadFromFile<DorreNixXML>(path);
@@ -38,7 +38,7 @@ namespace DorreNix
                     this.StartupArgsTBX.Text = Define.Editor.DEFAULT_EDITOR_ARGS;
                 }
             }
-            // Editor.xmlが無ければデフォルト値を入力する
+            // EgXmlEditor.xmlが無ければデフォルト値を入力する
             else
             {
                 this.EditorPathTBX.Text = Define.Editor.DEFAULT_EDITOR_PATH;
