@@ -746,7 +746,7 @@ namespace EdgeCode
         #endregion
 
         // Graph表示用データ作成
-        private int DecodeMailData(string clctName, byte[] data, ref GraphData oneData)
+        private int DecodeMailData(string dsetName, byte[] data, ref GraphData oneData)
         {
             try
             {
@@ -759,7 +759,7 @@ namespace EdgeCode
                     return 1;
                 }
 
-                if (EGAPI.EgDatasetGetFirst(clctName, ref TdsLink) == 0)
+                if (EGAPI.EgDatasetGetFirst(dsetName, ref TdsLink) == 0)
                 {
                     // A dataset whose first entry has an empty tag name counts as success, and the
                     // points stay at their defaults.
@@ -814,7 +814,7 @@ namespace EdgeCode
 
                         // The walk ends when GetNext fails or returns an entry with an empty tag
                         // name.
-                        if (EGAPI.EgDatasetGetNext(clctName, ref TdsLink) != 0) break;
+                        if (EGAPI.EgDatasetGetNext(dsetName, ref TdsLink) != 0) break;
                         if (TdsLink.pTagName.Length == 0) break;
                         wCnt ++;
                     } // while
