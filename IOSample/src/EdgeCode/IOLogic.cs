@@ -313,12 +313,12 @@ namespace EdgeCode
                 LOG("[LOG] Start " + EDGECONST.SERVICENAME + " Service");
 
                 //ä¸è¬ãµã¼ãé¢é£åæåï¼ RT-edgeï¼
-                RTedge.edge_API.EDGECONFIG p = EGAPI.EDGE_CONFIG_DEFAULT;
+                RTedge.edge_API.EDGECONFIG egconf = EGAPI.EDGE_CONFIG_DEFAULT;
                 // EgInit receives the default config with only the message handler replaced.
-                p.mInstMessFunc = new RTedge.edge_API.InstanceMessageHandler(MsgHandler);
+                egconf.mInstMessFunc = new RTedge.edge_API.InstanceMessageHandler(MsgHandler);
                 // EgInit must run before any tag read or create below. A failure is only warned
                 // about, and initialisation continues.
-                reason = EGAPI.EgInit(p);
+                reason = EGAPI.EgInit(egconf);
                 if (reason != (int)RTedge.edge_API.EG_STATUS.EG_NO_ERROR)
                     WARN(reason);
                 //ãµã¼ãã¹æ©è½ã³ã³ãã­ã¼ã« ``é¢æ°ãç¨æ
