@@ -224,8 +224,8 @@ namespace EdgeCode
             {
                 object data = null;
 
-                // The same boxed object is reused for both reads; each successful read replaces
-                // it.
+                // The same variable is reused for both reads; each successful read replaces its
+                // value.
                 if (EGAPI.EgTagRead("SERVICE." + EDGECONST.SERVICENAME + ".Mode", ref data, false) == 0)
                 {
                     // This is an unboxing cast, so the tag must hold a byte. Any other stored type
@@ -553,7 +553,8 @@ namespace EdgeCode
 
                             UpdateIndicator();
                             // A Cycle of 0 makes this a busy loop; values above int.MaxValue
-                            // become negative and make Sleep throw, which ends the loop.
+                            // become negative and make Sleep throw, which ends the loop, except
+                            // uint.MaxValue, which becomes -1 and makes Sleep wait forever.
                             Thread.Sleep((int)STATE.Cycle);
                         }
                     }
