@@ -8,8 +8,9 @@ namespace EgShDown {
 	//----------------------------------------------------------------------
 	class Program {
 		/// <summary>
-		/// Sends code 101 with an empty text to the named service's mailbox. Any exception,
-		/// including one from creating the API object, becomes a false result.
+		/// Sends the stop message (101), with an empty sender name and no data, to the named
+		/// service's mailbox. Any exception, including one from creating the API object, becomes
+		/// a false result.
 		/// </summary>
 		static private bool EgServiceShutdown(string targetservicename) {
 			try {
