@@ -39,8 +39,8 @@ namespace EgBrow
                     e.Cancel = true;
                 }
                 // Values above Int32.MaxValue are also rejected. For example, 2147483648 is
-                // refused. A value can fail only one of these two checks, so at most one warning
-                // appears.
+                // refused. A value can fail only one of these two checks, but one interval of 0
+                // and another above the limit give both warnings.
                 if(_item.IntvTag > Int32.MaxValue ||
                     _item.IntvContainer > Int32.MaxValue ||
                     _item.IntvCollector > Int32.MaxValue ||
