@@ -1078,8 +1078,8 @@ namespace EdgeCode
             {
                 foreach (ClctItem item in _list)
                 {
-                    uint writePos = 0;
-                    uint rcvNum = 0;
+                    uint writePos;
+                    uint rcvNum;
                     if (GetMailboxInfo(item.Name, out writePos, out rcvNum) == 0)
                     {
                         item.rec.WritePos = writePos;
@@ -1285,8 +1285,8 @@ namespace EdgeCode
             {
                 foreach (MboxItem item in _list)
                 {
-                    uint writePos = 0;
-                    uint rcvNum = 0;
+                    uint writePos;
+                    uint rcvNum;
                     if (GetMailboxInfo(item.Name, out writePos, out rcvNum) == 0)
                     {
                         item.rec.WritePos = writePos;
