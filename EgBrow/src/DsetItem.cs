@@ -43,7 +43,6 @@ namespace EgBrow
             No = iNo;
             index = idx;
             rec = item;
-            TagItems = new List<TagItem>();
             for (int i = 0; i < item.Count; i++)
             {
                 TagItems.Add(new TagItem(item.tagInfo[i]));
